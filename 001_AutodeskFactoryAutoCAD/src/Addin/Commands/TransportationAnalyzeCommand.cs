@@ -1,0 +1,44 @@
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.Factory.AutoCAD.Addin.Objects;
+using Autodesk.Factory.AutoCAD.Core.Solvers;
+
+namespace Autodesk.Factory.AutoCAD.Addin.Commands
+{
+    /// <summary>
+    /// Transportation Analyze Command
+    /// </summary>
+    internal sealed class TransportationAnalyzeCommand : BaseAnalyzeCommand, IUICommand
+    {
+        #region Public Const Vars
+        public const string COMMAND_STRING = "FACT_TransportationAnalyze";
+        #endregion Public Const Vars
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public TransportationAnalyzeCommand()
+            : base("TransportationAnalyzeCommand", AnalysisTypes.Transportation)
+        {
+            CommandString = COMMAND_STRING;
+        }
+
+        /// <summary>
+        /// Registered in the "FACT" command group with no undo marker.
+        /// </summary>
+        [CommandMethod("FACT", COMMAND_STRING, CommandFlags.NoUndoMarker)]
+        public override void ACADEntryPoint()
+        {
+            base.Execute();
+        }
+
+        /// <summary>
+        /// Needs at least one job, no in-place xref edit, and model space.
+        /// </summary>
+        protected override bool OnCanExecute()
+        {
+            return FactoryAddin.RibbonViewModel.HasJobs &&
+                   FactoryAddin.RibbonViewModel.NotInPlaceEditXRef && 
+                   FactoryAddin.RibbonViewModel.InModelSpace;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Data;
+
+namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
+{
+    /// <summary>
+    /// Combines several enable flags into one; every value must be a bool or the cast throws.
+    /// </summary>
+    public class EnabledConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // No inputs count as disabled rather than as all true.
+            if (values.Length == 0)
+                return false;
+
+            foreach(var v in values)
+            {
+                if (!((bool)v))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// One-way only; nothing is converted back.
+        /// </summary>
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace Autodesk.Factory.AutoCAD.Runtime.Objects
+{
+    /// <summary>
+    /// The kind of segment shown while previewing an asset chain
+    /// </summary>
+    [System.Reflection.Obfuscation]
+    public enum AssetChainingPreviewType
+    {
+        /// <summary>
+        /// A straight line segment
+        /// </summary>
+        LineStraight = 0,
+        /// <summary>
+        /// A turn
+        /// </summary>
+        Turn = 1,
+        /// <summary>
+        /// An arc segment
+        /// </summary>
+        Arc = 2,
+        /// <summary>
+        /// A closing segment
+        /// </summary>
+        Close = 3
+    }
+}
