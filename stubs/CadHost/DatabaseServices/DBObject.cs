@@ -68,6 +68,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             m_open = 1;
         }
 
+        /// <summary>Reads the object as if opened for read and closed again.</summary>
+        internal T Read<T>(Func<T> read)
+        {
+            var was = m_open;
+            m_open = Math.Max(was, 1);
+            try { return read(); } finally { m_open = was; }
+        }
+
         internal void Close()
         {
             m_open = 0;
@@ -91,7 +99,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         protected Entity() { }
         protected Entity(IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) { }
 
-        public virtual Extents3d GeometricExtents => throw new Exception(ErrorStatus.InvalidInput);
+        /// <summary>The extents, or null for an entity without any.</summary>
+        public virtual Extents3d? Bounds => null;
+        public Extents3d GeometricExtents => Bounds ?? throw new Exception(ErrorStatus.InvalidExtents);
     }
 
     public partial class DBPoint : Entity
@@ -107,7 +117,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_position = value; }
         }
 
-        public override Extents3d GeometricExtents => new Extents3d(Position, Position);
+        public override Extents3d? Bounds => new Extents3d(Position, Position);
 
         public override void DwgOutFields(DwgFiler filer)
         {
@@ -122,10 +132,33 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
+    /// <summary>A path to an object (or part of one) through the blocks holding it.</summary>
+    public partial struct FullSubentityPath
+    {
+        readonly ObjectId[] m_ids;
+
+        internal FullSubentityPath(ObjectId[] objectIds) { m_ids = objectIds; }
+
+        public ObjectId[] GetObjectIds() => (ObjectId[])m_ids.Clone();
+    }
+
     public partial struct Extents3d
     {
         public Extents3d(Point3d min, Point3d max) { MinPoint = min; MaxPoint = max; }
         public Point3d MinPoint { get; }
         public Point3d MaxPoint { get; }
     }
+}
+
+namespace Autodesk.AutoCAD.GraphicsInterface
+{
+    public abstract partial class ViewportDraw : RXObject
+    {
+        protected ViewportDraw(IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) { }
+    }
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public partial class PointCloudEx : Entity { }
 }

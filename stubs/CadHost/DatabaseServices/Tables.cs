@@ -75,7 +75,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public partial class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
     {
-        readonly List<ObjectId> m_entities = new List<ObjectId>();
+        internal readonly List<ObjectId> m_entities = new List<ObjectId>();
 
         public static string ModelSpace => "*Model_Space";
         public static string PaperSpace => "*Paper_Space";

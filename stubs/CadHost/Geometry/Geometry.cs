@@ -55,3 +55,8 @@ namespace Autodesk.AutoCAD.Geometry
         public override string ToString() => FormattableString.Invariant($"({X},{Y},{Z})");
     }
 }
+
+namespace Autodesk.AutoCAD.Geometry
+{
+    public abstract partial class Curve3d { }
+}

@@ -1,8 +1,19 @@
 // Stand-in for the CAD host program: see README.
+using System;
+
 namespace CadHost
 {
     public static class Program
     {
-        public static int Main(string[] args) => 0;
+        /// <summary>Loads the plug-ins named, then runs commands from standard input until its end.</summary>
+        public static int Main(string[] args)
+        {
+            CommandLine.Input = Console.In;
+            foreach (var path in args) Host.Load(path);
+            for (string line; (line = CommandLine.Prompt("Command: ")) != null;)
+                Host.Run(line);
+            Host.Quit();
+            return 0;
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Runtime.InteropServices;

@@ -1,6 +1,5 @@
 using System;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.Runtime.InteropServices;
 using System.Security;

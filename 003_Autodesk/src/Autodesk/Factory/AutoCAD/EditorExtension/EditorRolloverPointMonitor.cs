@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.Security;
 using System.Security.Permissions;
-using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.Geometry;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;

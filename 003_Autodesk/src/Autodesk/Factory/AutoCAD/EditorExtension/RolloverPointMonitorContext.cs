@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
 using System.Runtime.InteropServices;
-using Autodesk.AutoCAD.Internal;
 
 #pragma warning disable CA1060 // Move pinvokes to native methods class
 namespace Autodesk.Factory.AutoCAD.EditorExtension
