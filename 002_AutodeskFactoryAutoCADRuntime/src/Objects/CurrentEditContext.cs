@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.Factory.Core.Services;
 
 namespace Autodesk.Factory.AutoCAD.Runtime.Objects
 {
