@@ -8,7 +8,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// Wrapper over a native object tree that exposes a single integer value.
     /// </summary>
     [global::Autodesk.AutoCAD.Runtime.Wrapper("FactObjectTree")]
-    public sealed class ObjectTree : Autodesk.AutoCAD.DatabaseServices.DBObject
+    public sealed partial class ObjectTree : Autodesk.AutoCAD.DatabaseServices.DBObject
     {
         internal ObjectTree(global::System.IntPtr unmanagedPointer,
           bool autoDelete) : base(unmanagedPointer, autoDelete)

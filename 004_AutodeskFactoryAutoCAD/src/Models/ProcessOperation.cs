@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 
 namespace Autodesk.Factory.AutoCAD.Models
 {
@@ -14,7 +13,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// The ProcessOperation managed object refers to the Fact drawing ProcessOperation object.
     /// </summary>
     [Wrapper("FactProcessOperation")]
-    public sealed class ProcessOperation : Autodesk.Factory.AutoCAD.Database.Object
+    public sealed class ProcessOperation : Object
     {
         /// <summary>
         /// The ProcessOperation Station wrapper object refers to the station connected to a ProcessOperation object.

@@ -12,7 +12,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// The ProcessOperationConnection managed object refers to the Fact drawing ProcessOperationConnection object.
     /// </summary>
     [Wrapper("FactProcessOperationConnection")]
-    public sealed class ProcessOperationConnection : Autodesk.Factory.AutoCAD.Database.Object
+    public sealed class ProcessOperationConnection : Object
     {
         /// <summary>
         /// The ProcessOperationConnection StationConnection wrapper object refers to the station connection connected to a ProcessOperationConnection object.

@@ -1,5 +1,6 @@
 using Autodesk.Factory.AutoCAD.DatabaseServices;
 using System;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.Factory.AutoCAD.Models

@@ -11,7 +11,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// The ProcessTask managed object refers to the Fact drawing ProcessTask object.
     /// </summary>
     [Wrapper("FactProcessTask")]
-    public sealed class ProcessTask : Autodesk.Factory.AutoCAD.Database.Object
+    public sealed class ProcessTask : Object
     {
         /// <summary>
         /// The default constructor calls the ProcessTask wrapper constructor with proper parameters.
