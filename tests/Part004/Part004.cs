@@ -6,6 +6,9 @@ using Autodesk.Factory.AutoCAD.Models;
 using CadHost;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
+// The host stand-in, like the host, is single-threaded (its object tables are plain static dictionaries).
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Makes part 004's objects the way the host reads them back: a record of the class, then its wrapper.</summary>
 static class Part004
 {
