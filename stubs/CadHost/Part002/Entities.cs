@@ -1,0 +1,126 @@
+// Stand-in for the host's entities and table services (part 002's needs): linetypes, polylines with their vertices, block references, copies.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public abstract partial class DBObject
+    {
+        /// <summary>A copy outside any database, open for write: a new object of the same type given this one's fields.</summary>
+        public virtual object Clone()
+        {
+            var copy = (DBObject)Activator.CreateInstance(GetType(), true);
+            var filer = new DwgFiler(FilerType.CopyFiler);
+            DwgOutFields(filer);
+            copy.DwgInFields(filer);
+            return copy;
+        }
+    }
+
+    public abstract partial class Entity
+    {
+        string m_linetype = "ByLayer";
+
+        public string Linetype
+        {
+            get { AssertReadEnabled(); return m_linetype; }
+            set { AssertWriteEnabled(); m_linetype = value; }
+        }
+
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); }
+    }
+
+    /// <summary>A lightweight polyline: 2d vertices with bulges and widths at an elevation.</summary>
+    public partial class Polyline : Entity
+    {
+        List<(Point2d Point, double Bulge, double StartWidth, double EndWidth)> m_vertices = new List<(Point2d, double, double, double)>();
+        double m_elevation;
+
+        public int NumberOfVertices { get { AssertReadEnabled(); return m_vertices.Count; } }
+
+        public double Elevation
+        {
+            get { AssertReadEnabled(); return m_elevation; }
+            set { AssertWriteEnabled(); m_elevation = value; }
+        }
+
+        public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth)
+        {
+            AssertWriteEnabled();
+            if (index < 0 || index > m_vertices.Count) throw new Runtime.Exception(ErrorStatus.InvalidInput);
+            m_vertices.Insert(index, (pt, bulge, startWidth, endWidth));
+        }
+
+        public void RemoveVertexAt(int index) { AssertWriteEnabled(); m_vertices.RemoveAt(Check(index)); }
+
+        public Point2d GetPoint2dAt(int index) { AssertReadEnabled(); return m_vertices[Check(index)].Point; }
+        public Point3d GetPoint3dAt(int index) { var p = GetPoint2dAt(index); return new Point3d(p.X, p.Y, m_elevation); }
+        public double GetBulgeAt(int index) { AssertReadEnabled(); return m_vertices[Check(index)].Bulge; }
+        public double GetStartWidthAt(int index) { AssertReadEnabled(); return m_vertices[Check(index)].StartWidth; }
+        public double GetEndWidthAt(int index) { AssertReadEnabled(); return m_vertices[Check(index)].EndWidth; }
+
+        public void SetPointAt(int index, Point2d pt) { AssertWriteEnabled(); var v = m_vertices[Check(index)]; v.Point = pt; m_vertices[index] = v; }
+        public void SetBulgeAt(int index, double bulge) { AssertWriteEnabled(); var v = m_vertices[Check(index)]; v.Bulge = bulge; m_vertices[index] = v; }
+
+        int Check(int index) => index >= 0 && index < m_vertices.Count ? index : throw new Runtime.Exception(ErrorStatus.InvalidInput);
+
+        public override void DwgOutFields(DwgFiler filer)
+        {
+            base.DwgOutFields(filer);
+            filer.WriteDouble(m_elevation);
+            filer.WriteInt32(m_vertices.Count);
+            foreach (var v in m_vertices)
+            {
+                filer.WriteDouble(v.Point.X); filer.WriteDouble(v.Point.Y);
+                filer.WriteDouble(v.Bulge); filer.WriteDouble(v.StartWidth); filer.WriteDouble(v.EndWidth);
+            }
+        }
+
+        public override void DwgInFields(DwgFiler filer)
+        {
+            base.DwgInFields(filer);
+            m_elevation = filer.ReadDouble();
+            m_vertices = Enumerable.Range(0, filer.ReadInt32())
+                .Select(_ => (new Point2d(filer.ReadDouble(), filer.ReadDouble()), filer.ReadDouble(), filer.ReadDouble(), filer.ReadDouble())).ToList();
+        }
+    }
+
+    public partial class LinetypeTable : SymbolTable { }
+
+    public partial class LinetypeTableRecord : SymbolTableRecord { }
+
+    public sealed partial class Database
+    {
+        ObjectId m_linetypeTableId;
+
+        /// <summary>The linetype table, with the three linetypes every drawing has (made on first use, outside any undo).</summary>
+        public ObjectId LinetypeTableId
+        {
+            get
+            {
+                if (!m_linetypeTableId.IsNull) return m_linetypeTableId;
+                var table = new LinetypeTable();
+                var tr = TransactionManager.TopTransaction;
+                m_linetypeTableId = AddObject(table, ObjectId.Null);
+                foreach (var name in new[] { "ByBlock", "ByLayer", "Continuous" })
+                    table.Add(new LinetypeTableRecord { Name = name });
+                foreach (var o in new DBObject[] { table }.Concat(table.m_records.Values.Select(Find)))
+                {
+                    tr?.Appended.Remove(o);
+                    o.Close();
+                }
+                return m_linetypeTableId;
+            }
+        }
+    }
+
+    public static partial class SymbolUtilityServices
+    {
+        public static ObjectId GetBlockModelSpaceId(Database database) =>
+            ((BlockTable)database.Find(database.BlockTableId)).m_records[BlockTableRecord.ModelSpace];
+    }
+}
