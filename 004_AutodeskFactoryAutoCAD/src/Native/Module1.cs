@@ -12,7 +12,8 @@ internal partial class Module1
     static int s_unloadArmed, s_unloadGuard, s_uninitCount, s_refCount;
     static b.Progress s_initProgress, s_finalProgress, s_registerProgress, s_handlerProgress;
     static unsafe void* s_storedHandle;
-    static unsafe delegate*<void>* s_onExitBegin, s_onExitEnd, __onexitbegin_app_domain, __onexitend_app_domain;
+    /// <summary>The exit lists: arrays of function pointers, from begin up to end.</summary>
+    static unsafe void* s_onExitBegin, s_onExitEnd, __onexitbegin_app_domain, __onexitend_app_domain;
     static int s_exitListSize, __exit_list_size_app_domain;
 
     /// <summary>Loads the module when the assembly is first used, as the module constructor does.</summary>
@@ -69,11 +70,11 @@ internal partial class Module1
     static unsafe void _app_exit_callback() => RunExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain);
 
     /// <summary>Calls the registered exit functions, last first, and frees the list.</summary>
-    static unsafe void RunExitList(ref delegate*<void>* begin, ref delegate*<void>* end)
+    static unsafe void RunExitList(ref void* begin, ref void* end)
     {
         if (begin == null) return;
-        for (var p = end; p > begin;)
-            (*--p)();
+        for (var p = (IntPtr*)end; p > (IntPtr*)begin;)
+            ((delegate*<void>)(void*)*--p)();
         Marshal.FreeHGlobal((IntPtr)begin);
         begin = end = null;
     }

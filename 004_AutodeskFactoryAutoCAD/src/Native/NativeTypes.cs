@@ -79,13 +79,14 @@ namespace b
         internal Exception NestedException { get; }
     }
 
-    /// <summary>Runs the module's handlers when the process exits.</summary>
+    /// <summary>Runs the module's handlers when the app domain unloads or the process exits.</summary>
     internal sealed class ModuleUninitializer
     {
         internal static readonly ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
 
         internal void AddHandler(EventHandler handler)
         {
+            AppDomain.CurrentDomain.DomainUnload += handler;
             AppDomain.CurrentDomain.ProcessExit += handler;
         }
     }
