@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using CadHost;
-using FactoryNative;
 using static FactoryNative.Native;
 
 namespace Autodesk.Factory.AutoCAD
