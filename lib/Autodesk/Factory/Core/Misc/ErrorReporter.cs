@@ -1,0 +1,24 @@
+using Autodesk.AutoCAD.ApplicationServices;
+
+namespace Autodesk.Factory.Core.Misc
+{
+    public interface IErrorReporter
+    {
+        void ReportError(string title, string message, string detail);
+    }
+
+    /// <summary>Tells the user of an error through the reporter the add-in sets; until then on the active drawing's command line.</summary>
+    public static class ErrorReporter
+    {
+        public static IErrorReporter Reporter { get; set; } = new CommandLineErrorReporter();
+
+        public static void ReportError(string title, string message) => Reporter.ReportError(title, message, string.Empty);
+
+        sealed class CommandLineErrorReporter : IErrorReporter
+        {
+            public void ReportError(string title, string message, string detail) =>
+                Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("\n{0}: {1}{2}", title, message,
+                    string.IsNullOrEmpty(detail) ? string.Empty : " (" + detail + ")");
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Autodesk.Factory.Core.Utilities
+{
+    public static class NumberExtensions
+    {
+        const double Tolerance = 1e-10;
+
+        /// <summary>Whether a value is larger than another by more than the tolerance.</summary>
+        public static bool Larger(this double value, double other) => value - other > Tolerance;
+    }
+}
