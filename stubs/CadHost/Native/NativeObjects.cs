@@ -14,6 +14,7 @@ namespace CadHost
         void DwgInFields(DwgFiler filer);
     }
 
+    /// <summary>Safe to use from several threads (tests run side by side).</summary>
     public static class NativeObjects
     {
         static readonly Dictionary<IntPtr, object> s_records = new Dictionary<IntPtr, object>();
@@ -24,32 +25,44 @@ namespace CadHost
         public static IntPtr Add(object record)
         {
             var p = Marshal.AllocHGlobal(8);
-            s_records[p] = record;
-            s_owned.Add(p);
+            lock (s_records) { s_records[p] = record; s_owned.Add(p); }
             return p;
         }
 
         /// <summary>Keeps the record at memory the caller allocated (a native constructor run in place).</summary>
         public static IntPtr Put(IntPtr p, object record)
         {
-            s_records[p] = record;
+            lock (s_records) s_records[p] = record;
             return p;
         }
 
-        public static object Get(IntPtr p) => p != IntPtr.Zero && s_records.TryGetValue(p, out var r) ? r : null;
+        public static object Get(IntPtr p)
+        {
+            lock (s_records) return s_records.TryGetValue(p, out var r) ? r : null;
+        }
 
         public static T Get<T>(IntPtr p) where T : class => (T)Get(p);
 
         public static void Remove(IntPtr p)
         {
-            s_records.Remove(p);
-            if (s_owned.Remove(p))
-                Marshal.FreeHGlobal(p);
+            lock (s_records)
+            {
+                s_records.Remove(p);
+                if (s_owned.Remove(p)) Marshal.FreeHGlobal(p);
+            }
+            Autodesk.AutoCAD.Runtime.RXObject.Forget(p);
         }
 
-        public static void RegisterClass(string className, Func<INativeObject> create) => s_classes[className] = create;
+        public static void RegisterClass(string className, Func<INativeObject> create)
+        {
+            lock (s_classes) s_classes[className] = create;
+        }
 
-        public static INativeObject Create(string className) =>
-            s_classes.TryGetValue(className, out var create) ? create() : null;
+        public static INativeObject Create(string className)
+        {
+            Func<INativeObject> create;
+            lock (s_classes) s_classes.TryGetValue(className, out create);
+            return create?.Invoke();
+        }
     }
 }

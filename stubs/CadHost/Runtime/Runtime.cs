@@ -59,11 +59,20 @@ namespace Autodesk.AutoCAD.Runtime
             var record = NativeObjects.Get(unmanagedPointer);
             if (record == null) return null;
             if (record is RXObject self) return self;
-            if (s_wrappers.TryGetValue(unmanagedPointer, out var known) && !known.IsDisposed) return known;
-            var type = WrapperType(((INativeObject)record).ClassName);
-            var wrapper = (RXObject)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
-                null, new object[] { unmanagedPointer, autoDelete }, null);
-            return s_wrappers[unmanagedPointer] = wrapper;
+            lock (s_wrappers)
+            {
+                if (s_wrappers.TryGetValue(unmanagedPointer, out var known) && !known.IsDisposed) return known;
+                var type = WrapperType(((INativeObject)record).ClassName);
+                var wrapper = (RXObject)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+                    null, new object[] { unmanagedPointer, autoDelete }, null);
+                return s_wrappers[unmanagedPointer] = wrapper;
+            }
+        }
+
+        /// <summary>The native object is gone: its memory may hold another one later.</summary>
+        internal static void Forget(IntPtr unmanagedPointer)
+        {
+            lock (s_wrappers) s_wrappers.Remove(unmanagedPointer);
         }
 
         internal static Type WrapperType(string className)
@@ -89,7 +98,10 @@ namespace Autodesk.AutoCAD.Runtime
 
         RXClass(Type type) { m_type = type; }
 
-        internal static RXClass Get(Type type) => s_classes.TryGetValue(type, out var c) ? c : s_classes[type] = new RXClass(type);
+        internal static RXClass Get(Type type)
+        {
+            lock (s_classes) return s_classes.TryGetValue(type, out var c) ? c : s_classes[type] = new RXClass(type);
+        }
 
         public string Name => m_type.GetCustomAttribute<WrapperAttribute>(false)?.ClassName ?? m_type.Name;
 
