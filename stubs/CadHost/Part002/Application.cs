@@ -16,15 +16,25 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static DocumentCollection DocumentManager => ApplicationServices.Application.DocumentManager;
 
-        /// <summary>An unknown name fails as the host fails it.</summary>
-        public static object GetSystemVariable(string name) =>
-            s_variables.TryGetValue(name, out var value) ? value : throw new Runtime.Exception(ErrorStatus.InvalidInput);
+        /// <summary>An unknown name fails as the host fails it. INSUNITS and AUNITS are the active drawing's.</summary>
+        public static object GetSystemVariable(string name)
+        {
+            var db = DocumentManager.MdiActiveDocument?.Database;
+            if (db != null && name.Equals("INSUNITS", StringComparison.OrdinalIgnoreCase)) return (short)db.Insunits;
+            if (db != null && name.Equals("AUNITS", StringComparison.OrdinalIgnoreCase)) return (short)db.Aunits;
+            return s_variables.TryGetValue(name, out var value) ? value : throw new Runtime.Exception(ErrorStatus.InvalidInput);
+        }
 
-        /// <summary>A known variable keeps its type: the value given is converted to it.</summary>
+        /// <summary>A known variable keeps its type: the value given is converted to it. Setting one of the active
+        /// drawing's tells the drawing's SystemVariableChanged.</summary>
         public static void SetSystemVariable(string name, object value)
         {
             var old = GetSystemVariable(name);
-            s_variables[name] = Convert.ChangeType(value, old.GetType());
+            var db = DocumentManager.MdiActiveDocument?.Database;
+            if (name.Equals("INSUNITS", StringComparison.OrdinalIgnoreCase)) db.Insunits = (DatabaseServices.UnitsValue)Convert.ToInt32(value);
+            else if (name.Equals("AUNITS", StringComparison.OrdinalIgnoreCase)) db.Aunits = Convert.ToInt32(value);
+            else { s_variables[name] = Convert.ChangeType(value, old.GetType()); return; }
+            db.RaiseSystemVariableChanged(name.ToUpperInvariant(), true);
         }
     }
 }

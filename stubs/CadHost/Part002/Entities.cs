@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
+using CadHost;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
@@ -12,7 +13,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>A copy outside any database, open for write: a new object of the same type given this one's fields.</summary>
         public virtual object Clone()
         {
-            var copy = (DBObject)Activator.CreateInstance(GetType(), true);
+            var copy = NativeObjects.Get(UnmanagedObject) is INativeObject record
+                ? (DBObject)RXObject.Create(NativeObjects.Add(NativeObjects.Create(record.ClassName)), true)
+                : (DBObject)Activator.CreateInstance(GetType(), true);
             var filer = new DwgFiler(FilerType.CopyFiler);
             DwgOutFields(filer);
             copy.DwgInFields(filer);
@@ -30,8 +33,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_linetype = value; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); XDataOut(filer); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); XDataIn(filer); }
     }
 
     /// <summary>A lightweight polyline: 2d vertices with bulges and widths at an elevation.</summary>
