@@ -12,8 +12,6 @@ using Exception = Autodesk.AutoCAD.Runtime.Exception;
 /// <summary>Makes part 004's objects the way the host reads them back: a record of the class, then its wrapper.</summary>
 static class Part004
 {
-    static Part004() => RuntimeHelpers.RunModuleConstructor(typeof(Container).Module.ModuleHandle);
-
     /// <summary>A new object of the native class, kept in the named objects dictionary.</summary>
     internal static T New<T>(Transaction tr, Database db, string className) where T : DBObject
     {

@@ -62,6 +62,12 @@ namespace CadHost
         {
             Func<INativeObject> create;
             lock (s_classes) s_classes.TryGetValue(className, out create);
+            if (create == null)
+            {
+                // A class is registered when its module starts, as a native module registers its classes on load.
+                System.Runtime.CompilerServices.RuntimeHelpers.RunModuleConstructor(Autodesk.AutoCAD.Runtime.RXObject.WrapperType(className).Module.ModuleHandle);
+                lock (s_classes) s_classes.TryGetValue(className, out create);
+            }
             return create?.Invoke();
         }
     }

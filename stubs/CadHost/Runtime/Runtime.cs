@@ -50,7 +50,11 @@ namespace Autodesk.AutoCAD.Runtime
 
         protected RXObject() { }
 
-        protected RXObject(IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) { }
+        protected RXObject(IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete)
+        {
+            if (unmanagedPointer != IntPtr.Zero && !(NativeObjects.Get(unmanagedPointer) is RXObject))
+                lock (s_wrappers) s_wrappers[unmanagedPointer] = this;
+        }
 
         /// <summary>The wrapper of a native object: the one already made for it, else a new one of the
         /// type that carries [Wrapper] with the record's class name.</summary>
