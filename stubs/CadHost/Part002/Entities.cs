@@ -69,12 +69,31 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetPointAt(int index, Point2d pt) { AssertWriteEnabled(); var v = m_vertices[Check(index)]; v.Point = pt; m_vertices[index] = v; }
         public void SetBulgeAt(int index, double bulge) { AssertWriteEnabled(); var v = m_vertices[Check(index)]; v.Bulge = bulge; m_vertices[index] = v; }
 
+        public bool Closed { get; set; }
+
+        /// <summary>The kind of the segment starting at the vertex: none after the last vertex of an open polyline.</summary>
+        public SegmentType GetSegmentType(int index)
+        {
+            AssertReadEnabled();
+            if (index < 0 || index >= m_vertices.Count || (!Closed && index == m_vertices.Count - 1)) return SegmentType.Empty;
+            if (m_vertices.Count == 1) return SegmentType.Point;
+            var (start, end) = (m_vertices[index].Point, m_vertices[(index + 1) % m_vertices.Count].Point);
+            return start == end ? SegmentType.Coincident : m_vertices[index].Bulge != 0 ? SegmentType.Arc : SegmentType.Line;
+        }
+
+        public LineSegment2d GetLineSegment2dAt(int index) =>
+            GetSegmentType(index) == SegmentType.Line ? new LineSegment2d(m_vertices[index].Point, m_vertices[(index + 1) % m_vertices.Count].Point) : throw new Runtime.Exception(ErrorStatus.InvalidInput);
+
+        public CircularArc2d GetArcSegment2dAt(int index) =>
+            GetSegmentType(index) == SegmentType.Arc ? new CircularArc2d(m_vertices[index].Point, m_vertices[(index + 1) % m_vertices.Count].Point, m_vertices[index].Bulge, true) : throw new Runtime.Exception(ErrorStatus.InvalidInput);
+
         int Check(int index) => index >= 0 && index < m_vertices.Count ? index : throw new Runtime.Exception(ErrorStatus.InvalidInput);
 
         public override void DwgOutFields(DwgFiler filer)
         {
             base.DwgOutFields(filer);
             filer.WriteDouble(m_elevation);
+            filer.WriteBoolean(Closed);
             filer.WriteInt32(m_vertices.Count);
             foreach (var v in m_vertices)
             {
@@ -87,10 +106,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             base.DwgInFields(filer);
             m_elevation = filer.ReadDouble();
+            Closed = filer.ReadBoolean();
             m_vertices = Enumerable.Range(0, filer.ReadInt32())
                 .Select(_ => (new Point2d(filer.ReadDouble(), filer.ReadDouble()), filer.ReadDouble(), filer.ReadDouble(), filer.ReadDouble())).ToList();
         }
     }
+
+    public enum SegmentType { Line = 0, Arc = 1, Coincident = 2, Point = 3, Empty = 4 }
 
     public partial class LinetypeTable : SymbolTable { }
 

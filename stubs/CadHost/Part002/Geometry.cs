@@ -71,29 +71,41 @@ namespace Autodesk.AutoCAD.Geometry
             m[2, 0] * X + m[2, 1] * Y + m[2, 2] * Z + m[2, 3]);
     }
 
+    public partial struct Point3d
+    {
+        public Point3d Add(Vector3d v) => this + v;
+        public Point3d Subtract(Vector3d v) => this - v;
+    }
+
     public partial struct Vector3d
     {
+        public bool IsZeroLength() => Length <= 1e-10;
         public Vector3d TransformBy(Matrix3d m) => new Vector3d(
             m[0, 0] * X + m[0, 1] * Y + m[0, 2] * Z,
             m[1, 0] * X + m[1, 1] * Y + m[1, 2] * Z,
             m[2, 0] * X + m[2, 1] * Y + m[2, 2] * Z);
     }
 
-    public partial struct Point2d : IEquatable<Point2d>
+    /// <summary>An origin and three axes.</summary>
+    public partial struct CoordinateSystem3d
     {
-        public Point2d(double x, double y) { X = x; Y = y; }
-        public double X { get; }
-        public double Y { get; }
-        public static Point2d Origin => new Point2d(0, 0);
+        public CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis)
+        {
+            Origin = origin; Xaxis = xAxis; Yaxis = yAxis; Zaxis = xAxis.CrossProduct(yAxis);
+        }
+        public Point3d Origin { get; }
+        public Vector3d Xaxis { get; }
+        public Vector3d Yaxis { get; }
+        public Vector3d Zaxis { get; }
+    }
 
-        public double GetDistanceTo(Point2d p) => Math.Sqrt((p.X - X) * (p.X - X) + (p.Y - Y) * (p.Y - Y));
-
-        public static bool operator ==(Point2d a, Point2d b) => a.Equals(b);
-        public static bool operator !=(Point2d a, Point2d b) => !a.Equals(b);
-        public bool Equals(Point2d p) => X == p.X && Y == p.Y;
-        public override bool Equals(object o) => o is Point2d p && Equals(p);
-        public override int GetHashCode() => (X, Y).GetHashCode();
-        public override string ToString() => FormattableString.Invariant($"({X},{Y})");
+    public partial class LineSegment3d
+    {
+        public LineSegment3d(Point3d startPoint, Point3d endPoint) { StartPoint = startPoint; EndPoint = endPoint; }
+        public Point3d StartPoint { get; }
+        public Point3d EndPoint { get; }
+        public double Length => StartPoint.DistanceTo(EndPoint);
+        public Vector3d Direction => (EndPoint - StartPoint).GetNormal();
     }
 
     public partial class Point3dCollection : List<Point3d>
