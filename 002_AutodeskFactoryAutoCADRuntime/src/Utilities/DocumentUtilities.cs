@@ -8,7 +8,6 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
     using Autodesk.Factory.AutoCAD.Core.DwgResources;
     using Autodesk.Factory.Utils;
     using Autodesk.Factory.AutoCAD.Runtime.Objects;
-    using Autodesk.Factory.AutoCAD.Core.FactoryProject;
 
     public static class DocumentUtilities
     {
