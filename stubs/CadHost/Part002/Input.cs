@@ -23,6 +23,47 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public InputPointContext(Geometry.Point3d computedPoint) { ComputedPoint = computedPoint; }
         public Geometry.Point3d ComputedPoint { get; }
+        /// <summary>The point as given (the stand-in snaps nothing: the same as the computed point).</summary>
+        public Geometry.Point3d RawPoint => ComputedPoint;
+    }
+
+    public partial class PointMonitorEventArgs : EventArgs
+    {
+        public PointMonitorEventArgs(InputPointContext context) { Context = context; }
+        public InputPointContext Context { get; }
+    }
+
+    public delegate void PointMonitorEventHandler(object sender, PointMonitorEventArgs e);
+
+    /// <summary>The cursor rests on an entity (the stand-in has no cursor: never raised).</summary>
+    public partial class RolloverEventArgs : EventArgs
+    {
+        public RolloverEventArgs(DatabaseServices.FullSubentityPath highlighted) { Highlighted = highlighted; }
+        public DatabaseServices.FullSubentityPath Highlighted { get; }
+    }
+
+    public partial class DraggingEndedEventArgs : EventArgs
+    {
+        public DraggingEndedEventArgs(PromptStatus status) { Status = status; }
+        public PromptStatus Status { get; }
+    }
+
+    public partial class PromptForSelectionEndingEventArgs : EventArgs
+    {
+        public PromptForSelectionEndingEventArgs(SelectionSet selection) { Selection = selection; }
+        public SelectionSet Selection { get; }
+    }
+
+    public sealed partial class Editor
+    {
+        public event PointMonitorEventHandler PointMonitor;
+        public event EventHandler<RolloverEventArgs> Rollover;
+        public event EventHandler<DraggingEndedEventArgs> DraggingEnded;
+        public event EventHandler<PromptForSelectionEndingEventArgs> PromptForSelectionEnding;
+
+        internal void RaisePointMonitor(Geometry.Point3d point) => PointMonitor?.Invoke(this, new PointMonitorEventArgs(new InputPointContext(point)));
+        internal void RaiseDraggingEnded(PromptStatus status) => DraggingEnded?.Invoke(this, new DraggingEndedEventArgs(status));
+        internal void RaisePromptForSelectionEnding(SelectionSet selection) => PromptForSelectionEnding?.Invoke(this, new PromptForSelectionEndingEventArgs(selection));
     }
 }
 

@@ -118,7 +118,12 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed partial class Editor
     {
         /// <summary>The input line is where the user lets go: the jig samples it, updates on OK, and the drag ends there.</summary>
-        public PromptResult Drag(Jig jig) => jig.Run();
+        public PromptResult Drag(Jig jig)
+        {
+            var result = jig.Run();
+            RaiseDraggingEnded(result.Status);
+            return result;
+        }
     }
 }
 
@@ -141,7 +146,9 @@ namespace CadHost
                 if (parts.Length >= 2 && parts.Length <= 3 && parts.All(p => double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
                 {
                     var v = parts.Select(p => double.Parse(p, CultureInfo.InvariantCulture)).Concat(new[] { 0.0 }).ToArray();
-                    return new PromptPointResult(PromptStatus.OK, new Point3d(v[0], v[1], v[2]));
+                    var point = new Point3d(v[0], v[1], v[2]);
+                    Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument?.Editor.RaisePointMonitor(point);
+                    return new PromptPointResult(PromptStatus.OK, point);
                 }
                 Console.Write(line.Length > 0 ? "\nInvalid point.\n" : "");
             }

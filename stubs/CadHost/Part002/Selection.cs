@@ -121,7 +121,11 @@ namespace Autodesk.AutoCAD.EditorInput
             for (string line; (line = CommandLine.Prompt(options.Message)) != null;)
             {
                 if (line.Trim().Length == 0)
-                    return selected.Count > 0 ? new PromptSelectionResult(PromptStatus.OK, SelectionSet.FromObjectIds(selected.ToArray())) : new PromptSelectionResult(PromptStatus.Error, null);
+                {
+                    var set = SelectionSet.FromObjectIds(selected.ToArray());
+                    RaisePromptForSelectionEnding(set);
+                    return set.Count > 0 ? new PromptSelectionResult(PromptStatus.OK, set) : new PromptSelectionResult(PromptStatus.Error, null);
+                }
                 var found = line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Entity).Where(id => !id.IsNull && !selected.Contains(id)).ToArray();
                 var e = new SelectionAddedEventArgs(SelectionSet.FromObjectIds(found), SelectionFlags.Normal);
                 SelectionAdded?.Invoke(this, e);
