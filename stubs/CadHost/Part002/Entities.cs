@@ -143,6 +143,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
+    public partial class TransactionManager
+    {
+        /// <summary>A transaction that opens and closes objects (the stand-in's transactions do that already).</summary>
+        public Transaction StartOpenCloseTransaction() => StartTransaction();
+    }
+
     public static partial class SymbolUtilityServices
     {
         public static ObjectId GetBlockModelSpaceId(Database database) =>
