@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Autodesk.Factory.Core.AssetService.Objects;
+using Autodesk.Factory.Core.Data.FactoryDataModel;
+using Autodesk.Factory.FileManagementSystem.Common;
+
+namespace Autodesk.Factory.DataManagement
+{
+    /// <summary>The factory model of a layout kept in its data file, with the unit system it was made in.</summary>
+    public class LayoutData
+    {
+        public UnitType UnitType { get; set; }
+        public FactoryModel Model { get; set; }
+    }
+
+    /// <summary>
+    /// Keeps the data of layouts that lie in the data management workspace (the folder of the signed-in vault's files; none
+    /// while nobody is signed in, and then no layout is managed).
+    /// </summary>
+    public static class DataManagementSystem
+    {
+        public static string WorkspaceFolder { get; set; }
+
+        public static bool CanManageData(this string layoutPath) =>
+            !string.IsNullOrEmpty(WorkspaceFolder) && !string.IsNullOrEmpty(layoutPath) &&
+            Path.GetFullPath(layoutPath).StartsWith(Path.GetFullPath(WorkspaceFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+
+        public static void SaveFactoryModelForLayout(string layoutPath, FactoryModel model, UnitType unitType)
+        {
+            using (var writer = new StreamWriter(FactoryFileManagementSystem.GetDataFilePath(layoutPath)))
+                new XmlSerializer(typeof(LayoutData)).Serialize(writer, new LayoutData { UnitType = unitType, Model = model });
+        }
+    }
+}
