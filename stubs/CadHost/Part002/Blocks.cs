@@ -32,7 +32,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>The block placed (its definition).</summary>
-        public ObjectId BlockTableRecord { get { AssertReadEnabled(); return m_blockId; } }
+        public ObjectId BlockTableRecord
+        {
+            get { AssertReadEnabled(); return m_blockId; }
+            set { AssertWriteEnabled(); m_blockId = value; }
+        }
 
         /// <summary>The name of the block placed.</summary>
         public string Name

@@ -26,6 +26,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract partial class Entity
     {
         string m_linetype = "ByLayer";
+        string m_layer = "0";
+
+        public string Layer
+        {
+            get { AssertReadEnabled(); return m_layer; }
+            set { AssertWriteEnabled(); m_layer = value; }
+        }
+
+        /// <summary>The layer record of the entity's layer in its drawing.</summary>
+        public ObjectId LayerId
+        {
+            get
+            {
+                AssertReadEnabled();
+                var table = (LayerTable)Database.Find(Database.LayerTableId);
+                return table.Read(() => table.Has(m_layer) ? table[m_layer] : ObjectId.Null);
+            }
+        }
 
         public string Linetype
         {
@@ -33,8 +51,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_linetype = value; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); XDataOut(filer); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); XDataIn(filer); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); filer.WriteString(m_layer); XDataOut(filer); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); m_layer = filer.ReadString(); XDataIn(filer); }
     }
 
     /// <summary>A lightweight polyline: 2d vertices with bulges and widths at an elevation.</summary>
@@ -118,28 +136,46 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public partial class LinetypeTableRecord : SymbolTableRecord { }
 
+    public partial class LayerTable : SymbolTable { }
+
+    public partial class LayerTableRecord : SymbolTableRecord
+    {
+        bool m_locked;
+
+        public bool IsLocked
+        {
+            get { AssertReadEnabled(); return m_locked; }
+            set { AssertWriteEnabled(); m_locked = value; }
+        }
+
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_locked); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_locked = filer.ReadBoolean(); }
+    }
+
     public sealed partial class Database
     {
-        ObjectId m_linetypeTableId;
+        ObjectId m_linetypeTableId, m_layerTableId;
 
         /// <summary>The linetype table, with the three linetypes every drawing has (made on first use, outside any undo).</summary>
-        public ObjectId LinetypeTableId
+        public ObjectId LinetypeTableId => Table<LinetypeTable, LinetypeTableRecord>(ref m_linetypeTableId, "ByBlock", "ByLayer", "Continuous");
+
+        /// <summary>The layer table, with layer 0 that every drawing has (made on first use, outside any undo).</summary>
+        public ObjectId LayerTableId => Table<LayerTable, LayerTableRecord>(ref m_layerTableId, "0");
+
+        ObjectId Table<TTable, TRecord>(ref ObjectId id, params string[] names) where TTable : SymbolTable, new() where TRecord : SymbolTableRecord, new()
         {
-            get
+            if (!id.IsNull) return id;
+            var table = new TTable();
+            var tr = TransactionManager.TopTransaction;
+            id = AddObject(table, ObjectId.Null);
+            foreach (var name in names)
+                table.Add(new TRecord { Name = name });
+            foreach (var o in new DBObject[] { table }.Concat(table.m_records.Values.Select(Find)))
             {
-                if (!m_linetypeTableId.IsNull) return m_linetypeTableId;
-                var table = new LinetypeTable();
-                var tr = TransactionManager.TopTransaction;
-                m_linetypeTableId = AddObject(table, ObjectId.Null);
-                foreach (var name in new[] { "ByBlock", "ByLayer", "Continuous" })
-                    table.Add(new LinetypeTableRecord { Name = name });
-                foreach (var o in new DBObject[] { table }.Concat(table.m_records.Values.Select(Find)))
-                {
-                    tr?.Appended.Remove(o);
-                    o.Close();
-                }
-                return m_linetypeTableId;
+                tr?.Appended.Remove(o);
+                o.Close();
             }
+            return id;
         }
     }
 

@@ -108,7 +108,8 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d Direction => (EndPoint - StartPoint).GetNormal();
     }
 
-    public partial class Point3dCollection : List<Point3d>
+    public partial class Point3dCollection : List<Point3d>, IDisposable
     {
+        public void Dispose() { }
     }
 }

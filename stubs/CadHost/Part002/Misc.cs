@@ -74,6 +74,25 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     }
 }
 
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public sealed partial class Document
+    {
+        /// <summary>The document's automation object (the host's COM document).</summary>
+        public object GetAcadDocument() => new CadHost.AutomationDocument();
+    }
+}
+
+namespace CadHost
+{
+    /// <summary>A drawing's automation object: its system variables by name.</summary>
+    public class AutomationDocument
+    {
+        public object GetVariable(string name) => Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(name);
+        public void SetVariable(string name, object value) => Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable(name, value);
+    }
+}
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum MeasurementValue { English = 0, Metric = 1 }
@@ -82,6 +101,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         /// <summary>MEASUREMENT: English units in a new drawing.</summary>
         public MeasurementValue Measurement { get; set; }
+
+        /// <summary>LUNITS: how lengths are shown (1 scientific, 2 decimal, 3 engineering, 4 architectural, 5 fractional).</summary>
+        public int Lunits { get; set; } = 2;
+    }
+
+    public abstract partial class DBObject
+    {
+        /// <summary>Whether the object has been opened for write (or is new) since it was last closed.</summary>
+        public bool IsModified => IsWriteEnabled;
     }
 
     public abstract partial class Entity
@@ -102,8 +130,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 }
 
+namespace Autodesk.AutoCAD.Geometry
+{
+    public partial struct Vector3d
+    {
+        public Vector3d Negate() => -this;
+    }
+}
+
 namespace Autodesk.AutoCAD.Runtime
 {
+    public sealed partial class RXClass
+    {
+        /// <summary>The class's name in drawing exchange files: its name in capitals.</summary>
+        public string DxfName => Name.ToUpperInvariant();
+    }
+
     public static partial class SystemObjects
     {
         public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();

@@ -118,9 +118,14 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed partial class Editor
     {
         /// <summary>The input line is where the user lets go: the jig samples it, updates on OK, and the drag ends there.</summary>
+        /// <summary>Whether a jig is being dragged.</summary>
+        public bool IsDragging { get; private set; }
+
         public PromptResult Drag(Jig jig)
         {
-            var result = jig.Run();
+            IsDragging = true;
+            PromptResult result;
+            try { result = jig.Run(); } finally { IsDragging = false; }
             RaiseDraggingEnded(result.Status);
             return result;
         }
