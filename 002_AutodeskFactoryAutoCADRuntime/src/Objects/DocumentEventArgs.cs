@@ -43,7 +43,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
         /// </summary>
         /// <param name="factoryDoc">The Factory current active document.</param>
         /// <param name="options">The refresh options of the document.</param>
-        public FactoryDocumentEventArgs(FactoryDocument factoryDoc, RefreshOptions options)
+        public FactoryDocumentEventArgs(FactoryDocument factoryDoc, RefreshOptions options = RefreshOptions.All)
         {
             m_factoryDoc = factoryDoc;
             m_options = options;
