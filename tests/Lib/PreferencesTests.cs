@@ -17,6 +17,15 @@ public class PreferencesTests
     [Fact]
     public void ADrawingKeepsItsOwnPreferencesThroughSaveAndOpen()
     {
+        // Saving also writes the user's preferences file; it is put back as it was afterwards.
+        var userFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Factory", "Preferences", "OperationPreferences.xml");
+        var userText = File.Exists(userFile) ? File.ReadAllText(userFile) : null;
+        try { SavedAndOpened(); }
+        finally { if (userText == null) File.Delete(userFile); else File.WriteAllText(userFile, userText); }
+    }
+
+    static void SavedAndOpened()
+    {
         var path = Path.GetTempFileName();
         var first = new Database(true, true);
         Assert.False(FactoryPreferences.HasPreferences<OperationPreferences>(first));
