@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.Core;
 using Autodesk.Factory.AutoCAD.Core.Utilities;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
+using Autodesk.Factory.AutoCAD.Runtime.Requests;
 using Autodesk.Factory.Models;
 using Operation = Autodesk.Factory.AutoCAD.Models.Operation;
 

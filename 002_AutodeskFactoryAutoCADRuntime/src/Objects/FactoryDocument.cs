@@ -997,7 +997,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
                     // a click handler.
                     ReCapAutomation.loadRealView("", rcpProjectFilePath, scanGuid);
                 }
-                catch (Exception exception)
+                catch (System.Exception exception)
                 {
                     var error = exception.Message;
                     // For an AggregateException only the first inner exception's message is shown,

@@ -72,17 +72,17 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
             Coordinate = coordinate;
 
             //红色X坐标轴Transient
-            Autodesk.AutoCAD.Colors.EntityColor color = System2EntityColor(Color.Red);
+            Autodesk.AutoCAD.Colors.EntityColor color = System2EntityColor(System.Drawing.Color.Red);
             // X and Y arrows open in the plane that contains the Z axis, so they read as flat
             // triangles in a plan view.
             XAxisTrisent = new AxisTransientHelper(FactoryDocument, Coordinate.Origin, Coordinate.Xaxis, color, coordinate.Zaxis.GetNormal(), Intensity);
 
             //绿色Y坐标轴Transient
-            color = System2EntityColor(Color.Green);
+            color = System2EntityColor(System.Drawing.Color.Green);
             YAxisTrisent = new AxisTransientHelper(FactoryDocument, Coordinate.Origin, Coordinate.Yaxis, color, coordinate.Zaxis.GetNormal(), Intensity);
 
             //蓝色Z坐标轴Transient
-            color = System2EntityColor(Color.Blue);
+            color = System2EntityColor(System.Drawing.Color.Blue);
             // The Z arrow uses the X axis as its normal instead, because a Z normal would be
             // parallel to the Z axis and flatten the arrow.
             ZAxisTrisent = new AxisTransientHelper(FactoryDocument, Coordinate.Origin, Coordinate.Zaxis, color, coordinate.Xaxis.GetNormal(), Intensity);
