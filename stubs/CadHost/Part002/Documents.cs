@@ -129,3 +129,30 @@ namespace Autodesk.AutoCAD.ApplicationServices
         internal void RaiseImpliedSelectionChanged() => ImpliedSelectionChanged?.Invoke(this, EventArgs.Empty);
     }
 }
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public sealed partial class Document
+    {
+        /// <summary>Queues the text on the command line, to be read after what runs now: a new line or a space (outside
+        /// parentheses and quotes) enters what precedes it; text after the last one is entered too; a cancel (Ctrl+C) has nothing to cancel here and is dropped.</summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            if (activate) Application.DocumentManager.Activate(this);
+            var entries = new System.Collections.Generic.List<string>();
+            var entry = new System.Text.StringBuilder();
+            int depth = 0;
+            bool quoted = false;
+            foreach (var c in command.Replace("\x3", "").Replace("\r", ""))
+            {
+                if (c == '"') quoted = !quoted;
+                else if (!quoted && c == '(') depth++;
+                else if (!quoted && c == ')') depth--;
+                if ((c == '\n' || c == ' ') && depth == 0 && !quoted) { entries.Add(entry.ToString()); entry.Clear(); }
+                else entry.Append(c);
+            }
+            if (entry.Length > 0) entries.Add(entry.ToString());
+            CadHost.CommandLine.Enqueue(entries.ToArray());
+        }
+    }
+}
