@@ -4,9 +4,9 @@ namespace Autodesk.Factory.FileManagementSystem.Common
 {
     public static class FactoryFileManagementSystem
     {
-        public const string DataFileExtension = ".fopt";
+        public const string DataFileExtension = ".LayoutData";
 
-        /// <summary>The data file of a layout: beside the drawing, under its name.</summary>
+        /// <summary>The data file of a layout: beside the drawing, under its name (Line1.dwg has Line1.LayoutData).</summary>
         public static string GetDataFilePath(string layoutPath) => Path.ChangeExtension(layoutPath, DataFileExtension);
     }
 }
