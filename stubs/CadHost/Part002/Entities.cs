@@ -1,4 +1,4 @@
-// Stand-in for the host's entities and table services (part 002's needs): linetypes, polylines with their vertices, block references, copies.
+// Stand-in for the host's entities and table services (part 002's needs): linetypes and layers, polylines with their vertices and segments, copies, open-close transactions.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the host's geometry library (part 002's needs): matrices, 2d points, transforms, point collections.
+// Stand-in for the host's geometry library (part 002's needs): matrices, transforms, coordinate systems, 3d segments, point collections.
 using System;
 using System.Collections.Generic;
 

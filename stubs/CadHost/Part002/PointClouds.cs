@@ -1,5 +1,4 @@
-// Stand-in for the host's point clouds (part 002's needs): a definition names a point-cloud project file and reads its scans from it
-// (a text file of the stand-in's own: one scan a line, "guid;name;x,y,z;scan file"); a point cloud entity places a definition.
+// Stand-in for the host's point clouds (part 002's needs): definitions read their scans from a project file ("guid;name;x,y,z;scan file" a line), entities place them.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
