@@ -9,7 +9,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// connections.
     /// </summary>
     [global::Autodesk.AutoCAD.Runtime.Wrapper("FactContainer")]
-    public sealed class Container : Autodesk.AutoCAD.DatabaseServices.DBObject
+    public sealed partial class Container : Autodesk.AutoCAD.DatabaseServices.DBObject
     {
         internal Container(global::System.IntPtr unmanagedPointer,
           bool autoDelete) : base(unmanagedPointer, autoDelete)

@@ -517,7 +517,7 @@ internal partial class Module1 {
 
 namespace Autodesk.Factory.AutoCAD.Models {
   [global::Autodesk.AutoCAD.Runtime.Wrapper("FactObject")]
-  public class Object : global::Autodesk.AutoCAD.DatabaseServices.DBObject {
+  public partial class Object : global::Autodesk.AutoCAD.DatabaseServices.DBObject {
     internal Object(global::System.IntPtr unmanagedPointer, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool autoDelete) : base(unmanagedPointer, autoDelete) { }
 
     public unsafe void AssertWriteEnabled() {
@@ -569,7 +569,7 @@ namespace Autodesk.Factory.AutoCAD.Models {
   }
 
   [global::Autodesk.AutoCAD.Runtime.Wrapper("FactResource")]
-  public sealed class Resource : global::Autodesk.Factory.AutoCAD.Models.Object {
+  public sealed partial class Resource : global::Autodesk.Factory.AutoCAD.Models.Object {
     internal Resource(global::System.IntPtr unmanagedPointer, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool autoDelete) : base(unmanagedPointer, autoDelete) { }
 
     public unsafe double SetupCostRate {
@@ -713,7 +713,7 @@ namespace Autodesk.Factory.AutoCAD.Models {
   }
 
   [global::Autodesk.AutoCAD.Runtime.Wrapper("FactOperation")]
-  public sealed class Operation : global::Autodesk.Factory.AutoCAD.Models.Object {
+  public sealed partial class Operation : global::Autodesk.Factory.AutoCAD.Models.Object {
     internal Operation(global::System.IntPtr unmanagedPointer, [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool autoDelete) : base(unmanagedPointer, autoDelete) { }
 
     public unsafe double ProcessingTime {

@@ -12,7 +12,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// <summary>
     /// The OperationConnection managed object refers to the Fact drawing OperationConnection object.
     /// </summary>
-    public sealed class OperationConnection : IDisposable
+    public sealed partial class OperationConnection : IDisposable
     {
         /// <summary>
         /// Pointer to a write-enabled AcDbFpr::OperationConnection unmanaged object. Always NULL in case of read-only OperationConnection.

@@ -18,6 +18,9 @@ namespace FactoryNative
 
         public string ClassName { get; }
 
+        /// <summary>The name the user sees (a station's, job's or product's).</summary>
+        public string DisplayName = "";
+
         public virtual void DwgOutFields(DwgFiler filer) => Out(filer, this);
 
         public virtual void DwgInFields(DwgFiler filer) => In(filer, this);
@@ -143,6 +146,8 @@ namespace FactoryNative
             OperationRoots = new List<ObjectId>(), ProcessOperationRoots = new List<ObjectId>(), ProcessOperatorRoots = new List<ObjectId>(),
             ProcessStationRoots = new List<ObjectId>(), ProcessStationConnectionRoots = new List<ObjectId>(),
             ProcessOperationConnectionRoots = new List<ObjectId>();
+        /// <summary>The resource whose children are the drawing's stations.</summary>
+        public ObjectId ResourceRoot;
 
         internal void Initialize()
         {
@@ -157,6 +162,9 @@ namespace FactoryNative
         public ResourceRec() : base("FactResource") { }
         public double SetupCostRate, ProcessingCostRate, IdleCostRate, EnergyConsumptionRate, PercentUptime;
         public readonly List<ObjectId> Children = new List<ObjectId>(), Entities = new List<ObjectId>();
+        /// <summary>The station's base (connection) point, and the identifier it is exported under.</summary>
+        public ObjectId BasePoint;
+        public string Identifier = "";
     }
 
     internal sealed class ProductRec : Record
@@ -174,6 +182,8 @@ namespace FactoryNative
         public double Speed, CostRate, LoadTime, UnloadTime;
         public bool IsBidirectional, IsContinuous;
         public int PathMode;
+        /// <summary>The operation linked to, and the polyline the parts travel along in explicit path mode.</summary>
+        public ObjectId NextOperation, ExplicitPath;
     }
 
     internal sealed class OperationRec : Record
@@ -183,6 +193,9 @@ namespace FactoryNative
         public bool IsRootOperation;
         public readonly OperationConnectionData NextOperation = new OperationConnectionData();
         public readonly OperationProductData InputProduct = new OperationProductData();
+        /// <summary>The operation linking to this one, a job's first operation, the station the operation runs at.</summary>
+        public ObjectId PreviousOperation, RootOperation, PrimaryResource;
+        public readonly List<ObjectId> InputParts = new List<ObjectId>(), OutputParts = new List<ObjectId>();
     }
 
     internal sealed class ProcessProductRec : Record

@@ -14,7 +14,16 @@ namespace Autodesk.Factory.AutoCAD.DatabaseServices
 
         public bool IsNull => Id.IsNull;
 
+        public bool IsErased => Id.IsErased;
+
+        public bool IsValid => Id.IsValid;
+
+        public Database Database => Id.Database;
+
         public T GetObject(OpenMode mode) => (T)Id.GetObject(mode);
+
+        /// <summary>The object opened in the top transaction: 'w' for write, anything else for read.</summary>
+        public T this[char mode] => GetObject(mode == 'w' ? OpenMode.ForWrite : OpenMode.ForRead);
 
         /// <summary>Opens the object for read in a transaction of its own and returns what the work gives.</summary>
         public TResult Use<TResult>(Func<T, TResult> work) => Open(OpenMode.ForRead, work);
@@ -26,11 +35,18 @@ namespace Autodesk.Factory.AutoCAD.DatabaseServices
 
         public void UseForWrite(Action<T> work) => Open(OpenMode.ForWrite, (T o) => { work(o); return true; });
 
-        TResult Open<TResult>(OpenMode mode, Func<T, TResult> work)
+        public void ForWrite(Action<T> work) => UseForWrite(work);
+
+        /// <summary>The same, for the object seen as another type (a base or derived class of T).</summary>
+        public TResult Use<TObject, TResult>(Func<TObject, TResult> work) where TObject : DBObject => Open(OpenMode.ForRead, work);
+
+        public TResult UseForWrite<TObject, TResult>(Func<TObject, TResult> work) where TObject : DBObject => Open(OpenMode.ForWrite, work);
+
+        TResult Open<TObject, TResult>(OpenMode mode, Func<TObject, TResult> work) where TObject : DBObject
         {
             using (var transaction = Id.Database.TransactionManager.StartTransaction())
             {
-                var result = work((T)transaction.GetObject(Id, mode));
+                var result = work((TObject)transaction.GetObject(Id, mode));
                 transaction.Commit();
                 return result;
             }
