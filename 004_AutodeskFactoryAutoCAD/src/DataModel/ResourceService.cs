@@ -106,7 +106,6 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
             }
             id.SetResource(instance, true);
             DwgResourceIdentifier.AddBasePointIdentifier(id, false);
-            instance.ObjectId.UseForWrite(r => r.BasePointId = new ObjectId<BasePoint>(id));
             return new ObjectId<BasePoint>(id);
         }
     }

@@ -1,5 +1,6 @@
 // The data model's members of the process objects: names, a station's base point and identifier, an operation's
 // station, parts and links, the explicit path of a link, the container's resource root.
+using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
@@ -18,11 +19,9 @@ namespace Autodesk.Factory.AutoCAD.Models
 
     public sealed partial class Resource
     {
-        public unsafe ObjectId<BasePoint> BasePointId
-        {
-            get { return new ObjectId<BasePoint>(Module1.getBasePoint(GetReadEnabledImpObj())); }
-            set { Module1.setBasePoint(GetWriteEnabledImpObj(), value.Id); }
-        }
+        /// <summary>The station's base (connection) point: the base point among its entities (kept first); null when it has none.</summary>
+        public ObjectId<BasePoint> BasePointId =>
+            new ObjectId<BasePoint>(Entities.FirstOrDefault(id => id.IsValid && id.ObjectClass.Name == "FactBasePoint"));
 
         public unsafe string Identifier
         {

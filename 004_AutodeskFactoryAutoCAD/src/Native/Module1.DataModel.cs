@@ -1,4 +1,4 @@
-// The native calls behind the data model's members of the wrappers: names, a station's base point and identifier,
+// The native calls behind the data model's members of the wrappers: names, a station's identifier,
 // an operation's station, parts and links, the container's resource root.
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -11,8 +11,6 @@ internal unsafe partial class Module1
     internal static string getDisplayName(FactObject* p) => Rec(p).DisplayName;
     internal static void setDisplayName(FactObject* p, string value) => Rec(p).DisplayName = value ?? "";
 
-    internal static ObjectId getBasePoint(FactResource* p) => R(p).BasePoint;
-    internal static void setBasePoint(FactResource* p, ObjectId value) => R(p).BasePoint = value;
     internal static string getIdentifier(FactResource* p) => R(p).Identifier;
     internal static void setIdentifier(FactResource* p, string value) => R(p).Identifier = value ?? "";
     internal static bool removeResource(FactResource* p, ObjectId child) => R(p).Children.Remove(child);

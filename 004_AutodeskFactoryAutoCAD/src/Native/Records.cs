@@ -162,8 +162,7 @@ namespace FactoryNative
         public ResourceRec() : base("FactResource") { }
         public double SetupCostRate, ProcessingCostRate, IdleCostRate, EnergyConsumptionRate, PercentUptime;
         public readonly List<ObjectId> Children = new List<ObjectId>(), Entities = new List<ObjectId>();
-        /// <summary>The station's base (connection) point, and the identifier it is exported under.</summary>
-        public ObjectId BasePoint;
+        /// <summary>The identifier the station is exported under.</summary>
         public string Identifier = "";
     }
 
