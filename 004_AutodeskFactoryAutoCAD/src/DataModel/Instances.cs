@@ -105,8 +105,6 @@ namespace Autodesk.Factory.Models
     public sealed class ProductInstance : FactoryObject<Product>
     {
         public ProductInstance(ModelsContainer modelsContainer, ObjectId<Product> id) : base(id) { }
-
-        internal ProductInstance(ObjectId<Product> id) : base(id) { }
     }
 
     /// <summary>

@@ -56,10 +56,6 @@ namespace Autodesk.Factory.AutoCAD.Models
             set { Module1.setRootOperation(GetWriteEnabledImpObj(), value.Id); }
         }
 
-        public unsafe ObjectId<Product>[] InputParts => ObjectIdCollection.AsArray<Product>(Module1.getInputParts(GetReadEnabledImpObj()), null);
-
-        public unsafe ObjectId<Product>[] OutputParts => ObjectIdCollection.AsArray<Product>(Module1.getOutputParts(GetReadEnabledImpObj()), null);
-
         public unsafe void AddInputPart(ObjectId<Product> part) => Module1.addPart(Module1.getInputParts(GetWriteEnabledImpObj()), part.Id);
 
         public unsafe void AddOutputPart(ObjectId<Product> part) => Module1.addPart(Module1.getOutputParts(GetWriteEnabledImpObj()), part.Id);
