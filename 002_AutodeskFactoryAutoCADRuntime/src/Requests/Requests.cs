@@ -49,7 +49,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Requests
     /// <summary>
     /// Handler that select a resource and display a tooltip if value is changed
     /// </summary>
-    public delegate Models.ResourceInstance SelectResourceWithTooltipHandler(Editor editor, 
+    public delegate Factory.Models.ResourceInstance SelectResourceWithTooltipHandler(Editor editor, 
         string promptString, bool enableKeyWords, bool enablePickExisting, out PromptEntityResult promptResult);
 
 
