@@ -112,7 +112,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
         /// System.String.
         /// </returns>
         /// <exception cref="ArgumentNullException">resourceInstance</exception>
-        public static string SetCopiedResourceName(IEnumerable<DatabaseServices.ObjectId<Resource>> rootChildren,
+        public static string SetCopiedResourceName(this IEnumerable<DatabaseServices.ObjectId<Resource>> rootChildren,
             ResourceInstance resourceInstance)
         {
             if (resourceInstance == null)

@@ -84,7 +84,7 @@ namespace Autodesk.Factory.Models
         /// <summary>
         /// Opens every object to read its display name before delegating to the shared loop.
         /// </summary>
-        public static string GetUniqueDisplayName<T>(IEnumerable<ObjectId<T>> items, string strDefaultName, ref int index)
+        public static string GetUniqueDisplayName<T>(this IEnumerable<ObjectId<T>> items, string strDefaultName, ref int index)
             where T : Autodesk.Factory.AutoCAD.Models.Object
         {
             return GetUniqueDisplayName(items.GetObjects().Select(item => item.DisplayName), strDefaultName, ref index);
