@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using Autodesk.Factory.Models.API;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
-using Microsoft.Practices.Unity;
 
 namespace Autodesk.Factory.AutoCAD
 {
