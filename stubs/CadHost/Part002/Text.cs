@@ -60,9 +60,12 @@ namespace Autodesk.Windows
         public static ToolTipSettings ToolTipSettings { get; } = new ToolTipSettings();
     }
 
-    /// <summary>How tooltips show: progressive display (a second section after a delay) is on by default.</summary>
+    /// <summary>How tooltips show: after a first delay, then (progressive display, on by default) a second section after
+    /// another; delays in milliseconds.</summary>
     public partial class ToolTipSettings
     {
         public bool IsProgressiveDisplayEnabled { get; set; } = true;
+        public int InitialShowDelay { get; set; } = 1000;
+        public int ProgressiveDisplayDelay { get; set; } = 2000;
     }
 }
