@@ -9,6 +9,7 @@ using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
 using Autodesk.Factory.Models;
 using Operation = Autodesk.Factory.AutoCAD.Models.Operation;
+using OperationConnection = Autodesk.Factory.AutoCAD.Models.OperationConnection;
 
 namespace Autodesk.Factory.AutoCAD.Runtime.Objects
 {
