@@ -1,4 +1,4 @@
-// Stand-in for the host's text entities and tooltip settings (part 002's needs): single-line and multi-line text, block attributes, progressive tooltips.
+// Stand-in for the host's text entities, annotation scales and tooltip settings (part 002's needs): single-line and multi-line text, block attributes, progressive tooltips.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public partial class DBText : Entity
@@ -67,5 +67,14 @@ namespace Autodesk.Windows
         public bool IsProgressiveDisplayEnabled { get; set; } = true;
         public int InitialShowDelay { get; set; } = 1000;
         public int ProgressiveDisplayDelay { get; set; } = 2000;
+    }
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    /// <summary>An annotation scale of a drawing: paper units per drawing unit.</summary>
+    public partial class AnnotationScale
+    {
+        public double Scale { get; set; } = 1;
     }
 }
