@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
-using Autodesk.Factory.Models.Core;
 using Autodesk.Factory.Models.RealDWG.Core;
 using Autodesk.Factory.Utils.PointCloud;
 

@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.Core.Utilities;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
-using Autodesk.Factory.AutoCAD.Runtime.ExceptionManagement;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.Models;
