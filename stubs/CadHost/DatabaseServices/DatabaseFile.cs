@@ -23,6 +23,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// erased state and the fields it files out.</summary>
         public void SaveAs(string fileName, DwgVersion version)
         {
+            RaiseBeginSave(fileName);
             using (var w = new BinaryWriter(File.Create(fileName)))
             {
                 w.Write(Magic);
@@ -43,6 +44,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
             }
             Filename = fileName;
+            RaiseSaveComplete(fileName);
         }
 
         /// <summary>Replaces this database's objects with those of the file.</summary>
