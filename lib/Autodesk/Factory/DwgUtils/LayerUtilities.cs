@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.Factory.DwgUtils
 {
-    public static class LayerUtilities
+    public static partial class LayerUtilities
     {
         /// <summary>Whether any of the entities lies on a locked layer (an entity that cannot be changed).</summary>
         public static bool IsAnyEntityOnLockedLayer(this IEnumerable<ObjectId> entityIds)

@@ -1,3 +1,5 @@
+using System;
+
 namespace Autodesk.Factory.Core.Utilities
 {
     public static class NumberExtensions
@@ -6,5 +8,8 @@ namespace Autodesk.Factory.Core.Utilities
 
         /// <summary>Whether a value is larger than another by more than the tolerance.</summary>
         public static bool Larger(this double value, double other) => value - other > Tolerance;
+
+        /// <summary>Whether two values differ by no more than the tolerance.</summary>
+        public static bool EqualsWithTolerance(this double value, double other) => Math.Abs(value - other) <= Tolerance;
     }
 }

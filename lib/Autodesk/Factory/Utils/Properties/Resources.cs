@@ -12,6 +12,8 @@ namespace Autodesk.Factory.Utils.Properties
 
         public static string ReCap_Not_Found_Message => s_manager.GetString(nameof(ReCap_Not_Found_Message), Culture);
 
+        public static string Units_Degree_Short => s_manager.GetString(nameof(Units_Degree_Short), Culture);
+
         public static string ReCap_RealView_failed_caption => s_manager.GetString(nameof(ReCap_RealView_failed_caption), Culture);
     }
 }

@@ -17,7 +17,7 @@ namespace Autodesk.Factory.AutoCAD.DatabaseExtension
     /// Keeps the point cloud entity passed in. Cleanup and both Dispose paths release nothing, so
     /// disposing leaves the entity untouched.
     /// </summary>
-    public class PointCloudInteropUtils : IDisposable
+    public partial class PointCloudInteropUtils : IDisposable
     {
         PointCloudEx m_pcEntity;
        
