@@ -8,7 +8,7 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
     /// FACT_ASSET_DATA in the object's extension dictionary. An instance's values are, in order: asset (family) id, asset
     /// name, tag text, tag extension text, assigned id, instance properties, parameter values, base point, extended info.
     /// </summary>
-    public static class DwgAssetIdentifier
+    public static partial class DwgAssetIdentifier
     {
         public const string AssetDataKey = "FACT_ASSET_DATA";
 
