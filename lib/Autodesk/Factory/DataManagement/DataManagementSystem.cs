@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
+using Autodesk.Factory.FactoryHost;
 using Autodesk.Factory.FileManagementSystem.Common;
 
 namespace Autodesk.Factory.DataManagement
@@ -25,6 +27,22 @@ namespace Autodesk.Factory.DataManagement
         public static bool CanManageData(this string layoutPath) =>
             !string.IsNullOrEmpty(WorkspaceFolder) && !string.IsNullOrEmpty(layoutPath) &&
             Path.GetFullPath(layoutPath).StartsWith(Path.GetFullPath(WorkspaceFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Brings the drawing up to the layout's data file (read back as saved); with onlyWhenNewer, a data file not newer
+        /// than the drawing's file is already in it and is skipped. Whether the drawing was updated.
+        /// </summary>
+        public static bool UpdateDocumentFromDataModel(this string layoutPath, Database database, bool onlyWhenNewer)
+        {
+            var dataFile = FactoryFileManagementSystem.GetDataFilePath(layoutPath);
+            if (!File.Exists(dataFile) || (onlyWhenNewer && File.Exists(layoutPath) && File.GetLastWriteTimeUtc(dataFile) <= File.GetLastWriteTimeUtc(layoutPath)))
+                return false;
+            LayoutData data;
+            using (var reader = new StreamReader(dataFile))
+                data = (LayoutData)new XmlSerializer(typeof(LayoutData)).Deserialize(reader);
+            Host.FactoryDataModelHandler.UpdateFromDataModel(database, data.Model);
+            return true;
+        }
 
         public static void SaveFactoryModelForLayout(string layoutPath, FactoryModel model, UnitType unitType)
         {

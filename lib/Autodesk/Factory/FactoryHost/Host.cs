@@ -8,6 +8,9 @@ namespace Autodesk.Factory.FactoryHost
         FactoryModel GetFactoryModelFromCADLayout(object cadLayout, DomainType domain);
 
         FactoryAssetInstanceModel GetAssetInstanceModel(object assetReference);
+
+        /// <summary>Brings the CAD drawing's layout up to the factory model.</summary>
+        void UpdateFromDataModel(object cadLayout, FactoryModel model);
     }
 
     /// <summary>What the CAD program hosting the product provides to it; the add-in sets these when it starts.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Autodesk.Factory.Core.AssetService.Services;
 using Unity;
 
 namespace Autodesk.Factory.Core.Main
@@ -13,6 +14,8 @@ namespace Autodesk.Factory.Core.Main
         public static FactoryContainer UnityContainer { get; } = new FactoryContainer();
 
         public static Messenger Messenger { get; } = new Messenger();
+
+        public static AssetDataService AssetDataService { get; } = new AssetDataService();
     }
 
     /// <summary>The Unity container, with the generic calls the parts make as members of its own.</summary>

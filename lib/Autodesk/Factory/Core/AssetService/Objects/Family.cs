@@ -16,6 +16,14 @@ namespace Autodesk.Factory.Core.AssetService.Objects
         public string DisplayName { get; set; }
         public string DwgFilePath { get; set; }
         public List<Variant> Variants { get; set; } = new List<Variant>();
+
+        /// <summary>
+        /// Readies the family's properties for evaluation on its instances. An instance keeps its evaluated results in its
+        /// own property model, and the family holds no expressions of its own here: there is nothing to prepare.
+        /// </summary>
+        public void InitPropertiesEvaluator()
+        {
+        }
     }
 
     /// <summary>The asset being placed or replaced: its family, the active variant, and whether it lands on a surface not parallel to the drawing.</summary>
