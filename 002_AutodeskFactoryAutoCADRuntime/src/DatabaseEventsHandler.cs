@@ -22,6 +22,7 @@ using Autodesk.Factory.FactoryHost;
 using Autodesk.Factory.FileManagementSystem.Common;
 using Autodesk.Factory.Models;
 using Exception=System.Exception;
+using FactoryDataModel = Autodesk.Factory.Core.Data.FactoryDataModel;
 
 namespace Autodesk.Factory.AutoCAD.Runtime
 {

@@ -12,7 +12,6 @@ using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
 using TypedValue = Autodesk.AutoCAD.DatabaseServices.TypedValue;
 
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
-using Autodesk.Factory.AutoCAD.Core.Geometry;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.Core.Misc;
