@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.Factory.AutoCAD;
+using Autodesk.Factory.AutoCAD.Core.Objects;
+using Autodesk.Factory.AutoCAD.Runtime.Objects;
+using Autodesk.Factory.AutoCAD.Runtime.Requests;
+using Autodesk.Factory.Models;
+using CadHost;
+using Xunit;
+
+namespace Tests.Part002
+{
+    public class RequestTests
+    {
+        static ObjectId Append(Database db, Entity entity)
+        {
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var id = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(entity);
+                tr.AddNewlyCreatedDBObject(entity, true);
+                tr.Commit();
+                return id;
+            }
+        }
+
+        [Fact]
+        public void AStationIsMadeOfTheSelectedEntitiesWithItsPointAtTheirCentreOnEnterAndDroppedOnCancel()
+        {
+            var doc = Application.DocumentManager.Add(null);
+            try
+            {
+                var factoryDoc = FactoryDocument.Add(doc);
+                var a = Append(doc.Database, new DBPoint(new Point3d(2, 0, 0)));
+                var b = Append(doc.Database, new DBPoint(new Point3d(4, 2, 0)));
+                doc.Editor.SetImpliedSelection(new[] { a, b });
+                int cleared = 0, added = 0;
+                var request = new CreateResourceRequest(d => cleared++, "Station{0}", "Failed", "Locked layer", "Connection point");
+                request.Execute(factoryDoc);
+                var ids = new List<ObjectId>();
+                var index = factoryDoc.StationIndex;
+                var station = request.CreateResourceInstance(ids, ref index);
+                request.ProcessSelection(request.SelectedEntities, ids, station, request.HasStations);
+                CommandLine.Enqueue("");
+                request.SetConnectionPoint(station, ids, request.HasStations, index, () => added++);
+                Assert.Equal("Station1", station.DisplayName);
+                Assert.Equal(new Point3d(3, 1, 0), station.BasePoint);
+                Assert.Equal(new[] { a, b }, station.Representation2DData.ObjectIds.Where(id => id != station.BasePointId.Id).OrderBy(id => id.Handle.Value));
+                Assert.Equal((2, 1, 0), (factoryDoc.StationIndex, added, cleared));
+                var root = factoryDoc.ResourceService.FactoryModel.ModelsContainer.RootResourceInstance;
+                var second = request.CreateResourceInstance(new List<ObjectId>(), ref index);
+                request.SetConnectionPoint(second, new List<ObjectId>(), true, index, () => added++);
+                Assert.Equal(new[] { station }, root.ChildInstances);
+                Assert.Equal((2, 1, 1), (factoryDoc.StationIndex, added, cleared));
+            }
+            finally { doc.CloseAndDiscard(); }
+        }
+
+        [Fact]
+        public void ProductsDefinedTakeTheNextFreeNameAndRefreshTheProperties()
+        {
+            var doc = Application.DocumentManager.Add(null);
+            try
+            {
+                var factoryDoc = FactoryDocument.Add(doc);
+                var refreshed = new List<RefreshOptions>();
+                FactoryApplication.DocumentManager.FactoryDocumentNeedsRefresh += (s, e) => refreshed.Add(e.Options);
+                new DefineProductPartRequest(new SelectedProductData(), "Product{0}").Execute(factoryDoc);
+                new DefineProductPartRequest(new SelectedProductData(), "Product{0}").Execute(factoryDoc);
+                var container = factoryDoc.ResourceService.FactoryModel.ModelsContainer;
+                Assert.Equal(new[] { "Product1", "Product2" }, container.ProductRoots.Select(id => new ProductInstance(container, id).DisplayName));
+                Assert.Equal(new[] { RefreshOptions.Properties, RefreshOptions.Properties }, refreshed.ToArray());
+                Assert.Equal(3, factoryDoc.ProductIndex);
+            }
+            finally { doc.CloseAndDiscard(); }
+        }
+    }
+}
