@@ -76,5 +76,35 @@ namespace Tests.Part002
             }
             finally { doc.CloseAndDiscard(); }
         }
+
+        [Fact]
+        public void APartPathRunsAsAJobThroughTheStationsPickedInTurn()
+        {
+            var doc = Application.DocumentManager.Add(null);
+            try
+            {
+                var factoryDoc = FactoryDocument.Add(doc);
+                var service = factoryDoc.ResourceService;
+                var stations = new[] { 0, 10 }.Select(x => service.CreateResourceInstance(new Autodesk.Factory.AutoCAD.Core.DwgResources.DwgResourceEntityArgs(doc.Database,
+                    new[] { Append(doc.Database, new DBPoint(new Point3d(x, 0, 0))) }, new Point3d(x, 0, 0)), "S" + x)).ToList();
+                new DefineProductPartRequest(new SelectedProductData(), "Part{0}").Execute(factoryDoc);
+                var container = service.FactoryModel.ModelsContainer;
+                var part = new ProductInstance(container, container.ProductRoots[0]);
+                CommandLine.Enqueue(stations.Select(st => st.Representation2DData.ObjectIds.First(id => id != st.BasePointId.Id).Handle.Value.ToString("X")).ToArray());
+                var args = new CreatePartPathRequestArgs { CreatePartPath_Job = "Job{0}", DefaultOperationName = "Op{0}" };
+                new CreatePartPathRequest(args, part, op => "Station", (Autodesk.AutoCAD.EditorInput.Editor ed, string prompt, bool keys, bool reuse, out Autodesk.AutoCAD.EditorInput.PromptEntityResult result) =>
+                    {
+                        result = ed.GetEntity(prompt);
+                        return Autodesk.Factory.AutoCAD.Core.DwgResources.DwgResourceUtilities.GetResourceInstanceFromGeometryId(container, result.ObjectId);
+                    }, (d, path) => null, (Autodesk.AutoCAD.EditorInput.Editor ed, IList<Autodesk.Factory.AutoCAD.DatabaseServices.ObjectId<Autodesk.Factory.AutoCAD.Models.Operation>> from, out Autodesk.AutoCAD.EditorInput.PromptEntityResult result) => { result = null; return default; })
+                    .Execute(factoryDoc);
+                var job = new OperationInstance(container.OperationRoots.Single());
+                Assert.Equal("Job1", job.DisplayName);
+                Assert.Equal(new[] { "Op1", "Op2" }, job.Operations.Select(op => op.DisplayName));
+                Assert.Equal(stations, job.Operations.Select(op => op.PrimaryResourceInstance));
+                Assert.NotNull(job.Operations.First().NextOperation);
+            }
+            finally { doc.CloseAndDiscard(); }
+        }
     }
 }
