@@ -92,6 +92,7 @@ public class DataModelTests
         link.EndOperationInstance.PrimaryResourceInstance = Station(fdb, 10);
         var path = ExplicitPathUtil.CreateExplicitPathLine(fdb.NativeDatabase, link);
         Assert.Equal(new Point3d(10, 1, 0), path.Use(pl => pl.GetPoint3dAt(1)));
+        Assert.True(path.Use(pl => ExplicitPathUtil.IsExplicitPath(pl)));
         Assert.Equal(ConnectionPathMode.ExplicitPath, first.NextOperation.ConnectionPathMode);
         Assert.Equal(new[] { first.ObjectId }, OperationUtils.GetExplicitPathReferences(container, path));
         OperationUtils.ConvertToDirectPath(container, first.ObjectId, true);

@@ -20,7 +20,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Utilities
             var path = new Polyline();
             path.AddVertexAt(0, new Point2d(start.X, start.Y), 0, 0, 0);
             path.AddVertexAt(1, new Point2d(end.X, end.Y), 0, 0, 0);
-            path.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, ApplicationName));
+            path.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, ApplicationName), new TypedValue((int)DxfCode.ExtendedDataInteger16, 1));
             ObjectId<Polyline> id;
             using (var tr = database.TransactionManager.StartTransaction())
             {
