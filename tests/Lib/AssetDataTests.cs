@@ -7,19 +7,10 @@ using Autodesk.Factory.Core.Data.FactoryDataModel;
 using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.Utils;
 using Xunit;
+using static Drawing;
 
 public class AssetDataTests
 {
-    static ObjectId Append(Database db, Entity entity)
-    {
-        using (var tr = db.TransactionManager.StartTransaction())
-        {
-            var id = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(entity);
-            tr.Commit();
-            return id;
-        }
-    }
-
     [Fact]
     public void AnAssetChainPolylineKeepsItsRoute()
     {

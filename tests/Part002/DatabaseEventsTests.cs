@@ -7,22 +7,12 @@ using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Xunit;
+using static Drawing;
 
 namespace Tests.Part002
 {
     public class DatabaseEventsTests
     {
-        static ObjectId Append(Database db, Entity entity)
-        {
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var id = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(entity);
-                tr.AddNewlyCreatedDBObject(entity, true);
-                tr.Commit();
-                return id;
-            }
-        }
-
         static void Erase(ObjectId id)
         {
             using (var tr = id.Database.TransactionManager.StartTransaction())

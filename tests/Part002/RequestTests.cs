@@ -10,22 +10,12 @@ using Autodesk.Factory.AutoCAD.Runtime.Requests;
 using Autodesk.Factory.Models;
 using CadHost;
 using Xunit;
+using static Drawing;
 
 namespace Tests.Part002
 {
     public class RequestTests
     {
-        static ObjectId Append(Database db, Entity entity)
-        {
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var id = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(entity);
-                tr.AddNewlyCreatedDBObject(entity, true);
-                tr.Commit();
-                return id;
-            }
-        }
-
         [Fact]
         public void AStationIsMadeOfTheSelectedEntitiesWithItsPointAtTheirCentreOnEnterAndDroppedOnCancel()
         {

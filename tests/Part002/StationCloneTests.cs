@@ -5,22 +5,12 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Xunit;
+using static Drawing;
 
 namespace Tests.Part002
 {
     public class StationCloneTests
     {
-        static ObjectId Append(Database db, Entity entity)
-        {
-            using (var tr = db.TransactionManager.StartTransaction())
-            {
-                var id = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(entity);
-                tr.AddNewlyCreatedDBObject(entity, true);
-                tr.Commit();
-                return id;
-            }
-        }
-
         [Fact]
         public void AStationCopiedWholeInACopyCommandBecomesANewStationAPartOfItNone()
         {
