@@ -84,5 +84,41 @@ namespace Tests.Part002
             }
             finally { doc.CloseAndDiscard(); }
         }
+    
+        [Fact]
+        public void APointCloudsAccessPointsFollowItsScansWhenAppendedModifiedAndErased()
+        {
+            var doc = Application.DocumentManager.Add(null);
+            var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName())).FullName;
+            var project = System.IO.Path.Combine(dir, "hall.rcp");
+            System.IO.File.WriteAllLines(project, new[] { "g1;Scan1;1,2,0;" + dir + "/north.rcs" });
+            try
+            {
+                var manager = FactoryDocument.Add(doc).PointCloudAccessPointsManager;
+                var db = doc.Database;
+                ObjectId definitionId;
+                using (var tr = db.TransactionManager.StartTransaction())
+                {
+                    var definition = new PointCloudDefEx { SourceFileName = project };
+                    definitionId = ((DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForWrite)).SetAt("hall", definition);
+                    tr.AddNewlyCreatedDBObject(definition, true);
+                    tr.Commit();
+                }
+                var cloud = Append(db, new PointCloudEx { PointCloudDefExId = definitionId, Ecs = Matrix3d.Displacement(new Vector3d(10, 0, 0)) });
+                Assert.Equal(new[] { ("north", (object)new Point3d(11, 2, 0)) }, manager.ActiveAccessPoints.Single().Select(p => (p.ScanName, p.ScanOrigin)));
+
+                System.IO.File.AppendAllLines(project, new[] { "g2;Scan2;0,0,0;" + dir + "/south.rcs" });
+                using (var tr = db.TransactionManager.StartTransaction())
+                {
+                    tr.GetObject(cloud, OpenMode.ForWrite);
+                    tr.Commit();
+                }
+                Assert.Equal(new[] { "north", "south" }, manager.ActiveAccessPoints.Single().Select(p => p.ScanName));
+
+                Erase(cloud);
+                Assert.Empty(manager.ActiveAccessPoints);
+            }
+            finally { doc.CloseAndDiscard(); }
+        }
     }
 }

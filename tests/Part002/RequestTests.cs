@@ -4,9 +4,13 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD;
+using Autodesk.Factory.AutoCAD.Core.DwgResources;
 using Autodesk.Factory.AutoCAD.Core.Objects;
+using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
+using Autodesk.Factory.Core.AssetService.Objects;
+using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.Models;
 using CadHost;
 using Xunit;
@@ -93,6 +97,67 @@ namespace Tests.Part002
                 Assert.Equal(new[] { "Op1", "Op2" }, job.Operations.Select(op => op.DisplayName));
                 Assert.Equal(stations, job.Operations.Select(op => op.PrimaryResourceInstance));
                 Assert.NotNull(job.Operations.First().NextOperation);
+            }
+            finally { doc.CloseAndDiscard(); }
+        }
+            [Fact]
+        public void AVariantReplacedTakesTheNewBlockOfItsFamilyOnALockedLayerAndKeepsTheAssetData()
+        {
+            var familyFile = new Database(true, true);
+            using (var tr = familyFile.TransactionManager.StartTransaction())
+            {
+                var blocks = (BlockTable)tr.GetObject(familyFile.BlockTableId, OpenMode.ForWrite);
+                var small = new BlockTableRecord { Name = "Press_12" };
+                var large = new BlockTableRecord { Name = "Press_30", Origin = new Point3d(1, 1, 0) };
+                blocks.Add(small);
+                blocks.Add(large);
+                small.AppendEntity(new DBPoint(new Point3d(1, 1, 0)));
+                large.AppendEntity(new DBPoint(new Point3d(0, 0, 0)));
+                large.AppendEntity(new DBPoint(new Point3d(4, 2, 0)));
+                large.AppendEntity(new AttributeDefinition { Tag = "ASSET_TAG", TextString = "P-?" });
+                tr.Commit();
+            }
+            var path = System.IO.Path.GetTempFileName();
+            familyFile.SaveAs(path, DwgVersion.Current);
+            var family = new Family { Id = "press", DwgFilePath = path, Variants = { new Variant { VariantName = "Small", ID = 12 }, new Variant { VariantName = "Large", ID = 30 } } };
+
+            var doc = Application.DocumentManager.Add(null);
+            try
+            {
+                FactoryDocument.Add(doc);
+                var db = doc.Database;
+                ObjectId referenceId, layerId;
+                using (var tr = db.TransactionManager.StartTransaction())
+                {
+                    var layer = new LayerTableRecord { Name = "Presses" };
+                    layerId = ((LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite)).Add(layer);
+                    tr.AddNewlyCreatedDBObject(layer, true);
+                    var blockId = AssetUtils.GetBlockDefFromFile(db, path, "Press_12", new AssetInstanceContext { AssetFamily = family }, tr);
+                    tr.Commit();
+                    referenceId = Append(db, new BlockReference(Point3d.Origin, blockId) { Layer = "Presses" });
+                }
+                using (var tr = db.TransactionManager.StartTransaction())
+                {
+                    DwgAssetIdentifier.SetAssetInstanceInfo(referenceId, tr, family, default, default, "Press", "P-1", null, null, null, false);
+                    ((LayerTableRecord)tr.GetObject(layerId, OpenMode.ForWrite)).IsLocked = true;
+                    tr.Commit();
+                }
+
+                new AssetReplaceVariantRequest("Small", "Huge", family).Execute(new ObjectId<BlockReference>(referenceId));
+                Assert.Equal("Press_12", new ObjectId<BlockReference>(referenceId).Use(r => r.Name));
+
+                new AssetReplaceVariantRequest("Small", "Large", family).Execute(new ObjectId<BlockReference>(referenceId));
+                using (var tr = db.TransactionManager.StartTransaction())
+                {
+                    var reference = (BlockReference)tr.GetObject(referenceId, OpenMode.ForRead);
+                    Assert.Equal("Press_30", reference.Name);
+                    Assert.True(((LayerTableRecord)tr.GetObject(layerId, OpenMode.ForRead)).IsLocked);
+                    Assert.Equal("P-?", ((AttributeReference)tr.GetObject(reference.AttributeCollection.Cast<ObjectId>().Single(), OpenMode.ForRead)).TextString);
+                    DwgAssetIdentifier.GetAssetInstanceInfo(referenceId, tr, out var assetId, out var assetName, out var tag, out _, out _, out var properties, out _, out var basePoint, out var extendedInfo);
+                    Assert.Equal(("press", "Press", "P-1", "1,1,0"), (assetId, assetName, tag, basePoint));
+                    Assert.StartsWith("0,0,0,4,2,0;", extendedInfo);
+                    Assert.NotEmpty(properties);
+                }
             }
             finally { doc.CloseAndDiscard(); }
         }

@@ -97,6 +97,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.DwgOutFields(filer);
             filer.WriteInt32(m_entities.Count);
             m_entities.ForEach(filer.WriteHardOwnershipId);
+            filer.WritePoint3d(Origin);
         }
 
         public override void DwgInFields(DwgFiler filer)
@@ -104,6 +105,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.DwgInFields(filer);
             m_entities.Clear();
             for (int i = filer.ReadInt32(); i > 0; i--) m_entities.Add(filer.ReadHardOwnershipId());
+            Origin = filer.ReadPoint3d();
         }
     }
 

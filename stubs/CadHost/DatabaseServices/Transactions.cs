@@ -109,7 +109,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             else
             {
-                foreach (var obj in Opened.Where(o => o.IsWriteEnabled && !o.IsNewObject && o.ObjectId.IsValid))
+                foreach (var obj in Opened.Where(o => o.IsWriteEnabled && !o.IsNewObject && o.ObjectId.IsValid).ToList())
                     obj.Database.RaiseModified(obj);
                 Close();
             }

@@ -5,7 +5,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public partial class BlockTableRecord
     {
-        /// <summary>The block's base point (kept in memory only: not filed).</summary>
+        /// <summary>The block's base point.</summary>
         public Point3d Origin { get; set; } = Point3d.Origin;
     }
 }
