@@ -8,9 +8,9 @@ namespace System.Windows.Media.Media3D
     public struct Vector3D
     {
         public Vector3D(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
     }
 
     /// <summary>A box given by its lowest corner and its sizes; the empty box has negative sizes.</summary>
@@ -24,12 +24,12 @@ namespace System.Windows.Media.Media3D
         public static Rect3D Empty => new Rect3D(double.PositiveInfinity, double.PositiveInfinity, double.PositiveInfinity,
             double.NegativeInfinity, double.NegativeInfinity, double.NegativeInfinity);
         public bool IsEmpty => SizeX < 0;
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
-        public double SizeX { get; set; }
-        public double SizeY { get; set; }
-        public double SizeZ { get; set; }
+        public double X { get; }
+        public double Y { get; }
+        public double Z { get; }
+        public double SizeX { get; }
+        public double SizeY { get; }
+        public double SizeZ { get; }
     }
 
     /// <summary>A 4x4 matrix acting on row vectors, so its translation is the fourth row (OffsetX, OffsetY, OffsetZ).</summary>
@@ -46,21 +46,21 @@ namespace System.Windows.Media.Media3D
             OffsetX += M44 * offset.X; OffsetY += M44 * offset.Y; OffsetZ += M44 * offset.Z;
         }
 
-        public double M11 { get; set; }
-        public double M12 { get; set; }
-        public double M13 { get; set; }
-        public double M14 { get; set; }
-        public double M21 { get; set; }
-        public double M22 { get; set; }
-        public double M23 { get; set; }
-        public double M24 { get; set; }
-        public double M31 { get; set; }
-        public double M32 { get; set; }
-        public double M33 { get; set; }
-        public double M34 { get; set; }
-        public double OffsetX { get; set; }
-        public double OffsetY { get; set; }
-        public double OffsetZ { get; set; }
-        public double M44 { get; set; }
+        public double M11 { get; private set; }
+        public double M12 { get; private set; }
+        public double M13 { get; private set; }
+        public double M14 { get; private set; }
+        public double M21 { get; private set; }
+        public double M22 { get; private set; }
+        public double M23 { get; private set; }
+        public double M24 { get; private set; }
+        public double M31 { get; private set; }
+        public double M32 { get; private set; }
+        public double M33 { get; private set; }
+        public double M34 { get; private set; }
+        public double OffsetX { get; private set; }
+        public double OffsetY { get; private set; }
+        public double OffsetZ { get; private set; }
+        public double M44 { get; private set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -89,9 +90,9 @@ namespace Tests.Part002
         public void APointCloudsAccessPointsFollowItsScansWhenAppendedModifiedAndErased()
         {
             var doc = Application.DocumentManager.Add(null);
-            var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName())).FullName;
-            var project = System.IO.Path.Combine(dir, "hall.rcp");
-            System.IO.File.WriteAllLines(project, new[] { "g1;Scan1;1,2,0;" + dir + "/north.rcs" });
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            var project = Path.Combine(dir, "hall.rcp");
+            File.WriteAllLines(project, new[] { "g1;Scan1;1,2,0;" + dir + "/north.rcs" });
             try
             {
                 var manager = FactoryDocument.Add(doc).PointCloudAccessPointsManager;
@@ -107,7 +108,7 @@ namespace Tests.Part002
                 var cloud = Append(db, new PointCloudEx { PointCloudDefExId = definitionId, Ecs = Matrix3d.Displacement(new Vector3d(10, 0, 0)) });
                 Assert.Equal(new[] { ("north", (object)new Point3d(11, 2, 0)) }, manager.ActiveAccessPoints.Single().Select(p => (p.ScanName, p.ScanOrigin)));
 
-                System.IO.File.AppendAllLines(project, new[] { "g2;Scan2;0,0,0;" + dir + "/south.rcs" });
+                File.AppendAllLines(project, new[] { "g2;Scan2;0,0,0;" + dir + "/south.rcs" });
                 using (var tr = db.TransactionManager.StartTransaction())
                 {
                     tr.GetObject(cloud, OpenMode.ForWrite);
