@@ -41,6 +41,28 @@ namespace Autodesk.Factory.AutoCAD.Runtime
         /// <summary>
         /// Activate the target and echo the command, cancelling the current command
         /// </summary>
-        ActivateAndEchoWithCancel = CancelCurrent | ActivateTarget | EchoCommand
+        ActivateAndEchoWithCancel = CancelCurrent | ActivateTarget | EchoCommand,
+
+        // The add-in's names of the same options. Those naming what the host's command queue does anyway or has no switch
+        // for (no echo, flushing, error handling, waiting, replay) send the command as it is.
+        ActivateDocument = ActivateTarget,
+        ActivateDocumentWindow = ActivateTarget,
+        ActivateDocumentTab = ActivateTarget,
+        ActivateViewport = ActivateTarget,
+        KeepFocusOnAcad = ActivateTarget,
+        Document = ActivateTarget,
+        ActivateDocumentIfDifferentAndWaitUnitlCmdFinished = ActivateTarget,
+        CancelPreviousCommand = CancelCurrent,
+        ForceExecution = CancelCurrent,
+        Ensure = DefaultWithCancel,
+        Echo = EchoCommand,
+        Silent = None,
+        NoEchoAndFlush = None,
+        FlushCharStream = None,
+        DoNotHandleErrors = None,
+        Synchronous = None,
+        WaitForPrerequisite = None,
+        ActivateInventor = None,
+        ClearReplayOnActivatingDocument = None
     }
 }

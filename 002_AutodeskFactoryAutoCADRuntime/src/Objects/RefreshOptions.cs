@@ -30,7 +30,17 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
         /// <summary>
         /// Full refresh
         /// </summary>
-        All = Browser | Properties | Ribbon | Blocks
+        All = Browser | Properties | Ribbon | Blocks,
+
+        // The add-in's names: the browsers (each tab of the browser palette, or the palette alone), the property palette,
+        // the block browser.
+        Browsers = Browser,
+        BrowserOnly = Browser,
+        ResourceBrowser = Browser,
+        Products = Browser,
+        RefreshPropertyGrid = Properties,
+        ResourceProperty = Properties,
+        BlockBrowser = Blocks
     }
 
 }

@@ -53,7 +53,15 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Preferences
         /// <summary>
         /// An Operation Type is deleted
         /// </summary>
-        OperationTypeDeleted
+        OperationTypeDeleted,
+
+        // The add-in's names of the same codes.
+        OperationTypeRename = OperationTypeRenamed,
+        TransportationTypeRename = TransportationTypeRenamed,
+        NewTransportationType = TransportationTypeAdded,
+        NewOperationType = OperationTypeAdded,
+        DeleteTransportationType = TransportationTypeDeleted,
+        DeleteOperationType = OperationTypeDeleted
     }
 
     /// <summary>
@@ -74,7 +82,17 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Preferences
         /// <summary>
         /// The current document is edited.
         /// </summary>
-        eGlobal
+        eGlobal,
+
+        // The add-in's names of the same kinds: the options dialog edits a type (TransportationType, OperationType) or the
+        // global defaults (MachineProcessing); the property palette shows a link's trip (Trip), an operation (Operation) or
+        // the global values (Transportation).
+        TransportationType = eTransportationType,
+        Trip = eTransportationType,
+        OperationType = eOperationType,
+        Operation = eOperationType,
+        MachineProcessing = eGlobal,
+        Transportation = eGlobal
     }
 
     /// <summary>
@@ -102,6 +120,15 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Preferences
 
         OperationTypeDeleted = 16,
         TransportationTypeDeleted = 32,
+
+        // The add-in's names of the same flags.
+        NoChanged = None,
+        RenameOperation = OperationTypeRenamed,
+        AddOperation = OperationTypeAdded,
+        RenameTransportation = TransportationTypeRenamed,
+        AddTransportation = TransportationTypeAdded,
+        DeleteOperation = OperationTypeDeleted,
+        DeleteTransportation = TransportationTypeDeleted,
     }
 
     /// <summary>

@@ -168,7 +168,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
         /// </summary>
         /// <param name="name">Name of the.</param>
         /// <returns></returns>
-        public static bool IsValidName(String name)
+        public static bool IsValidName(this String name)
         {
             // The name must be non-empty, at most 128 characters, and free of every character in
             // InvalidNameChars; a null name throws here.

@@ -11,7 +11,7 @@ using Autodesk.Factory.Models;
 namespace Autodesk.Factory.DwgUtils
 {
     /// <summary>Asset blocks in a drawing: loaded from their family's file, their references' attributes, the station an asset is part of.</summary>
-    public static class AssetUtils
+    public static partial class AssetUtils
     {
         /// <summary>
         /// The drawing's block of that name; when it has none, the block is copied in from the family's file. A block got

@@ -55,6 +55,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Requests
                 else
                     parent.ObjectId.UseForWrite(p => p.AddChild(id['w']));
                 tr.Commit();
+                ModelsContainer.OnContainerModified(new ProductInstance(modelsContainer, id), ModifyCode.Create);
             }
         }
     }

@@ -57,7 +57,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Solvers
     /// The material flow of the jobs analysed: each job moves its part quantity along each link of its operations, from the
     /// station of one operation to the station of the next; a connection's intensity is the flow between its two stations.
     /// </summary>
-    public sealed class TransportationAnalysis
+    public sealed partial class TransportationAnalysis
     {
         readonly FactoryDatabase m_database;
         readonly List<ObjectId<Operation>> m_jobs = new List<ObjectId<Operation>>();
@@ -75,6 +75,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Solvers
         {
             m_jobs.Clear();
             m_flows.Clear();
+            ClearStationData();
         }
 
         /// <summary>Forgets the flows found, until the next analysis.</summary>
@@ -97,15 +98,23 @@ namespace Autodesk.Factory.AutoCAD.Core.Solvers
                 }
                 tr.Commit();
             }
+            if (ResetInitialValue || m_flows.Count == 0)
+                m_largestFlow = 0;
+            if (m_flows.Count > 0)
+                m_largestFlow = Math.Max(m_largestFlow, m_flows.Values.Max());
+            CalculateStationData();
             HaveEverDoneAnalyze = true;
         }
 
-        /// <summary>The parts moved along the operation's link to the next one; relative to the busiest link when normalized.</summary>
+        /// <summary>
+        /// The parts moved along the operation's link to the next one; when normalized, relative to the busiest link since the
+        /// analysis was last run with ResetInitialValue.
+        /// </summary>
         public double ConnectionIntensity(ObjectId<Operation> operationId, bool normalized)
         {
             var key = Stations(operationId);
             if (!key.HasValue || !m_flows.TryGetValue(key.Value, out var flow)) return 0;
-            return normalized ? flow / m_flows.Values.Max() : flow;
+            return normalized ? flow / m_largestFlow : flow;
         }
 
         /// <summary>The stations an operation's link goes from and to; null when either end has none.</summary>

@@ -14,23 +14,29 @@ namespace Autodesk.Factory.Models
     {
         protected FactoryObject(ObjectId<T> id) { ObjectId = id; }
 
-        public ObjectId<T> ObjectId { get; }
+        public new ObjectId<T> ObjectId { get; }
 
         public override ObjectId Id => ObjectId.Id;
 
         public override string DisplayName
         {
             get { return ObjectId.Use(o => o.DisplayName); }
-            set { ObjectId.UseForWrite(o => o.DisplayName = value); }
+            set
+            {
+                ObjectId.UseForWrite(o => o.DisplayName = value);
+                ModelsContainer.OnRenamed(this);
+            }
         }
 
-        public override bool Equals(object obj) => obj is FactoryObject<T> other && other.ObjectId == ObjectId;
+        /// <summary>Equal to a view of the same object, and to the object's id.</summary>
+        public override bool Equals(object obj) =>
+            obj is FactoryObject<T> other ? other.ObjectId == ObjectId : obj is ObjectId<T> id && id == ObjectId;
 
         public override int GetHashCode() => ObjectId.GetHashCode();
     }
 
     /// <summary>A station: a resource with the entities it is drawn with and its base point.</summary>
-    public sealed class ResourceInstance : FactoryObject<Resource>
+    public sealed partial class ResourceInstance : FactoryObject<Resource>
     {
         public ResourceInstance(ObjectId<Resource> id) : base(id) { }
 
@@ -76,8 +82,11 @@ namespace Autodesk.Factory.Models
         /// <summary>Takes a station out of the drawing's stations and erases its resource.</summary>
         public void RemoveChild(ResourceInstance child)
         {
-            if (ObjectId.UseForWrite(r => r.RemoveChild(child.ObjectId)) && !child.ObjectId.IsErased)
-                child.ObjectId.ForWrite(r => r.Erase());
+            ModelsContainer.OnContainerModified(child, ModifyCode.Delete);
+            if (!ObjectId.UseForWrite(r => r.RemoveChild(child.ObjectId)) || child.ObjectId.IsErased) return;
+            ModelsContainer.OnContainerModified(child, ModifyCode.Deleted);
+            child.ObjectId.ForWrite(r => r.Erase());
+            ModelsContainer.OnContainerModified(child, ModifyCode.Erased);
         }
     }
 
@@ -102,7 +111,7 @@ namespace Autodesk.Factory.Models
     }
 
     /// <summary>A product (part) of the drawing.</summary>
-    public sealed class ProductInstance : FactoryObject<Product>
+    public sealed partial class ProductInstance : FactoryObject<Product>
     {
         public ProductInstance(ModelsContainer modelsContainer, ObjectId<Product> id) : base(id) { }
     }
@@ -111,7 +120,7 @@ namespace Autodesk.Factory.Models
     /// A job (an operation kept among the container's operation roots, with the parts it makes) or one of its operations: a
     /// job's first operation is its root operation, each operation links to the next one.
     /// </summary>
-    public sealed class OperationInstance : FactoryObject<Operation>
+    public sealed partial class OperationInstance : FactoryObject<Operation>
     {
         public OperationInstance(ObjectId<Operation> id) : base(id) { }
 
@@ -119,6 +128,7 @@ namespace Autodesk.Factory.Models
         public OperationInstance(ModelsContainer modelsContainer, string displayName) : base(New(modelsContainer, displayName))
         {
             modelsContainer.ObjectId.UseForWrite(c => c.AddOperationRoot(ObjectId['w']));
+            ModelsContainer.OnContainerModified(this, ModifyCode.Created);
         }
 
         /// <summary>The link to the next operation; null when the operation was not linked.</summary>
@@ -141,7 +151,12 @@ namespace Autodesk.Factory.Models
                 var id = ObjectId.Use(op => op.PrimaryResource);
                 return id.IsNull || id.IsErased ? null : new ResourceInstance(id);
             }
-            set { ObjectId.UseForWrite(op => op.PrimaryResource = value?.ObjectId ?? ObjectId<Resource>.Null); }
+            set
+            {
+                ObjectId.UseForWrite(op => op.PrimaryResource = value?.ObjectId ?? ObjectId<Resource>.Null);
+                ModelsContainer.OnModified(this, ModifyCode.Edit);
+                if (value != null) ModelsContainer.OnConnectionModified(value, ModifyCode.Edit);
+            }
         }
 
         /// <summary>A job's operations in the order the parts go through them.</summary>
@@ -163,6 +178,7 @@ namespace Autodesk.Factory.Models
         {
             var root = new OperationInstance(New(new ModelsContainer(ObjectId.Database), displayName));
             ObjectId.UseForWrite(op => op.RootOperation = root.ObjectId);
+            ModelsContainer.OnContainerModified(root, ModifyCode.Posted);
             return root;
         }
 
@@ -190,6 +206,9 @@ namespace Autodesk.Factory.Models
                 link.ExplicitPath = ObjectId<Polyline>.Null;
                 link.IsBidirectional = isBidirectional;
             });
+            var operation = new OperationInstance(added);
+            ModelsContainer.OnContainerModified(operation, ModifyCode.Posted);
+            ModelsContainer.OnModified(operation, ModifyCode.Edit);
             return NextOperation;
         }
 

@@ -9,6 +9,7 @@ using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.Factory.Models.API;
 using Autodesk.Factory.Models.RealDWG.Core;
+using Operation = Autodesk.Factory.AutoCAD.Models.Operation;
 using CadHost;
 
 namespace Autodesk.Factory.Models
@@ -60,7 +61,7 @@ namespace Autodesk.Factory.Models
     /// The drawing's container of the factory model, kept in the named objects dictionary under FACT_MODELS_CONTAINER; the
     /// objects of the model (stations, jobs, operations, products) are kept in its extension dictionary.
     /// </summary>
-    public sealed class ModelsContainer
+    public sealed partial class ModelsContainer
     {
         ResourcePreferences m_resourcePreferences;
         OperationPreferences m_operationPreferences;

@@ -55,7 +55,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Utilities
     }
 
     /// <summary>Finds operations by their links and paths.</summary>
-    public static class OperationUtils
+    public static partial class OperationUtils
     {
         /// <summary>The operations whose link goes along the path.</summary>
         public static IEnumerable<ObjectId<Operation>> GetExplicitPathReferences(ModelsContainer modelsContainer, ObjectId<Polyline> path) =>

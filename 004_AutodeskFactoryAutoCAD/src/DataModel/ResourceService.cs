@@ -30,6 +30,7 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
         {
             var instance = new ResourceInstance(NewResource(FactoryModel.ModelsContainer, displayName, r => r.PercentUptime = 100));
             UpdateResourceInstance(args, instance, displayName);
+            ModelsContainer.OnContainerModified(instance, ModifyCode.Add);
             return instance;
         }
 
@@ -79,6 +80,16 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
             if (resourceId.IsNull || resourceId.IsErased) return 0;
             var basePointId = resourceId.Use(r => r.BasePointId);
             return basePointId.IsNull || basePointId.IsErased ? 0 : basePointId.Id.Handle.Value;
+        }
+
+        /// <summary>The handle of the base point among a station's entities; 0 when it has none.</summary>
+        public static long GetBasePointHandle(Representation2DData data) => GetBasePointId(data)?.Id.Handle.Value ?? 0;
+
+        /// <summary>The base point among a station's entities; null when it has none.</summary>
+        public static ObjectId<BasePoint>? GetBasePointId(Representation2DData data)
+        {
+            var id = data.ObjectIds.FirstOrDefault(e => e.ObjectClass.Name == "FactBasePoint");
+            return id.IsNull ? (ObjectId<BasePoint>?)null : new ObjectId<BasePoint>(id);
         }
 
         /// <summary>A new resource among the children of the drawing's resource root.</summary>
@@ -158,5 +169,8 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
         public ResourceInstance ResourceInstance { get; }
 
         public Database Database { get; }
+
+        /// <summary>The entities a station is drawn with that are still in the drawing (its base point first).</summary>
+        public static IEnumerable<ObjectId> GetObjectIdsFromRepresentationData(Representation2DData data) => data.ObjectIds;
     }
 }

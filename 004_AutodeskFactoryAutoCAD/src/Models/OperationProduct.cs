@@ -7,7 +7,7 @@ namespace Autodesk.Factory.AutoCAD.Models
     /// View of a native product entry inside an Operation; every call also passes the containing
     /// operation's native pointer.
     /// </summary>
-    public sealed class OperationProduct : IDisposable
+    public sealed partial class OperationProduct : IDisposable
     {
         private unsafe Fact.OperationProduct* m_pWriteEnabledFactOperationProduct;
         private unsafe Fact.OperationProduct* m_pReadEnabledFactOperationProduct;

@@ -170,6 +170,7 @@ namespace FactoryNative
     {
         public ProductRec() : base("FactProduct") { }
         public readonly List<ObjectId> Children = new List<ObjectId>();
+        public string Identifier = "";
     }
 
     /// <summary>The product an operation takes in.</summary>
@@ -183,6 +184,8 @@ namespace FactoryNative
         public int PathMode;
         /// <summary>The operation linked to, and the polyline the parts travel along in explicit path mode.</summary>
         public ObjectId NextOperation, ExplicitPath;
+        /// <summary>The id of the transportation type of the link (in the drawing's operation preferences).</summary>
+        public string TransportationType = "";
     }
 
     internal sealed class OperationRec : Record
@@ -195,6 +198,8 @@ namespace FactoryNative
         /// <summary>The operation linking to this one, a job's first operation, the station the operation runs at.</summary>
         public ObjectId PreviousOperation, RootOperation, PrimaryResource;
         public readonly List<ObjectId> InputParts = new List<ObjectId>(), OutputParts = new List<ObjectId>();
+        /// <summary>The id of the operation type (in the drawing's operation preferences).</summary>
+        public string OperationType = "";
     }
 
     internal sealed class ProcessProductRec : Record

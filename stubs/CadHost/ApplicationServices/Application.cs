@@ -51,11 +51,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
             UnmanagedObject = NativeObjects.Add(this);
             Database = database;
             Name = name;
-            Editor = new Editor(this);
+            Editor = new EditorInput.Editor(this);
         }
 
         public Database Database { get; }
-        public Editor Editor { get; }
+        public EditorInput.Editor Editor { get; }
         public string Name { get; }
     }
 }

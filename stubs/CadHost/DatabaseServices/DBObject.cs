@@ -145,8 +145,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial struct Extents3d
     {
         public Extents3d(Point3d min, Point3d max) { MinPoint = min; MaxPoint = max; }
-        public Point3d MinPoint { get; }
-        public Point3d MaxPoint { get; }
+        public Point3d MinPoint { get; private set; }
+        public Point3d MaxPoint { get; private set; }
     }
 }
 

@@ -44,6 +44,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
             }
             Filename = fileName;
+            Dbmod = 0;
             RaiseSaveComplete(fileName);
         }
 
@@ -55,6 +56,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 if (r.ReadString() != Magic) throw new Exception(ErrorStatus.InvalidDwgVersion);
                 m_objects.Clear();
+                m_xrefDatabases.Clear();
+                Dbmod = 0;
                 m_nextHandle = r.ReadInt64();
                 BlockTableId = new ObjectId(this, r.ReadInt64());
                 NamedObjectsDictionaryId = new ObjectId(this, r.ReadInt64());

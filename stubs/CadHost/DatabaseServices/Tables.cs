@@ -98,6 +98,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             filer.WriteInt32(m_entities.Count);
             m_entities.ForEach(filer.WriteHardOwnershipId);
             filer.WritePoint3d(Origin);
+            XrefOut(filer);
         }
 
         public override void DwgInFields(DwgFiler filer)
@@ -106,6 +107,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             m_entities.Clear();
             for (int i = filer.ReadInt32(); i > 0; i--) m_entities.Add(filer.ReadHardOwnershipId());
             Origin = filer.ReadPoint3d();
+            XrefIn(filer);
         }
     }
 

@@ -109,6 +109,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             else
             {
+                foreach (var db in Opened.Where(o => o.IsWriteEnabled).Concat(Appended).Select(o => o.Database).Where(d => d != null).Distinct().ToList())
+                    db.Dbmod |= 1;
                 foreach (var obj in Opened.Where(o => o.IsWriteEnabled && !o.IsNewObject && o.ObjectId.IsValid).ToList())
                     obj.Database.RaiseModified(obj);
                 Close();

@@ -5,12 +5,12 @@ namespace CadHost
 {
     public static class Program
     {
-        /// <summary>Loads the plug-ins named, then runs commands from standard input until its end.</summary>
+        /// <summary>Loads the plug-ins named, then runs commands (those queued, then standard input's) until the input ends.</summary>
         public static int Main(string[] args)
         {
             CommandLine.Input = Console.In;
             foreach (var path in args) Host.Load(path);
-            for (string line; (line = CommandLine.Prompt("Command: ")) != null;)
+            for (string line; (line = Host.NextCommand()) != null;)
                 Host.Run(line);
             Host.Quit();
             return 0;

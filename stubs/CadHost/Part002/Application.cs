@@ -12,6 +12,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         static readonly Dictionary<string, object> s_variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
         {
             ["ROLLOVERTIPS"] = (short)1, ["TOOLTIPS"] = (short)1, ["ORTHOMODE"] = (short)0, ["BLOCKEDITOR"] = (short)0, ["CVPORT"] = (short)2,
+            ["TILEMODE"] = (short)1, ["DYNMODE"] = (short)3,
         };
 
         public static DocumentCollection DocumentManager => ApplicationServices.Application.DocumentManager;
@@ -22,19 +23,24 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             var db = DocumentManager.MdiActiveDocument?.Database;
             if (db != null && name.Equals("INSUNITS", StringComparison.OrdinalIgnoreCase)) return (short)db.Insunits;
             if (db != null && name.Equals("AUNITS", StringComparison.OrdinalIgnoreCase)) return (short)db.Aunits;
+            if (db != null && name.Equals("DBMOD", StringComparison.OrdinalIgnoreCase)) return db.Dbmod;
             return s_variables.TryGetValue(name, out var value) ? value : throw new Runtime.Exception(ErrorStatus.InvalidInput);
         }
 
         /// <summary>A known variable keeps its type: the value given is converted to it. Setting one of the active
-        /// drawing's tells the drawing's SystemVariableChanged.</summary>
+        /// drawing's tells the drawing's SystemVariableChanged; the application's SystemVariableChanging and
+        /// SystemVariableChanged are told of every one.</summary>
         public static void SetSystemVariable(string name, object value)
         {
             var old = GetSystemVariable(name);
             var db = DocumentManager.MdiActiveDocument?.Database;
-            if (name.Equals("INSUNITS", StringComparison.OrdinalIgnoreCase)) db.Insunits = (DatabaseServices.UnitsValue)Convert.ToInt32(value);
-            else if (name.Equals("AUNITS", StringComparison.OrdinalIgnoreCase)) db.Aunits = Convert.ToInt32(value);
-            else { s_variables[name] = Convert.ChangeType(value, old.GetType()); return; }
-            db.RaiseSystemVariableChanged(name.ToUpperInvariant(), true);
+            name = name.ToUpperInvariant();
+            RaiseSystemVariableChanging(name);
+            if (name == "INSUNITS") db.Insunits = (DatabaseServices.UnitsValue)Convert.ToInt32(value);
+            else if (name == "AUNITS") db.Aunits = Convert.ToInt32(value);
+            else s_variables[name] = Convert.ChangeType(value, old.GetType());
+            if (name == "INSUNITS" || name == "AUNITS") db.RaiseSystemVariableChanged(name, true);
+            RaiseSystemVariableChanged(name, !Equals(old, GetSystemVariable(name)));
         }
     }
 }

@@ -54,6 +54,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.DwgOutFields(filer);
             filer.WritePoint3d(m_position);
             filer.WriteHardPointerId(m_blockId);
+            PlacementOut(filer);
         }
 
         public override void DwgInFields(DwgFiler filer)
@@ -61,6 +62,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.DwgInFields(filer);
             m_position = filer.ReadPoint3d();
             m_blockId = filer.ReadHardPointerId();
+            PlacementIn(filer);
         }
     }
 }

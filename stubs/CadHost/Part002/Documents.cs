@@ -46,18 +46,20 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return document;
         }
 
-        /// <summary>Makes the document the active one, telling the one left and the one activated.</summary>
+        /// <summary>Makes the document the active one, telling the one left, that another became current, and the one activated.</summary>
         internal void Activate(Document document)
         {
             if (MdiActiveDocument == document) return;
             if (MdiActiveDocument != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
             MdiActiveDocument = document;
+            RaiseDocumentBecameCurrent(document);
             if (document != null) DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(document));
         }
 
         internal void Close(Document document)
         {
             DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(document));
+            RaiseDocumentDestroyed(document.Name);
             m_documents.Remove(document);
             if (MdiActiveDocument == document) Activate(m_documents.Count > 0 ? m_documents[m_documents.Count - 1] : null);
             document.Dispose();
@@ -71,15 +73,18 @@ namespace Autodesk.AutoCAD.ApplicationServices
     {
         readonly Document m_document;
         readonly DocumentLockMode m_previous;
+        readonly string m_command;
 
-        internal DocumentLock(Document document, DocumentLockMode mode)
+        /// <summary>The lock mode changes for the command (its release for "#" and the command's name).</summary>
+        internal DocumentLock(Document document, DocumentLockMode mode, string globalCommandName)
         {
             m_document = document;
             m_previous = document.LockMode;
-            document.LockMode = mode;
+            m_command = globalCommandName ?? "";
+            document.ChangeLockMode(mode, m_command);
         }
 
-        public void Dispose() => m_document.LockMode = m_previous;
+        public void Dispose() => m_document.ChangeLockMode(m_previous, "#" + m_command);
     }
 
     public partial class CommandEventArgs : EventArgs
@@ -114,8 +119,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public DocumentLockMode LockMode { get; internal set; } = DocumentLockMode.NotLocked;
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
 
-        public DocumentLock LockDocument() => new DocumentLock(this, DocumentLockMode.Write);
-        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock(this, lockMode);
+        public DocumentLock LockDocument() => new DocumentLock(this, DocumentLockMode.Write, "");
+        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock(this, lockMode, globalCommandName);
 
         /// <summary>Closes the document without saving it.</summary>
         public void CloseAndDiscard() => Application.DocumentManager.Close(this);

@@ -51,8 +51,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_linetype = value; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); filer.WriteString(m_layer); XDataOut(filer); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); m_layer = filer.ReadString(); XDataIn(filer); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_linetype); filer.WriteString(m_layer); XDataOut(filer); VisibilityOut(filer); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_linetype = filer.ReadString(); m_layer = filer.ReadString(); XDataIn(filer); VisibilityIn(filer); }
     }
 
     /// <summary>A lightweight polyline: 2d vertices with bulges and widths at an elevation.</summary>
@@ -148,8 +148,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_locked = value; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_locked); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_locked = filer.ReadBoolean(); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_locked); filer.WriteBoolean(m_hidden); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_locked = filer.ReadBoolean(); m_hidden = filer.ReadBoolean(); }
     }
 
     public sealed partial class Database
@@ -177,12 +177,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return id;
         }
-    }
-
-    public partial class TransactionManager
-    {
-        /// <summary>A transaction that opens and closes objects (the stand-in's transactions do that already).</summary>
-        public Transaction StartOpenCloseTransaction() => StartTransaction();
     }
 
     public static partial class SymbolUtilityServices

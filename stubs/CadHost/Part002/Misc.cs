@@ -79,17 +79,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public sealed partial class Document
     {
         /// <summary>The document's automation object (the host's COM document).</summary>
-        public object GetAcadDocument() => new CadHost.AutomationDocument();
-    }
-}
-
-namespace CadHost
-{
-    /// <summary>A drawing's automation object: its system variables by name.</summary>
-    public class AutomationDocument
-    {
-        public object GetVariable(string name) => Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(name);
-        public void SetVariable(string name, object value) => Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable(name, value);
+        public object GetAcadDocument() => new Autodesk.AutoCAD.Interop.AcadDocument(this);
     }
 }
 

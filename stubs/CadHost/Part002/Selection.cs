@@ -113,9 +113,9 @@ namespace Autodesk.AutoCAD.EditorInput
             return ids.Length > 0 ? new PromptSelectionResult(PromptStatus.OK, SelectionSet.FromObjectIds(ids)) : new PromptSelectionResult(PromptStatus.Error, null);
         }
 
-        /// <summary>Each line names entities by handle (hexadecimal, separated by spaces or commas); they join the
-        /// selection unless a SelectionAdded handler takes them out. Enter ends it: an empty selection is an error.</summary>
-        public PromptSelectionResult GetSelection(PromptSelectionOptions options)
+        /// <summary>Each line names entities by handle (hexadecimal, separated by spaces or commas); those the filter (if any)
+        /// allows join the selection unless a SelectionAdded handler takes them out. Enter ends it: an empty selection is an error.</summary>
+        public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
         {
             var selected = new List<ObjectId>();
             for (string line; (line = CommandLine.Prompt(options.Message)) != null;)
@@ -126,7 +126,7 @@ namespace Autodesk.AutoCAD.EditorInput
                     RaisePromptForSelectionEnding(set);
                     return set.Count > 0 ? new PromptSelectionResult(PromptStatus.OK, set) : new PromptSelectionResult(PromptStatus.Error, null);
                 }
-                var found = line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Entity).Where(id => !id.IsNull && !selected.Contains(id)).ToArray();
+                var found = line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Entity).Where(id => !id.IsNull && !selected.Contains(id) && (filter == null || filter.Allows(Document.Database.Find(id)))).ToArray();
                 var e = new SelectionAddedEventArgs(SelectionSet.FromObjectIds(found), SelectionFlags.Normal);
                 SelectionAdded?.Invoke(this, e);
                 selected.AddRange(found.Where((id, i) => !e.Removed.Contains(i)));

@@ -48,8 +48,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_mtext = value.Contents; m_isMText = true; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_isMText); filer.WriteString(m_mtext); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_isMText = filer.ReadBoolean(); m_mtext = filer.ReadString(); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_isMText); filer.WriteString(m_mtext); filer.WriteBoolean(m_invisible); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_isMText = filer.ReadBoolean(); m_mtext = filer.ReadString(); m_invisible = filer.ReadBoolean(); }
     }
 }
 

@@ -122,7 +122,7 @@ namespace Autodesk.AutoCAD.Runtime
     public enum ErrorStatus
     {
         OK = 0, NotImplementedYet, InvalidInput, KeyNotFound, DuplicateKey, NullObjectId, WasErased, NotOpenForRead, NotOpenForWrite,
-        NoActiveTransactions, WrongDatabase, InvalidExtents, FileNotFound, InvalidDwgVersion, WasOpenForWrite
+        NoActiveTransactions, WrongDatabase, InvalidExtents, FileNotFound, InvalidDwgVersion, WasOpenForWrite, LockViolation
     }
 
     public partial class Exception : System.Exception

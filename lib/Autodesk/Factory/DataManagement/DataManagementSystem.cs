@@ -24,6 +24,12 @@ namespace Autodesk.Factory.DataManagement
     {
         public static string WorkspaceFolder { get; set; }
 
+        /// <summary>Adjusts a factory model just read from a layout's data file, before the drawing is brought up to it.</summary>
+        public static Action<FactoryModel> AfterDataModelLoadedFromStorage { get; set; }
+
+        /// <summary>Adjusts a factory model just before it is written to a layout's data file.</summary>
+        public static Action<FactoryModel> BeforeDataModelSavedToStorage { get; set; }
+
         public static bool CanManageData(this string layoutPath) =>
             !string.IsNullOrEmpty(WorkspaceFolder) && !string.IsNullOrEmpty(layoutPath) &&
             Path.GetFullPath(layoutPath).StartsWith(Path.GetFullPath(WorkspaceFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
@@ -40,12 +46,14 @@ namespace Autodesk.Factory.DataManagement
             LayoutData data;
             using (var reader = new StreamReader(dataFile))
                 data = (LayoutData)new XmlSerializer(typeof(LayoutData)).Deserialize(reader);
+            AfterDataModelLoadedFromStorage?.Invoke(data.Model);
             Host.FactoryDataModelHandler.UpdateFromDataModel(database, data.Model);
             return true;
         }
 
         public static void SaveFactoryModelForLayout(string layoutPath, FactoryModel model, UnitType unitType)
         {
+            BeforeDataModelSavedToStorage?.Invoke(model);
             using (var writer = new StreamWriter(FactoryFileManagementSystem.GetDataFilePath(layoutPath)))
                 new XmlSerializer(typeof(LayoutData)).Serialize(writer, new LayoutData { UnitType = unitType, Model = model });
         }

@@ -40,6 +40,9 @@ namespace Autodesk.Factory.DwgUtils
             }
         }
 
+        /// <summary>The short name of the drawing's length unit.</summary>
+        public static string GetInsUnitShort(this Database database) => database.GetLengthUnitType().ToDisplayStringInShort();
+
         public static AngularityUnit GetAngularityUnitType(this Database database) => (AngularityUnit)database.Aunits;
     }
 }

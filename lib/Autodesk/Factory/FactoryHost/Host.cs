@@ -14,7 +14,7 @@ namespace Autodesk.Factory.FactoryHost
     }
 
     /// <summary>What the CAD program hosting the product provides to it; the add-in sets these when it starts.</summary>
-    public static class Host
+    public static partial class Host
     {
         public static IFactoryDataModelUtility FactoryDataModelHandler { get; set; }
     }

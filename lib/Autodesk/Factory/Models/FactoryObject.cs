@@ -7,6 +7,8 @@ namespace Autodesk.Factory.Models
     {
         public abstract ObjectId Id { get; }
 
+        public ObjectId ObjectId => Id;
+
         public abstract string DisplayName { get; set; }
     }
 }

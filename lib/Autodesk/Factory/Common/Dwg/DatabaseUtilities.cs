@@ -1,3 +1,4 @@
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Factory.DwgUtils;
@@ -12,5 +13,22 @@ namespace Autodesk.Factory.Common.Dwg
 
         public static double GetCMToInsunitsConversionFactor(Database database) =>
             UnitsConverter.GetConversionFactor(UnitsValue.Centimeters, database.GetInsunits());
+
+        /// <summary>The factor that turns a length in the drawing's units into centimeters, the unit lengths are kept in.</summary>
+        public static double GetUnitsConversionFactor(Database database) =>
+            UnitsConverter.GetConversionFactor(database.GetInsunits(), UnitsValue.Centimeters);
+
+        /// <summary>The database of a drawing, document, object or object id; null for anything else.</summary>
+        public static Database GetDatabase(object nativeObject)
+        {
+            switch (nativeObject)
+            {
+                case Database database: return database;
+                case Document document: return document.Database;
+                case DBObject dbObject: return dbObject.Database;
+                case ObjectId id: return id.Database;
+                default: return null;
+            }
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Autodesk.Factory.AdSSO;
 using Autodesk.Factory.Core.AssetService.Services;
+using Autodesk.Factory.Core.Events;
 using Unity;
 
 namespace Autodesk.Factory.Core.Main
@@ -16,6 +18,15 @@ namespace Autodesk.Factory.Core.Main
         public static Messenger Messenger { get; } = new Messenger();
 
         public static AssetDataService AssetDataService { get; } = new AssetDataService();
+
+        public static BrowserEvents AssetBrowserEvents { get; } = new BrowserEvents();
+
+        public static BrowserEvents ResourceBrowserEvents { get; } = new BrowserEvents();
+
+        public static DialogService DialogService { get; } = new DialogService();
+
+        /// <summary>Who uses the product; the add-in sets it to the sign-in's when it starts.</summary>
+        public static IUserIdentity UserIdentity { get; set; }
     }
 
     /// <summary>The Unity container, with the generic calls the parts make as members of its own.</summary>

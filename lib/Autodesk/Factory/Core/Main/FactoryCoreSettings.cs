@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 
 namespace Autodesk.Factory.Core.Main
 {
@@ -8,6 +9,10 @@ namespace Autodesk.Factory.Core.Main
     {
         public static string FactorySuiteCommonPath =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Factory");
+
+        /// <summary>Whether the product offers to send its process to the simulation program (a setting in HKEY_CURRENT_USER\Software\Autodesk\Factory; off by default).</summary>
+        public static bool EnableProcessSimulationIntegration =>
+            Registry.GetValue(@"HKEY_CURRENT_USER\Software\Autodesk\Factory", nameof(EnableProcessSimulationIntegration), 0) is int value && value != 0;
 
         /// <summary>Chaining styles for drawings in imperial measurement.</summary>
         public static string AssetChainingStyleFilePathANSI => Path.Combine(FactorySuiteCommonPath, "AssetChaining", "ChainingStyles_ANSI.xml");

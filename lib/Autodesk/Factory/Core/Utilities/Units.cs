@@ -10,7 +10,8 @@ namespace Autodesk.Factory.Core.Utilities
         Inches = Inch, Feet = Foot, Centimeters = Centimeter
     }
 
-    public enum CostRateUnit { Unknown, PerSecond, PerMinute, PerHour, PerDay }
+    /// <summary>Per-time units of a rate; a production rate in units per day is the per-day unit.</summary>
+    public enum CostRateUnit { Unknown, PerSecond, PerMinute, PerHour, PerDay, UnitsPerDay = PerDay }
 
     public enum EnergyConsumptionRateUnit { Watt, Kilowatt }
 
@@ -20,6 +21,8 @@ namespace Autodesk.Factory.Core.Utilities
         public static CostRateUnit InternalUnit => CostRateUnit.PerHour;
 
         public CostRateUnit Unit { get; set; } = CostRateUnit.PerHour;
+
+        public double Value { get; set; }
     }
 
     /// <summary>Energy used per time (a power): models keep it in kilowatts, and Unit is the one it is shown in.</summary>
@@ -28,10 +31,12 @@ namespace Autodesk.Factory.Core.Utilities
         public static EnergyConsumptionRateUnit InternalUnit => EnergyConsumptionRateUnit.Kilowatt;
 
         public EnergyConsumptionRateUnit Unit { get; set; } = EnergyConsumptionRateUnit.Kilowatt;
+
+        public double Value { get; set; }
     }
 
     /// <summary>Converts property values between units.</summary>
-    public static class PropertyUnitConverter
+    public static partial class PropertyUnitConverter
     {
         static readonly double[] s_meters = { 0.0254, 0.3048, 0.9144, 1609.344, 0.001, 0.01, 0.1, 1, 1000, 1e-6 };
 
@@ -60,7 +65,7 @@ namespace Autodesk.Factory.Core.Utilities
     }
 
     /// <summary>The text units are shown with.</summary>
-    public static class FactoryUnits
+    public static partial class FactoryUnits
     {
         static readonly string[] s_lengthShort = { "in", "ft", "yd", "mi", "mm", "cm", "dm", "m", "km", "µm" };
 

@@ -6,7 +6,7 @@ using Vault;
 
 namespace Autodesk.Factory.FileManagementSystem.Common
 {
-    public static class FactoryFileManagementSystem
+    public static partial class FactoryFileManagementSystem
     {
         public const string DataFileExtension = ".LayoutData";
 

@@ -11,6 +11,12 @@ namespace Autodesk.Factory.Models.Properties
         public static CultureInfo Culture { get; set; }
 
         /// <summary>A name made unique: {0} the name, {1} a number.</summary>
+        /// <summary>The name of the operation type preferences start with.</summary>
+        public static string DefaultOperationTypeName => s_manager.GetString(nameof(DefaultOperationTypeName), Culture);
+
+        /// <summary>The name of the transportation type preferences start with.</summary>
+        public static string DefaultTransportationTypeName => s_manager.GetString(nameof(DefaultTransportationTypeName), Culture);
+
         public static string MakeUniqueNameFormat => s_manager.GetString(nameof(MakeUniqueNameFormat), Culture);
     }
 }

@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 namespace Autodesk.Factory.AutoCAD.Core.Utilities
 {
     /// <summary>The annotation attributes of an asset reference, known by their tags: asset tag, owner label and their extended forms.</summary>
-    public static class AnnotationUtils
+    public static partial class AnnotationUtils
     {
         public const string AssetTagTag = "ASSET_TAG", AssetTagExtTag = "ASSET_TAG_EXT", OwnerLabelTag = "OWNER_LABEL", OwnerLabelExtTag = "OWNER_LABEL_EXT";
 

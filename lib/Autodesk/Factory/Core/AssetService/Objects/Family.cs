@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Factory.Utils;
 
 namespace Autodesk.Factory.Core.AssetService.Objects
 {
@@ -15,7 +19,13 @@ namespace Autodesk.Factory.Core.AssetService.Objects
         public string Id { get; set; }
         public string DisplayName { get; set; }
         public string DwgFilePath { get; set; }
+        /// <summary>The family's 3D view file (shown in the preview).</summary>
+        public string DwfFilePath { get; set; }
+        /// <summary>Whether the family is an asset chain (segments laid along a path) rather than a single block.</summary>
+        public bool IsAssetChain { get; set; }
         public List<Variant> Variants { get; set; } = new List<Variant>();
+
+        public bool HasVariants => Variants.Count > 1;
 
         /// <summary>
         /// Readies the family's properties for evaluation on its instances. An instance keeps its evaluated results in its
@@ -23,6 +33,25 @@ namespace Autodesk.Factory.Core.AssetService.Objects
         /// </summary>
         public void InitPropertiesEvaluator()
         {
+        }
+    }
+
+    /// <summary>Reads a family from the folder of one asset (the family's .xml file in it).</summary>
+    public static class FamilySerializer
+    {
+        /// <summary>The family the folder's .xml file holds, its files taken from the folder; null when the folder holds none.</summary>
+        public static Family CreateFromDirectory(string assetFolder)
+        {
+            var file = Directory.Exists(assetFolder) ? Directory.GetFiles(assetFolder, "*.xml").OrderBy(f => f, StringComparer.OrdinalIgnoreCase).FirstOrDefault() : null;
+            return file == null ? null : Read(file, assetFolder);
+        }
+
+        internal static Family Read(string file, string folder)
+        {
+            var family = SerializableUtil.DeserializeFromString<Family>(File.ReadAllText(file));
+            family.DwgFilePath = Path.Combine(folder, family.DwgFilePath ?? "");
+            family.DwfFilePath = Path.Combine(folder, family.DwfFilePath ?? "");
+            return family;
         }
     }
 

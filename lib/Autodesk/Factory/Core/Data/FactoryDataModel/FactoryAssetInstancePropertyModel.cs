@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Serialization;
 
 namespace Autodesk.Factory.Core.Data.FactoryDataModel
 {
@@ -10,8 +11,13 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     public class Property
     {
         public string InvariantName { get; set; }
+        /// <summary>The property's value as entered (an expression, for evaluated properties).</summary>
+        public string Value { get; set; }
         public string ExpressionResult { get; set; }
         public PropertyDataType DataType { get; set; }
+        public string Category { get; set; }
+        /// <summary>Whether the property is shown in the drawing (in the asset's annotation).</summary>
+        public bool DisplayInCAD { get; set; }
 
         /// <summary>A stored (invariant) value as the user's culture writes it; text and values that do not parse stay as they are.</summary>
         public static string ConvertToCurrentCultureRepresentation(string value, PropertyDataType dataType)
@@ -31,8 +37,15 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
 
     public class PropertyGroup
     {
-        public string Name { get; set; }
+        public string InvariantName { get; set; }
+
+        /// <summary>The group's name: its invariant name.</summary>
+        [XmlIgnore]
+        public string Name { get => InvariantName; set => InvariantName = value; }
+
         public List<Property> Properties { get; set; } = new List<Property>();
+
+        public void AddProperty(Property property) => Properties.Add(property);
     }
 
     /// <summary>

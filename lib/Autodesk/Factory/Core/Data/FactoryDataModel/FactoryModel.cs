@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Autodesk.Factory.Core.Data.AssetService.Objects;
 
 namespace Autodesk.Factory.Core.Data.FactoryDataModel
 {
@@ -9,11 +10,33 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     public class FactoryModel
     {
         public FactoryLayoutModel LayoutDomain { get; set; } = new FactoryLayoutModel();
+
+        public FactoryLayoutModel GetLayoutModel() => LayoutDomain;
     }
 
     public class FactoryLayoutModel
     {
         public List<FactoryAssetInstanceModel> AssetInstanceList { get; set; } = new List<FactoryAssetInstanceModel>();
+
+        public List<FactoryLayerModel> FactoryLayerList { get; set; } = new List<FactoryLayerModel>();
+    }
+
+    /// <summary>A layer of a layout, with its colour.</summary>
+    public class FactoryLayerModel
+    {
+        public string LayerName { get; set; }
+
+        public FactoryLayerColor LayerColor { get; set; }
+    }
+
+    /// <summary>A layout placed in another layout (an external reference to its drawing).</summary>
+    public class FactorySublayoutInstanceModel
+    {
+    }
+
+    /// <summary>The floor of a layout.</summary>
+    public class FactoryFloor
+    {
     }
 
     /// <summary>An asset placed in a layout, with its instance properties.</summary>

@@ -30,6 +30,16 @@ namespace Autodesk.Factory.Models.RealDWG.Core
             var text = DrawingData.Read(database, DictionaryName, typeof(T).Name) ?? (File.Exists(file) ? File.ReadAllText(file) : null);
             var preferences = text == null ? new T() : (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(text));
             preferences.m_database = database;
+            preferences.OnLoaded();
+            return preferences;
+        }
+
+        /// <summary>The defaults of a new drawing, whatever the drawing or the user saved.</summary>
+        public static T GetDefaults<T>(Database database) where T : FactoryPreferences, new()
+        {
+            var preferences = new T();
+            preferences.m_database = database;
+            preferences.OnLoaded();
             return preferences;
         }
 
@@ -38,8 +48,24 @@ namespace Autodesk.Factory.Models.RealDWG.Core
         {
             var preferences = new T();
             preferences.m_database = database;
+            preferences.OnLoaded();
             return preferences;
         }
+
+        /// <summary>A copy of these preferences, for the same drawing; changing it leaves these as they are.</summary>
+        public object Clone()
+        {
+            var writer = new StringWriter();
+            var serializer = new XmlSerializer(GetType());
+            serializer.Serialize(writer, this);
+            var copy = (FactoryPreferences)serializer.Deserialize(new StringReader(writer.ToString()));
+            copy.m_database = m_database;
+            copy.OnLoaded();
+            return copy;
+        }
+
+        /// <summary>Called once the preferences are read or made: lets them complete what they must hold.</summary>
+        protected virtual void OnLoaded() { }
 
         public void Save()
         {

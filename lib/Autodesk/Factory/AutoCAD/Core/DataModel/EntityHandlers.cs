@@ -1,0 +1,70 @@
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.Factory.AutoCAD.Core.DwgResources;
+using Autodesk.Factory.Core.Data.AssetService.Objects;
+using Autodesk.Factory.Core.Data.FactoryDataModel;
+using Autodesk.Factory.Core.DataModel;
+using Autodesk.Factory.Utils;
+
+namespace Autodesk.Factory.AutoCAD.Core.DataModel
+{
+    /// <summary>The layers of a drawing as the factory data model keeps them: name and colour.</summary>
+    public class LayerHandler : IEntityHandler
+    {
+        public FactoryLayerModel GetLayerModel(LayerTableRecord layer)
+        {
+            var color = layer.Color;
+            return new FactoryLayerModel
+            {
+                LayerName = layer.Name,
+                LayerColor = new FactoryLayerColor { Red = color.Red, Green = color.Green, Blue = color.Blue },
+            };
+        }
+
+        /// <summary>Gives the layer (open for write) the model's colour; a model without a colour leaves it as it is.</summary>
+        public void UpdateLayer(LayerTableRecord layer, FactoryLayerModel layerModel)
+        {
+            var color = layerModel.LayerColor;
+            if (color != null)
+                layer.Color = Color.FromRgb(color.Red, color.Green, color.Blue);
+        }
+    }
+
+    /// <summary>The asset instances (asset block references) of a drawing as the factory data model keeps them.</summary>
+    public class AssetInstanceHandler : IEntityHandler
+    {
+        /// <summary>The instance's model, its properties read from its asset data; null when the reference is no asset instance.</summary>
+        public FactoryAssetInstanceModel GetAssetInstanceModel(Transaction transaction, BlockReference reference)
+        {
+            if (!DwgAssetIdentifier.IsAssetInstance(reference))
+                return null;
+
+            DwgAssetIdentifier.GetAssetInstanceInfo(reference.ObjectId, transaction, out _, out _, out _, out _, out _,
+                out var instanceProperties, out _, out _, out _);
+            var model = new FactoryAssetInstanceModel();
+            if (!string.IsNullOrEmpty(instanceProperties))
+                model.InstanceProperties = SerializableUtil.DeserializeFromString<FactoryAssetInstancePropertyModel>(instanceProperties);
+            return model;
+        }
+    }
+
+    /// <summary>The layouts placed in a layout (external references to their drawings).</summary>
+    public class SublayoutInstanceHandler : IEntityHandler
+    {
+    }
+
+    /// <summary>The point clouds attached to a layout.</summary>
+    public class PointCloudHandler : IEntityHandler
+    {
+    }
+
+    /// <summary>The drawings laid under a layout.</summary>
+    public class DWGUnderlayHandler : IEntityHandler
+    {
+    }
+
+    /// <summary>The floor of a layout.</summary>
+    public class FloorHandler : IEntityHandler
+    {
+    }
+}
