@@ -1,3 +1,4 @@
+using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
@@ -26,12 +27,13 @@ public class AssetDataTests
     [Fact]
     public void AnOldAssetInstanceGetsItsPropertyModelFromItsTagTexts()
     {
+        var family = Guid.NewGuid();
         var db = new Database(true, true);
         var instance = Append(db, new BlockReference(Point3d.Origin, ObjectId.Null));
         using (var tr = db.TransactionManager.StartTransaction())
         {
             DwgAssetIdentifier.GetAssetDataXrecord(tr.GetObject(instance, OpenMode.ForWrite), true).Data =
-                new ResultBuffer(new TypedValue(1, "press"), new TypedValue(1, "Press"), new TypedValue(1, "P-01"), new TypedValue(1, "Line 2"));
+                new ResultBuffer(new TypedValue(1, family.ToString()), new TypedValue(1, "Press"), new TypedValue(1, "P-01"), new TypedValue(1, "Line 2"));
             tr.Commit();
         }
         AssetInstanceDataMigrator.EnsureAssetInstanceSchemaIsUpToDate(instance);
@@ -39,7 +41,7 @@ public class AssetDataTests
         {
             DwgAssetIdentifier.GetAssetInstanceInfo(instance, tr, out var id, out _, out var tag, out _, out _, out var properties, out _, out _, out _);
             var model = SerializableUtil.DeserializeFromString<FactoryAssetInstancePropertyModel>(properties);
-            Assert.Equal(("press", "P-01"), (id, tag));
+            Assert.Equal((family.ToString(), "P-01"), (id, tag));
             Assert.Equal(("P-01", "Line 2"), (model.AssetTagResult, model.AssetTagExtResult));
         }
     }

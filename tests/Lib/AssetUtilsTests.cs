@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -12,10 +13,11 @@ public class AssetUtilsTests
     [Fact]
     public void AVariantBlockComesFromTheFamilyFileOnceAndItsReferencesGetItsAttributes()
     {
+        var variant = Guid.NewGuid();
         var family = new Database(true, true);
         using (var tr = family.TransactionManager.StartTransaction())
         {
-            var block = new BlockTableRecord { Name = "Press_30" };
+            var block = new BlockTableRecord { Name = "Press_" + variant };
             ((BlockTable)tr.GetObject(family.BlockTableId, OpenMode.ForWrite)).Add(block);
             block.AppendEntity(new DBPoint(new Point3d(1, 2, 0)));
             block.AppendEntity(new AttributeDefinition { Tag = "ASSET_TAG", TextString = "P-?" });
@@ -25,11 +27,11 @@ public class AssetUtilsTests
         family.SaveAs(path, DwgVersion.Current);
 
         var db = new Database(true, true);
-        var context = new AssetInstanceContext { AssetFamily = new Family { Id = "press", DwgFilePath = path } };
+        var context = new AssetInstanceContext { AssetFamily = new Family { Id = Guid.NewGuid(), DwgFilePath = path } };
         using (var tr = db.TransactionManager.StartTransaction())
         {
-            var id = AssetUtils.GetBlockDefFromFile(db, path, "Press_30", context, tr);
-            Assert.Equal(id, AssetUtils.GetBlockDefFromFile(db, path, "Press_30", context, tr));
+            var id = AssetUtils.GetBlockDefFromFile(db, path, "Press_" + variant, context, tr);
+            Assert.Equal(id, AssetUtils.GetBlockDefFromFile(db, path, "Press_" + variant, context, tr));
             var block = (BlockTableRecord)tr.GetObject(id, OpenMode.ForRead);
             Assert.Equal(2, block.Cast<ObjectId>().Count());
             Assert.True(DwgAssetIdentifier.IsAssetBlockTableRecord(block));

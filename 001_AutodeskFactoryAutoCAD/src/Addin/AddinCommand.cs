@@ -22,6 +22,7 @@ namespace Autodesk.Factory.AutoCAD.Addin
         static Dictionary<string, Type> commandNames = new Dictionary<string, Type>(StringComparer.InvariantCultureIgnoreCase);
 
         public const string FactoryGroupName = "FACT";
+        public const string GROUP_NAME = FactoryGroupName;
 
         /// <summary>
         /// What ACAD command string will this manaully running (can be null). For manually command is International.

@@ -13,5 +13,12 @@ namespace Autodesk.Factory.AutoCAD.Addin
         /// </summary>
         [DllImport("user32.dll", EntryPoint = "SetFocus")]
         public static extern IntPtr SetFocus(IntPtr hWnd);
+
+        /// <summary>
+        /// Whether visual styles are on for the application.
+        /// </summary>
+        [DllImport("uxtheme.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool IsAppThemed();
     }
 }

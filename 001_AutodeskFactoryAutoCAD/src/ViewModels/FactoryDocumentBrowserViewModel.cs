@@ -144,7 +144,7 @@ protected override void OnAddRootNode(BrowserNodeViewModel viewModel)
             });
         }
 
-        internal protected void RecordChangeForUndo(ModifyCode changeCode, FactoryObject factoryObject, string value)
+        internal protected void RecordChangeForUndo(ModifyCode changeCode, FactoryObject factoryObject, string value = null)
         {
             RecordChangeForUndo(objectTree =>
             {

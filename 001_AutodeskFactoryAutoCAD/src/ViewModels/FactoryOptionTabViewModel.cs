@@ -7,7 +7,6 @@ using Autodesk.Factory.Core.Utilities;
 using Autodesk.Factory.Models;
 using Autodesk.Factory.Models.RealDWG.Core;
 using Autodesk.Factory.Utils.Wpf.MvvmFoundation;
-using autodeskFactoryAutoCADAddin;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -4,7 +4,7 @@ using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Core.Solvers;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
-using Autodesk.Factory.AutoCAD.Database;
+using OperationProduct = Autodesk.Factory.AutoCAD.Models.OperationProduct;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Core.Browser;

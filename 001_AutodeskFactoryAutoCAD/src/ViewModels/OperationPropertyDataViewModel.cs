@@ -16,8 +16,6 @@ using System.Linq;
 using Transportation = Autodesk.Factory.Models.RealDWG.Core.Transportation;
 using Operation = Autodesk.Factory.Models.RealDWG.Core.Operation;
 using Autodesk.Factory.AutoCAD.Runtime.Preferences;
-using Autodesk.Factory.AutoCAD.Addin.Preferences;
-using Autodesk.Factory.AutoCAD.Palettes;
 
 namespace Autodesk.Factory.AutoCAD.ViewModels
 {

@@ -10,6 +10,7 @@ using Autodesk.Factory.Core.Browser;
 using Autodesk.Factory.Core.Events;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Core.Properties;
+using Resource = Autodesk.Factory.Core.Properties.Resource;
 using Autodesk.Factory.Models;
 using Autodesk.Factory.Models.API;
 using Autodesk.Factory.Utils.Wpf.MvvmFoundation;
@@ -20,8 +21,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.Factory.AutoCAD.Addin.Objects.Optimize;
-using Autodesk.Factory.AutoCAD.Models.DataCollectionModel;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
 

@@ -9,6 +9,7 @@ using ApplicationServices = Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.Factory.AutoCAD.Core.Objects;
 using Autodesk.Factory.Core.Properties;
 using Autodesk.Factory.AutoCAD.Runtime;
+using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
 
 namespace Autodesk.Factory.AutoCAD.ViewModels

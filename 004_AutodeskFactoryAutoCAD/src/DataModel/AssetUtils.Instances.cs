@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -43,6 +44,14 @@ namespace Autodesk.Factory.DwgUtils
                 return !DwgAssetIdentifier.ContainAnyAssetBlock(database);
             }
         }
+
+        /// <summary>
+        /// Whether the family's 2D drawing is one its author picked: the family was made in the mechanical design program
+        /// (its component file is a part or assembly of that program), yet its drawing holds asset blocks of its own.
+        /// </summary>
+        public static bool IsUserSelected2D(Family family) =>
+            new[] { ".ipt", ".iam" }.Contains(Path.GetExtension(family.ComponentFilePath ?? ""), StringComparer.OrdinalIgnoreCase)
+            && !IsInventorDWG(family.DwgFilePath);
 
         /// <summary>The connectors' transforms kept on an asset block (as XML text): each the 16 values of its matrix.</summary>
         public static double[][] DeserializeConnectorsTransformation(string serialized) => SerializableUtil.DeserializeFromString<double[][]>(serialized);

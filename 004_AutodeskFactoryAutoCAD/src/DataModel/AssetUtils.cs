@@ -38,7 +38,7 @@ namespace Autodesk.Factory.DwgUtils
             if (!DwgAssetIdentifier.IsAssetBlockTableRecord(block))
             {
                 block.UpgradeOpen();
-                DwgAssetIdentifier.GetAssetDataXrecord(block, true).Data = new ResultBuffer(new TypedValue(1, context.AssetFamily.Id));
+                DwgAssetIdentifier.GetAssetDataXrecord(block, true).Data = new ResultBuffer(new TypedValue(1, context.AssetFamily.Id.ToString()));
             }
             return blockId;
         }

@@ -62,13 +62,29 @@ namespace Autodesk.Factory.Models
         /// <summary>The class of the resource's object.</summary>
         public RXClass Class => Id.ObjectClass;
 
-        public double SetupCostRate => ObjectId.Use(r => r.SetupCostRate);
+        public double SetupCostRate
+        {
+            get { return ObjectId.Use(r => r.SetupCostRate); }
+            set { Modify(r => r.SetupCostRate = value); }
+        }
 
-        public double ProcessingCostRate => ObjectId.Use(r => r.ProcessingCostRate);
+        public double ProcessingCostRate
+        {
+            get { return ObjectId.Use(r => r.ProcessingCostRate); }
+            set { Modify(r => r.ProcessingCostRate = value); }
+        }
 
-        public double EnergyConsumptionRate => ObjectId.Use(r => r.EnergyConsumptionRate);
+        public double EnergyConsumptionRate
+        {
+            get { return ObjectId.Use(r => r.EnergyConsumptionRate); }
+            set { Modify(r => r.EnergyConsumptionRate = value); }
+        }
 
-        public double PercentUptime => ObjectId.Use(r => r.PercentUptime);
+        public double PercentUptime
+        {
+            get { return ObjectId.Use(r => r.PercentUptime); }
+            set { Modify(r => r.PercentUptime = value); }
+        }
 
         public ObjectId<BasePoint> BasePointId => ObjectId.Use(r => r.BasePointId);
 

@@ -3,10 +3,13 @@ using System.Reflection;
 
 namespace Autodesk.AutoCAD.Runtime
 {
-    public partial class DynamicLinker
+    public static partial class SystemObjects
     {
-        /// <summary>The language of the running product: the stand-in is an English (United States) build.</summary>
-        public int ProductLcid => 1033;
+        public partial class Linker
+        {
+            /// <summary>The language of the running product: the stand-in is an English (United States) build.</summary>
+            public int ProductLcid => 1033;
+        }
     }
 
     public sealed partial class RXClass

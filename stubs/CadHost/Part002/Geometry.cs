@@ -9,7 +9,8 @@ namespace Autodesk.AutoCAD.Geometry
     {
         readonly double[] m_e;
 
-        Matrix3d(double[] e) { m_e = e; }
+        /// <summary>The matrix of 16 values, row by row.</summary>
+        public Matrix3d(double[] e) { m_e = e; }
 
         double[] E => m_e ?? Identity.m_e;
 

@@ -138,20 +138,20 @@ namespace Autodesk.AutoCAD.Runtime
 
     public static partial class SystemObjects
     {
-        public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
-    }
+        public static Linker DynamicLinker { get; } = new Linker();
 
-    /// <summary>The stand-in has no native modules: a module asked for is recorded as loaded.</summary>
-    public partial class DynamicLinker
-    {
-        readonly List<string> m_loaded = new List<string>();
-
-        public IReadOnlyList<string> LoadedModules => m_loaded;
-
-        public bool LoadModule(string fileName, bool printErrors, bool asCommand)
+        /// <summary>The stand-in has no native modules: a module asked for is recorded as loaded.</summary>
+        public partial class Linker
         {
-            if (!m_loaded.Contains(fileName, StringComparer.OrdinalIgnoreCase)) m_loaded.Add(fileName);
-            return true;
+            readonly List<string> m_loaded = new List<string>();
+
+            public IReadOnlyList<string> LoadedModules => m_loaded;
+
+            public bool LoadModule(string fileName, bool printErrors, bool asCommand)
+            {
+                if (!m_loaded.Contains(fileName, StringComparer.OrdinalIgnoreCase)) m_loaded.Add(fileName);
+                return true;
+            }
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_text = value; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_text); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_text = filer.ReadString(); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteString(m_text); PlacementOut(filer); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_text = filer.ReadString(); PlacementIn(filer); }
     }
 
     public partial class MText : Entity
@@ -48,8 +48,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_mtext = value.Contents; m_isMText = true; }
         }
 
-        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_isMText); filer.WriteString(m_mtext); filer.WriteBoolean(m_invisible); }
-        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_isMText = filer.ReadBoolean(); m_mtext = filer.ReadString(); m_invisible = filer.ReadBoolean(); }
+        public override void DwgOutFields(DwgFiler filer) { base.DwgOutFields(filer); filer.WriteBoolean(m_isMText); filer.WriteString(m_mtext); filer.WriteBoolean(m_invisible); filer.WriteString(Tag); }
+        public override void DwgInFields(DwgFiler filer) { base.DwgInFields(filer); m_isMText = filer.ReadBoolean(); m_mtext = filer.ReadString(); m_invisible = filer.ReadBoolean(); Tag = filer.ReadString(); }
     }
 }
 

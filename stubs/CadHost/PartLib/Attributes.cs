@@ -22,15 +22,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public partial class AttributeReference
     {
-        /// <summary>The attribute's tag (kept in memory only: not filed).</summary>
+        /// <summary>The attribute's tag.</summary>
         public string Tag { get; set; } = "";
 
-        /// <summary>Takes the definition's tag and text.</summary>
+        /// <summary>Takes the definition's tag, text and style, and its position and height placed by the block's transform.</summary>
         public void SetAttributeFromBlock(AttributeDefinition definition, Matrix3d blockTransform)
         {
             AssertWriteEnabled();
             Tag = definition.Tag;
             TextString = definition.TextString;
+            TextStyleId = definition.TextStyleId;
+            Position = definition.Position.TransformBy(blockTransform);
+            Height = definition.Height * blockTransform.GetScale();
         }
     }
 

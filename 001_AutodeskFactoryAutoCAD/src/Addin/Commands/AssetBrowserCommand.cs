@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.Windows.PalletteTool;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Core;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;

@@ -9,7 +9,6 @@ using Autodesk.Factory.AutoCAD.Addin.ViewModels;
 using Autodesk.Factory.AutoCAD.Addin.Views;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
-using Autodesk.Factory.AutoCAD.Addin.Events;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands

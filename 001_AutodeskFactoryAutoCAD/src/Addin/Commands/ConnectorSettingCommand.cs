@@ -2,9 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Addin.Ribbon;
-using Autodesk.Factory.AutoCAD.Addin.Util;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
-using AsyncCommandsCache = Autodesk.Factory.AutoCAD.Addin.Commands.AsyncCommandsCache;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
 {

@@ -110,7 +110,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 {
                     // The request clears node formatting, so optimized nodes are re-marked in bold
                     // here.
-                    BaseAnalyzeCommand.SetNodeFontWeight(factoryDoc, selectOptimizedNodes: true);
+                    BaseAnalyzeCommand.SetNodeFontWeight(factoryDoc, isFontBold: true);
                 }
 
                 PaletteContainer.GetPaletteSet<ResourceBrowserPalette>().
@@ -165,7 +165,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
                 if (factoryDoc.Database.IsOptimizationActive)
                 {
-                    BaseAnalyzeCommand.SetNodeFontWeight(factoryDoc, selectOptimizedNodes: true);
+                    BaseAnalyzeCommand.SetNodeFontWeight(factoryDoc, isFontBold: true);
                 }
             }
             // Reset so the next run asks for a product again.
@@ -183,14 +183,14 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 !resourceBrowser.PaletteSet.Visible)
             {
                 Document doc = Application.DocumentManager.MdiActiveDocument;
-                resourceBrowser.ActivateTab(ResourceBrowserPalette.ResourceBrowserTab.Products, handleCancel: true);
+                resourceBrowser.ActivateTab(ResourceBrowserPalette.ResourceBrowserTab.Products, forceShow: true);
 
                 string command = COMMAND_STRING + "\n";
                 doc.SendStringToExecute(command, echoCommand: true, wrapUpInactiveDoc: false, activate: false);
             }
             else
             {
-                resourceBrowser.ActivateTab(ResourceBrowserPalette.ResourceBrowserTab.Products, handleCancel: true);
+                resourceBrowser.ActivateTab(ResourceBrowserPalette.ResourceBrowserTab.Products, forceShow: true);
                 CreatePartPath(factoryDoc);
             }
         }

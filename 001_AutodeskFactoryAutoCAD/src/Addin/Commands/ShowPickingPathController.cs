@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
-using Autodesk.Factory.AutoCAD.Shared.Extensions;
 using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
 

@@ -1,10 +1,8 @@
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
-using Autodesk.Factory.AutoCAD.Runtime.Extensibility;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Core.Main;
-using Autodesk.Factory.Core.Utils;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
 {

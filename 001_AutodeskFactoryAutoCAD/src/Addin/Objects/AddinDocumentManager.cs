@@ -1,9 +1,7 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.Factory.AssetService.PublicAPI.Interface.Objects;
 using Autodesk.Factory.AutoCAD.Addin;
-using Autodesk.Factory.AutoCAD.Addin.SourceControl.Utility;
 using Autodesk.Factory.AutoCAD.Core;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;

@@ -4,7 +4,6 @@ using acapp = Autodesk.AutoCAD.ApplicationServices.Application;
 using acsys = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using ACOMP = Autodesk.AutoCAD.DatabaseServices;
 using ACW = Autodesk.AutoCAD.Windows;
-using Autodesk.Factory.AutoCAD.Addin.Containers;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.Core.AssetService.Browser.ViewModels;
 using Autodesk.Factory.Core.AssetService.Browser.Views;

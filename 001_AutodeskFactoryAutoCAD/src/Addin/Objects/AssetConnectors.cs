@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.GraphicsSystem;
 using Autodesk.Factory.Common.Dwg;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
-using Autodesk.Factory.AutoCAD.DataModel.Definitions;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
 using KDTree;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Windows;
-using Autodesk.Factory.AutoCAD.Addin.Containers;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Events;

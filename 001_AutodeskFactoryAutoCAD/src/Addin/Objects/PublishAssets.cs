@@ -18,7 +18,6 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
     using Autodesk.Factory.Core.AssetService.Adapters;
     using Autodesk.Factory.Core.AssetService.Managers;
     using Autodesk.Factory.Core.AssetService.Objects;
-    using Autodesk.Factory.Core.Log;
     using Autodesk.Factory.Core.Main;
     using Autodesk.Factory.Web.Storage;
     using PublishProcessArg = Autodesk.Factory.Web.Storage.IO.PublishProcessArg;

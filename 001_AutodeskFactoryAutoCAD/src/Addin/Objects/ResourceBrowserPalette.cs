@@ -11,7 +11,6 @@ using Autodesk.Factory.Core.Events;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Core.Wpf.Browser;
 using Autodesk.Factory.Core.Wpf.Utils;
-using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -5,7 +5,6 @@ using Autodesk.Factory.Models;
 using Autodesk.Factory.AutoCAD.Addin.Views;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.ViewModels;
-using Autodesk.Factory.Core.AS;
 using Autodesk.Factory.AutoCAD.Runtime;
 
 using Autodesk.Factory.Core.Wpf.Utils;

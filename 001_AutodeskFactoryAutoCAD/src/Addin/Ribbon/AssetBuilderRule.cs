@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.Factory.AutoCAD.Base;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using System.Windows;
 

@@ -27,7 +27,6 @@ using Autodesk.Factory.DwgUtils;
 
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using System.Diagnostics;
-using Autodesk.Factory.ApplicationLog.Loggers;
 using System.Windows;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Utilities

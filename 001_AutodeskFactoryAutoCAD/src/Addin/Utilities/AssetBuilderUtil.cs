@@ -16,7 +16,6 @@ using Autodesk.Factory.FactoryApiCurrency.AssetLibrary;
 using Autodesk.Factory.AssetLibrary;
 using Autodesk.Factory.AssetLibrary.Objects.Public;
 using Autodesk.Factory.Common.Dwg;
-using Autodesk.Factory.Common.Utility;
 using Autodesk.Factory.Utils;
 using Autodesk.Factory.AutoCAD.Addin.Ribbon;
 using Autodesk.AutoCAD.Geometry;

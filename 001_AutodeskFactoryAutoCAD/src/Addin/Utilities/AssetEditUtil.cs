@@ -18,13 +18,11 @@ using Autodesk.Factory.Core.AssetPublish.Objects;
 using Autodesk.Factory.Core.AssetService;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.AssetService.Utility;
-using Autodesk.Factory.Core.Data.AssetSchema;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Core.Misc;
 using Autodesk.Factory.Core.Wpf.Dialogs;
 using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.Linq;
-using Autodesk.Factory.Models.Project;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Utilities
 {

@@ -31,12 +31,12 @@ using Autodesk.Factory.Models;
 using Autodesk.Factory.Models.API;
 using Autodesk.Factory.Models.RealDWG.Core;
 using Autodesk.AutoCAD.EditorInput;
-using Interop = Autodesk.AutoCAD.Interop;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.AutoCAD.Editor;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Utilities
 {
+    using Interop = Autodesk.AutoCAD.Interop;
     /// <summary>
     /// Bridges the host-neutral planning core to AutoCAD; document entities passed through it are
     /// AutoCAD Database objects and asset keys are ObjectIds.

@@ -135,7 +135,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Utilities
                 if (!FactoryDWGModel.HasModelsContainer(xrefDb))
                     return;
 
-                FactoryDataModel dataModel = Host.FactoryDataModelHandler.GetFactoryModelFromCADLayout(xrefDb);
+                var dataModel = Host.FactoryDataModelHandler.GetFactoryModelFromCADLayout(xrefDb);
                 DataManagementSystem.SaveFactoryModelForLayout(xrefFile, dataModel, xrefDb.GetUnitType());
             }
             catch { }

@@ -3,7 +3,6 @@ using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
-using Autodesk.Factory.Core.AssetService.Exceptions;
 using Autodesk.Factory.Utils.Wpf.MvvmFoundation;
 
 using Autodesk.AutoCAD.ApplicationServices;
@@ -34,7 +33,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
             BlockDefId = blockDef.ObjectId;
             DictionaryId = blockDef.ExtensionDictionary;
 
-            Core.AssetPublish.Objects.ACADAssetData assetData = null;
+            Factory.Core.AssetPublish.Objects.ACADAssetData assetData = null;
             try
             {
                 assetData = ACADAssetPublishUtils.GetAssetDataFromBlock(blockDef, true);

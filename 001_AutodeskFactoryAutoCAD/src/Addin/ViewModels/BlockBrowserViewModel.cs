@@ -219,7 +219,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
                 return true;
             }
 
-            Core.AssetPublish.Objects.ACADAssetData assetData = null;
+            Factory.Core.AssetPublish.Objects.ACADAssetData assetData = null;
             try
             {
                 assetData = ACADAssetPublishUtils.GetAssetDataFromBlock(blockDef, true);

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.ComponentModel.DataAnnotations;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.Utils.Wpf.MvvmFoundation;

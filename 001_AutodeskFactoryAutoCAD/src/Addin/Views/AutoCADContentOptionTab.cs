@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.Factory.Core.AssetService.Browser.ViewModels;
 using Autodesk.Factory.Core.AssetService.Browser.Views;
-using Autodesk.Factory.Core.Misc.WinAPI;
 using Autodesk.Factory.AutoCAD.Addin.ViewModels;
 using System.Windows.Controls;
 using Autodesk.Factory.Core.Wpf.Utils;

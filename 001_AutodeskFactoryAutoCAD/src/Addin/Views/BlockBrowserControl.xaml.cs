@@ -8,7 +8,7 @@ using Autodesk.Factory.AutoCAD.Addin.ViewModels;
 using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.AutoCAD.DatabaseServices;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Application;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Views
 {

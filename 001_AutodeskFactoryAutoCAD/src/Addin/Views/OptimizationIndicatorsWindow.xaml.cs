@@ -1,9 +1,7 @@
 using System;
 
 using Autodesk.Factory.AutoCAD.Addin.ViewModels;
-using Autodesk.Factory.AutoCAD.AddinUtils.Availability;
 using Autodesk.Factory.AutoCAD.AddinUtils.API.Windows;
-using Autodesk.Factory.AutoCAD.Core.Optimization;
 
 using Autodesk.AutoCAD.EditorInput;
 

@@ -5,7 +5,7 @@ namespace Autodesk.Factory.FactoryHost
     /// <summary>Turns the layout of a CAD drawing into the factory data model; the CAD add-in provides it.</summary>
     public interface IFactoryDataModelUtility
     {
-        FactoryModel GetFactoryModelFromCADLayout(object cadLayout, DomainType domain);
+        FactoryModel GetFactoryModelFromCADLayout(object cadLayout, DomainType domain = DomainType.AutoCAD);
 
         FactoryAssetInstanceModel GetAssetInstanceModel(object assetReference);
 

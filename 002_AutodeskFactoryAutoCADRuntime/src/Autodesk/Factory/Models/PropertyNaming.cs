@@ -26,7 +26,7 @@ namespace Autodesk.Factory.Models
         /// Same check for object ids, where the item is excluded by id equality rather than by an
         /// Id property.
         /// </summary>
-        public static bool HasPropertyValue<TDBObject>(IEnumerable<ObjectId<TDBObject>> items,
+        public static bool HasPropertyValue<TDBObject>(this IEnumerable<ObjectId<TDBObject>> items,
             ObjectId<TDBObject> item,
             Func<ObjectId<TDBObject>, bool> predicate)
             where TDBObject : Autodesk.AutoCAD.DatabaseServices.DBObject
@@ -63,7 +63,7 @@ namespace Autodesk.Factory.Models
         /// Object id form of the numbering loop above, with the same rules for exact comparison and
         /// starting index.
         /// </summary>
-        public static string GetUniqueName<TDBObject>(IEnumerable<ObjectId<TDBObject>> items,
+        public static string GetUniqueName<TDBObject>(this IEnumerable<ObjectId<TDBObject>> items,
             ObjectId<TDBObject> item,
             Func<ObjectId<TDBObject>, string> selector)
             where TDBObject : Autodesk.AutoCAD.DatabaseServices.DBObject

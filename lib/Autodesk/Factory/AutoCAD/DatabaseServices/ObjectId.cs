@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 namespace Autodesk.Factory.AutoCAD.DatabaseServices
 {
     /// <summary>An object id that knows the type of its object, and opens it for a piece of work.</summary>
-    public struct ObjectId<T> : IEquatable<ObjectId<T>> where T : DBObject
+    public struct ObjectId<T> : IEquatable<ObjectId<T>>, IObjectId where T : DBObject
     {
         public ObjectId(ObjectId id) { Id = id; }
 
@@ -37,20 +37,7 @@ namespace Autodesk.Factory.AutoCAD.DatabaseServices
 
         public void ForWrite(Action<T> work) => UseForWrite(work);
 
-        /// <summary>The same, for the object seen as another type (a base or derived class of T).</summary>
-        public TResult Use<TObject, TResult>(Func<TObject, TResult> work) where TObject : DBObject => Open(OpenMode.ForRead, work);
-
-        public TResult UseForWrite<TObject, TResult>(Func<TObject, TResult> work) where TObject : DBObject => Open(OpenMode.ForWrite, work);
-
-        TResult Open<TObject, TResult>(OpenMode mode, Func<TObject, TResult> work) where TObject : DBObject
-        {
-            using (var transaction = Id.Database.TransactionManager.StartTransaction())
-            {
-                var result = work((TObject)transaction.GetObject(Id, mode));
-                transaction.Commit();
-                return result;
-            }
-        }
+        TResult Open<TResult>(OpenMode mode, Func<T, TResult> work) => ObjectIdExtensions.Open(Id, mode, work);
 
         public static implicit operator ObjectId(ObjectId<T> id) => id.Id;
 
@@ -63,5 +50,11 @@ namespace Autodesk.Factory.AutoCAD.DatabaseServices
         public override bool Equals(object obj) => obj is ObjectId<T> id && Equals(id);
 
         public override int GetHashCode() => Id.GetHashCode();
+    }
+
+    /// <summary>An id that knows the type of its object, whatever that type.</summary>
+    public interface IObjectId
+    {
+        ObjectId Id { get; }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Factory.AdSSO;
-using Autodesk.Factory.Core.AssetService.Services;
+using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Events;
 using Unity;
 
@@ -11,7 +11,7 @@ namespace Autodesk.Factory.Core.Main
     /// The services the product's parts share: the container their singletons are registered in and
     /// the messenger that carries named messages between them.
     /// </summary>
-    public static class FactoryCore
+    public static partial class FactoryCore
     {
         public static FactoryContainer UnityContainer { get; } = new FactoryContainer();
 

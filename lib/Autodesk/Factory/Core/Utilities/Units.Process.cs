@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Autodesk.Factory.Core.Utilities
@@ -43,10 +44,31 @@ namespace Autodesk.Factory.Core.Utilities
 
         public static double Convert(Speed speed, SpeedUnit to) => Convert(speed.Value, speed.Unit, to);
 
+        /// <summary>
+        /// A number given as text (in the current culture, or else the invariant one), converted between two units given
+        /// as the texts they are shown with; units of no kind known here leave the number as it is.
+        /// </summary>
+        public static double Convert(string value, string from, string to, double hoursPerDay, bool currentCulture)
+        {
+            var number = double.Parse(value, currentCulture ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture);
+            if (FactoryUnits.CostRateUnitStringCollection.Contains(from)) return Convert(number, from.GetCostRateUnitEnum(), to.GetCostRateUnitEnum(), hoursPerDay);
+            if (FactoryUnits.EnergyConsumptionRateUnitStringCollection.Contains(from)) return Convert(number, from.GetEnergyConsumptionRateUnitEnum(), to.GetEnergyConsumptionRateUnitEnum());
+            if (FactoryUnits.TimeUnitStringCollection.Contains(from)) return Convert(number, from.GetTimeUnitEnum(), to.GetTimeUnitEnum(), hoursPerDay);
+            if (FactoryUnits.SpeedUnitStringCollection.Contains(from)) return Convert(number, from.GetSpeedUnitEnum(), to.GetSpeedUnitEnum());
+            return number;
+        }
+
+        /// <summary>A rate given as text in the current culture.</summary>
+        public static double Convert(string value, CostRateUnit from, CostRateUnit to, double hoursPerDay) =>
+            Convert(double.Parse(value, CultureInfo.CurrentCulture), from, to, hoursPerDay);
+
         public static double ConvertToInternalValue(CostRate rate, double hoursPerDay) => Convert(rate, CostRate.InternalUnit, hoursPerDay);
 
         public static double ConvertToInternalValue(double value, CostRateUnit unit, double hoursPerDay) =>
             Convert(value, unit, CostRate.InternalUnit, hoursPerDay);
+
+        public static double ConvertToInternalValue(double value, EnergyConsumptionRateUnit unit) =>
+            Convert(value, unit, EnergyConsumptionRate.InternalUnit);
 
         public static double ConvertToInternalValue(double value, TimeUnit unit, double hoursPerDay) =>
             Convert(value, unit, Time.InternalUnit, hoursPerDay);

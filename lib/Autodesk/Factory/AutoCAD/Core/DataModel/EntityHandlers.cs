@@ -39,9 +39,10 @@ namespace Autodesk.Factory.AutoCAD.Core.DataModel
             if (!DwgAssetIdentifier.IsAssetInstance(reference))
                 return null;
 
-            DwgAssetIdentifier.GetAssetInstanceInfo(reference.ObjectId, transaction, out _, out _, out _, out _, out _,
+            DwgAssetIdentifier.GetAssetInstanceInfo(reference.ObjectId, transaction, out var assetId, out _, out _, out _, out _,
                 out var instanceProperties, out _, out _, out _);
             var model = new FactoryAssetInstanceModel();
+            model.Recipe.AssetID = assetId;
             if (!string.IsNullOrEmpty(instanceProperties))
                 model.InstanceProperties = SerializableUtil.DeserializeFromString<FactoryAssetInstancePropertyModel>(instanceProperties);
             return model;

@@ -47,7 +47,7 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
                 pivot.M31, pivot.M32, pivot.M33, pivot.M34, pivot.OffsetX, pivot.OffsetY, pivot.OffsetZ, pivot.M44 }.Select(v => v.ToString("R", c)));
             var values = new[]
             {
-                family.Id, assetName, assetTagText, assetTagExtText, assetAssignedId,
+                family.Id.ToString(), assetName, assetTagText, assetTagExtText, assetAssignedId,
                 instanceProperties == null ? null : SerializableUtil.SerializeToString(instanceProperties), parameterValues,
                 string.Join(",", new[] { pivot.OffsetX, pivot.OffsetY, pivot.OffsetZ }.Select(v => v.ToString("R", c))),
                 string.Join(";", box, matrix, hasNonParallelLandingSurface.ToString(c)),

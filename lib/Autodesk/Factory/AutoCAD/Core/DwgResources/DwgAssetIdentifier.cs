@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 
@@ -50,12 +51,12 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
                 return IsAssetInstance(tr.GetObject(id, OpenMode.ForRead));
         }
 
-        /// <summary>The asset (family) id of an asset instance; null for anything else.</summary>
-        public static string GetAssetFamilyById(ObjectId id)
+        /// <summary>The asset (family) id of an asset instance, kept as text in its asset data; Guid.Empty for anything else.</summary>
+        public static Guid GetAssetFamilyById(ObjectId id)
         {
-            if (!IsAssetInstance(id)) return null;
+            if (!IsAssetInstance(id)) return Guid.Empty;
             using (var tr = id.Database.TransactionManager.StartTransaction())
-                return GetAssetDataXrecord(tr.GetObject(id, OpenMode.ForRead), false).Data.AsArray().FirstOrDefault().Value as string;
+                return Guid.TryParse(GetAssetDataXrecord(tr.GetObject(id, OpenMode.ForRead), false).Data.AsArray().FirstOrDefault().Value as string, out var family) ? family : Guid.Empty;
         }
 
         public static void GetAssetInstanceInfo(ObjectId id, Transaction transaction, out string assetId, out string assetName,

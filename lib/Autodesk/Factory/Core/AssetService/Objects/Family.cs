@@ -6,21 +6,23 @@ using Autodesk.Factory.Utils;
 
 namespace Autodesk.Factory.Core.AssetService.Objects
 {
-    /// <summary>A form of an asset family, numbered within it (the number ends the names of its blocks).</summary>
+    /// <summary>A form of an asset family, known by its id (the id ends the names of its blocks).</summary>
     public class Variant
     {
         public string VariantName { get; set; }
-        public int ID { get; set; }
+        public Guid ID { get; set; }
     }
 
     /// <summary>An asset family of the library: its drawing file (holding the blocks of its variants) and its variants.</summary>
     public class Family
     {
-        public string Id { get; set; }
+        public Guid Id { get; set; }
         public string DisplayName { get; set; }
         public string DwgFilePath { get; set; }
         /// <summary>The family's 3D view file (shown in the preview).</summary>
         public string DwfFilePath { get; set; }
+        /// <summary>The family's component file: its 3D model, or an asset chain's style.</summary>
+        public string ComponentFilePath { get; set; }
         /// <summary>Whether the family is an asset chain (segments laid along a path) rather than a single block.</summary>
         public bool IsAssetChain { get; set; }
         public List<Variant> Variants { get; set; } = new List<Variant>();
@@ -51,6 +53,7 @@ namespace Autodesk.Factory.Core.AssetService.Objects
             var family = SerializableUtil.DeserializeFromString<Family>(File.ReadAllText(file));
             family.DwgFilePath = Path.Combine(folder, family.DwgFilePath ?? "");
             family.DwfFilePath = Path.Combine(folder, family.DwfFilePath ?? "");
+            family.ComponentFilePath = Path.Combine(folder, family.ComponentFilePath ?? "");
             return family;
         }
     }

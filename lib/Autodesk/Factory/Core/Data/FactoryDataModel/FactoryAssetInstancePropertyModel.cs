@@ -8,7 +8,7 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     public enum PropertyDataType { Text, Integer, Real, Boolean }
 
     /// <summary>A named property of an asset instance; its result is kept in the invariant culture.</summary>
-    public class Property
+    public partial class Property
     {
         public string InvariantName { get; set; }
         /// <summary>The property's value as entered (an expression, for evaluated properties).</summary>
@@ -52,7 +52,7 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     /// The properties of an asset instance: the results of its descriptor and asset tag (and their extended forms), and its
     /// property groups, among them the user's custom properties.
     /// </summary>
-    public class FactoryAssetInstancePropertyModel
+    public partial class FactoryAssetInstancePropertyModel
     {
         const string CustomGroupName = "Custom";
 

@@ -43,5 +43,14 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     public class FactoryAssetInstanceModel
     {
         public FactoryAssetInstancePropertyModel InstanceProperties { get; set; } = FactoryAssetInstancePropertyModel.Create();
+
+        /// <summary>What the instance is made from: its asset.</summary>
+        public FactoryAssetRecipe Recipe { get; set; } = new FactoryAssetRecipe();
+    }
+
+    /// <summary>The asset an instance is made from, known by its id.</summary>
+    public class FactoryAssetRecipe
+    {
+        public string AssetID { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-using Autodesk.Factory.Core.AssetService.Services;
+using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Utils.Wpf.MvvmFoundation;
 

@@ -16,7 +16,7 @@ namespace Autodesk.Factory.Core.AssetService.Browser.ViewModels
     public class AssetInfoViewModel : AssetBrowserNodeViewModel
     {
         public AssetInfoViewModel(AssetTreeViewModel tree, CategoryViewModel parent, Family family)
-            : base(tree, parent, family.DisplayName ?? family.Id, family.Id)
+            : base(tree, parent, family.DisplayName ?? family.Id.ToString(), family.Id.ToString())
         {
             Family = family;
             MoveAssetCommand = new RelayCommand(() => FactoryCore.Messenger.NotifyColleagues("ExecuteMoveAssetCommand", this, this));

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Autodesk.Factory.Core.AssetService.Services;
+using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Utils.Wpf.MvvmFoundation;
 
 namespace Autodesk.Factory.Core.AssetService.Browser.ViewModels
@@ -67,7 +67,7 @@ namespace Autodesk.Factory.Core.AssetService.Browser.ViewModels
         {
             var library = RootNodes[0];
             library.Children.Clear();
-            foreach (var family in DataService.AssetDataSources.Values.OrderBy(f => f.DisplayName ?? f.Id))
+            foreach (var family in DataService.AssetDataSources.Values.OrderBy(f => f.DisplayName ?? f.Id.ToString()))
                 library.Children.Add(new AssetInfoViewModel(this, library, family));
         }
 

@@ -1,11 +1,11 @@
 using System;
 
-namespace Autodesk.Factory.Core.Images
+namespace Autodesk.Factory.AutoCAD.ViewModels
 {
     /// <summary>The addresses of the product's built-in tree images (resources of this assembly).</summary>
     public static class BuiltInImages
     {
-        const string Folder = "pack://application:,,,/Autodesk.Factory.Lib;component/Images/";
+        const string Folder = "pack://application:,,,/Autodesk.Factory.AutoCAD.Addin;component/Images/";
 
         public static Uri DefaultUri { get; } = new Uri(Folder + "Default.png");
         public static Uri JobUri { get; } = new Uri(Folder + "Job.png");

@@ -5,7 +5,7 @@ using System.Linq;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Main;
 
-namespace Autodesk.Factory.Core.AssetService.Services
+namespace Autodesk.Factory.Core.AssetService.Objects
 {
     /// <summary>Where families are loaded from: none, the user's local folders, or the authoring library.</summary>
     public enum DataSourceType { None, Local, Authoring }
@@ -38,21 +38,21 @@ namespace Autodesk.Factory.Core.AssetService.Services
         public static AssetDataFilter AssetFilter { get; set; }
 
         /// <summary>The families loaded from the library, by id (filled by LoadDataSources).</summary>
-        public IReadOnlyDictionary<string, Family> AssetDataSources { get; private set; } = new Dictionary<string, Family>();
+        public IReadOnlyDictionary<Guid, Family> AssetDataSources { get; private set; } = new Dictionary<Guid, Family>();
 
         /// <summary>The type of the sources loaded last.</summary>
         public DataSourceType DataSourceType { get; private set; }
 
         /// <summary>The family with the id; null when the library has none.</summary>
-        public Family SearchResult(string familyId)
+        public Family SearchResult(Guid familyId)
         {
-            var file = string.IsNullOrEmpty(familyId) ? null : Path.Combine(LibraryFolder, familyId + ".xml");
+            var file = familyId == Guid.Empty ? null : Path.Combine(LibraryFolder, familyId + ".xml");
             if (file == null || !File.Exists(file)) return null;
             return FamilySerializer.Read(file, LibraryFolder);
         }
 
         /// <summary>The family with the id when the library holds it and its files may be written (not read-only); else null.</summary>
-        public Family SearchEditableResultInLibrary(string familyId)
+        public Family SearchEditableResultInLibrary(Guid familyId)
         {
             var family = SearchResult(familyId);
             return family != null && File.Exists(family.DwgFilePath) && !new FileInfo(family.DwgFilePath).IsReadOnly ? family : null;
@@ -69,10 +69,10 @@ namespace Autodesk.Factory.Core.AssetService.Services
         public void LoadDataSources(DataSourceType dataSourceType, bool clearCache, bool notifyBrowsers)
         {
             if (notifyBrowsers) FactoryCore.Messenger.NotifyColleagues("DataSourceBeforeUpdate");
-            var families = clearCache ? new Dictionary<string, Family>() : new Dictionary<string, Family>(AssetDataSources.ToDictionary(p => p.Key, p => p.Value));
+            var families = clearCache ? new Dictionary<Guid, Family>() : new Dictionary<Guid, Family>(AssetDataSources.ToDictionary(p => p.Key, p => p.Value));
             if (Directory.Exists(LibraryFolder))
-                foreach (var file in Directory.GetFiles(LibraryFolder, "*.xml"))
-                    families[Path.GetFileNameWithoutExtension(file)] = FamilySerializer.Read(file, LibraryFolder);
+                foreach (var family in Directory.GetFiles(LibraryFolder, "*.xml").Select(file => FamilySerializer.Read(file, LibraryFolder)))
+                    families[family.Id] = family;
             AssetDataSources = families;
             DataSourceType = dataSourceType;
             if (notifyBrowsers) FactoryCore.Messenger.NotifyColleagues("DataSourceUpdated");

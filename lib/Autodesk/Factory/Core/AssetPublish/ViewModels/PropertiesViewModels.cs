@@ -1,0 +1,21 @@
+using System.Collections.ObjectModel;
+using Autodesk.Factory.Core.Data.AssetService.Objects;
+
+namespace Autodesk.Factory.Core.AssetPublish.ViewModels
+{
+    /// <summary>The project properties page of an asset being published.</summary>
+    public class ProjectPropertiesViewModel
+    {
+    }
+
+    /// <summary>The summary properties page of an asset being published.</summary>
+    public class SummaryPropertiesViewModel
+    {
+    }
+
+    /// <summary>The custom properties page of an asset being published: the properties the user gives the asset (none when new).</summary>
+    public class CustomPropertiesViewModel
+    {
+        public ObservableCollection<CustomProperty> CustomProperties { get; } = new ObservableCollection<CustomProperty>();
+    }
+}
