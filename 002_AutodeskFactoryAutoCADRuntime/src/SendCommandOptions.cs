@@ -57,6 +57,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime
         Ensure = DefaultWithCancel,
         Echo = EchoCommand,
         Silent = None,
+        WithoutEcho = None,
         NoEchoAndFlush = None,
         FlushCharStream = None,
         DoNotHandleErrors = None,

@@ -173,6 +173,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 db.ReadDwgFile(path, FileOpenMode.OpenForReadAndAllShare, true, null);
                 db.ResolveXrefs(useThreadEngine, doNewOnly);
                 m_xrefDatabases[block.ObjectId] = db;
+                db.XrefBlockId = block.ObjectId;
             }
         }
 

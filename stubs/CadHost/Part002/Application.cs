@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         static readonly Dictionary<string, object> s_variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
         {
             ["ROLLOVERTIPS"] = (short)1, ["TOOLTIPS"] = (short)1, ["ORTHOMODE"] = (short)0, ["BLOCKEDITOR"] = (short)0, ["CVPORT"] = (short)2,
-            ["TILEMODE"] = (short)1, ["DYNMODE"] = (short)3,
+            ["TILEMODE"] = (short)1, ["DYNMODE"] = (short)3, ["FILEDIA"] = (short)0,
         };
 
         public static DocumentCollection DocumentManager => ApplicationServices.Application.DocumentManager;

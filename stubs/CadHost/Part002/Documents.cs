@@ -35,7 +35,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             var db = new Database(false, true);
             db.ReadDwgFile(fileName, forReadOnly ? FileOpenMode.OpenForReadAndReadShare : FileOpenMode.OpenForReadAndAllShare, false, password);
-            return Created(new Document(db, Path.GetFullPath(fileName)));
+            return Created(new Document(db, Path.GetFullPath(fileName)) { IsReadOnly = forReadOnly });
         }
 
         Document Created(Document document)

@@ -34,7 +34,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { AssertWriteEnabled(); m_layer = value; }
         }
 
-        /// <summary>The layer record of the entity's layer in its drawing.</summary>
+        /// <summary>The layer record of the entity's layer in its drawing; setting it puts the entity on that layer.</summary>
         public ObjectId LayerId
         {
             get
@@ -42,6 +42,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 AssertReadEnabled();
                 var table = (LayerTable)Database.Find(Database.LayerTableId);
                 return table.Read(() => table.Has(m_layer) ? table[m_layer] : ObjectId.Null);
+            }
+            set
+            {
+                var layer = (LayerTableRecord)value.Database.Find(value);
+                Layer = layer.Read(() => layer.Name);
             }
         }
 

@@ -61,7 +61,8 @@ namespace Autodesk.AutoCAD.EditorInput
     public enum UserInputControls
     {
         Accept3dCoordinates = 0x80, NoZeroResponseAccepted = 0x10, NoNegativeResponseAccepted = 0x20, NullResponseAccepted = 0x8,
-        GovernedByOrthoMode = 0x2000, AcceptMouseUpAsPoint = 0x100, AnyBlankTerminatesInput = 0x200, GovernedByUCSDetect = 0x8000
+        GovernedByOrthoMode = 0x2000, AcceptMouseUpAsPoint = 0x100, AnyBlankTerminatesInput = 0x200, GovernedByUCSDetect = 0x8000,
+        UseBasePointElevation = 0x40
     }
 
     public enum SamplerStatus { OK = 0, NoChange = -6, Cancel = -4 }

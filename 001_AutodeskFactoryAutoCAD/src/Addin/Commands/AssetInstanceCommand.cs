@@ -8,10 +8,7 @@ using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Entities;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
-using Autodesk.Factory.AutoCAD.Select;
 
-using Autodesk.Factory.AutoCAD.Runtime.DatabaseServices;
-using Autodesk.Factory.Common.DataManagement;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Core.AssetService.Objects;
 

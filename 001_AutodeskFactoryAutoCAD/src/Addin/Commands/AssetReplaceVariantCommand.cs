@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
-using Autodesk.Factory.AutoCAD.Addin.Util;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
 
@@ -36,8 +35,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             var context = doc.GetValue<AssetVariantsReplacementContext>(COMMAND_STRING);
             if (context != null)
             {
-                // The returned id of the new block is not used here.
-                var newBlockId = new AssetReplaceVariantRequest(context.ReplacingVariantName,
+                new AssetReplaceVariantRequest(context.ReplacingVariantName,
                                                             context.NewVariantName, 
                                                             context.AssetFamily).Execute(context.OriginalAssetId);
             }

@@ -15,10 +15,7 @@ using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
-using Autodesk.Factory.AutoCAD.Runtime.Enums;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
-using Autodesk.Factory.AutoCAD.Config;
-using Autodesk.Factory.AutoCAD.Core.Extensions;
 using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.Factory.Models;
 using Autodesk.Factory.AutoCAD.Core.Requests;
@@ -32,13 +29,12 @@ using Autodesk.Factory.DataManagement;
 using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.FileManagementSystem.Common;
 using Autodesk.Factory.FactoryHost;
-using Autodesk.Factory.PublicAPI.Extensibility;
-using Autodesk.Factory.FileManagementSystem.Vault.TypeExtension;
 using Autodesk.Factory.Utils;
 using Autodesk.Factory.Core.Misc;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices;
+using FactoryDataModel = Autodesk.Factory.Core.Data.FactoryDataModel;
 
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
@@ -527,7 +523,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             }
             if (DataManagementSystem.CanManageData(fileName))
             {
-                using (var lockDoc = factoryDoc.NativeDocument.LockDocument(AddinCommand.InternalName))
+                using (var lockDoc = factoryDoc.NativeDocument.LockDocument(InternalName))
                 {
                     // The database is written only under the document lock.
                     DataManagementSystem.UpdateDocumentFromDataModel(fileName, factoryDoc.NativeDatabase, true);

@@ -5,9 +5,9 @@ using Autodesk.AutoCAD.Runtime;
 
 using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
-using Autodesk.Factory.AutoCAD.Interop.Utilities;
 
 using Autodesk.Factory.AutoCAD.Runtime;
+using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
 
 using Autodesk.Factory.Core.AssetUpdate.ViewModels;

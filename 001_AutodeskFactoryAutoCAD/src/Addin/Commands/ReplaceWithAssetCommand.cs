@@ -23,26 +23,19 @@ using Autodesk.Factory.Core.Data;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
 using Autodesk.Factory.Core.Data.FactoryDataModel.Entities;
 using Autodesk.Factory.Core.AssetService.Objects;
-using Autodesk.Factory.Core.Collections;
 using Autodesk.Factory.Core.Misc;
-using Autodesk.Factory.Core.UtilitiesBase;
 using Autodesk.Factory.DwgUtils;
 using AcBr = Autodesk.AutoCAD.DatabaseServices.BlockReference;
 using PromptSelectionResult = Autodesk.AutoCAD.EditorInput.PromptSelectionResult;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
-using Autodesk.Factory.Core.Modal;
 using Autodesk.Factory.DataManagement;
 using Autodesk.Factory.FileManagementSystem.Common;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
 using Autodesk.Factory.Core.Data.AssetService.Objects;
-using Autodesk.Factory.Interop.ApplicationRemoting;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
-using Autodesk.Factory.Core.FactoryConfiguration;
-using Autodesk.Factory.Core.Io;
 using Autodesk.Factory.Core.Utilities;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
-using ApplicationManager = Autodesk.Factory.Core.Settings.ApplicationManager;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
 {

@@ -10,7 +10,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
     /// The factory data model of the host's drawings: a drawing's layers and the asset instances of its model space
     /// as a factory model, and back. An asset instance is given as its object id or its block reference.
     /// </summary>
-    public class AutoCADFactoryDataModelUtility : IFactoryDataModelUtility
+    public partial class AutoCADFactoryDataModelUtility : IFactoryDataModelUtility
     {
         private readonly LayerHandler m_layerHandler = new LayerHandler();
         private readonly AssetInstanceHandler m_assetInstanceHandler = new AssetInstanceHandler();

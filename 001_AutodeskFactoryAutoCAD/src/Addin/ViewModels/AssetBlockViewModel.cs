@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
+using Autodesk.Factory.Core.AssetPublish.Objects;
+using Autodesk.Factory.Core.AssetPublish.ViewModels;
 using Autodesk.Factory.Core.AssetService.Objects;
 
 namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
@@ -14,6 +17,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
         /// <summary>The references highlighted for the block chosen last.</summary>
         private static readonly List<ObjectId> s_highlightedIds = new List<ObjectId>();
 
+        /// <summary>The block's asset data; new (as the asset builder makes it) for a block without any.</summary>
+        private readonly ACADAssetData m_assetData;
+
         /// <summary>The block definition, with the destination it was published to last as its asset data keeps it.</summary>
         public AssetBlockViewModel(BlockTableRecord blockDef)
         {
@@ -21,6 +27,17 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
             var assetData = ACADAssetPublishUtils.GetAssetDataFromBlock(blockDef, true);
             LastPublishDestination = assetData?.LastPublishDestination;
             AssetName = string.IsNullOrEmpty(assetData?.Name) ? blockDef.Name : assetData.Name;
+            IsAsset = assetData != null;
+            m_assetData = assetData ?? new ACADAssetData
+            {
+                Name = blockDef.Name,
+                EnableExtrusion = true,
+                ExtrusionHeight = 1.0,
+                Unit = ACADAssetPublishUtils.ConvertACADUnitsToInvUnits(blockDef.Units == UnitsValue.Undefined ? blockDef.Database.Insunits : blockDef.Units)
+            };
+            ExtrusionHeight = m_assetData.ExtrusionHeight.ToString(CultureInfo.CurrentCulture);
+            SummaryPropertiesViewModel = new SummaryPropertiesViewModel();
+            BOMPropertiesViewModel = new BOMPropertiesViewModel(m_assetData.InstanceProperties);
         }
 
         public ObjectId BlockDefId { get; private set; }
@@ -36,6 +53,32 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
 
         /// <summary>The library category to publish to instead of the one chosen for all; null for that one.</summary>
         public string PublishDestinationOverride { get; set; }
+
+        /// <summary>Whether the block is an asset block (it keeps asset data); at first, whether it has asset data.</summary>
+        public bool IsAsset { get; set; }
+
+        /// <summary>The height the block's 2D is extruded to for its 3D, as the user's culture writes it.</summary>
+        public string ExtrusionHeight { get; set; }
+
+        public SummaryPropertiesViewModel SummaryPropertiesViewModel { get; private set; }
+
+        public BOMPropertiesViewModel BOMPropertiesViewModel { get; private set; }
+
+        /// <summary>
+        /// Writes the asset data of an asset block to it: its name, extrusion height (kept when the text is no number) and
+        /// the destination it was published to last. A block that is no asset is left as it is.
+        /// </summary>
+        public void Save()
+        {
+            if (!IsAsset)
+                return;
+
+            m_assetData.Name = AssetName;
+            if (double.TryParse(ExtrusionHeight, NumberStyles.Float, CultureInfo.CurrentCulture, out double height))
+                m_assetData.ExtrusionHeight = height;
+            m_assetData.LastPublishDestination = LastPublishDestination;
+            ACADAssetPublishUtils.SetAssetDataToBlock(BlockDefId, m_assetData);
+        }
 
         /// <summary>Highlights the references of the block definition, after removing the highlight of the one before.</summary>
         public static void HighlightBlock(ObjectId blockDefId)

@@ -15,10 +15,8 @@ using Autodesk.Factory.FactoryHost;
 using System;
 using System.Globalization;
 using System.Windows.Media.Media3D;
-using DocumentExtensions = Autodesk.Factory.AutoCAD.Addin.DocumentExtensions;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.Factory.Core.AssetData.FactoryAssetModel;
 using System.Windows;
 
 namespace Autodesk.Factory.AutoCAD.Runtime.Entities

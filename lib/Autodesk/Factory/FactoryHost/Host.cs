@@ -1,3 +1,4 @@
+using System.Windows.Media.Media3D;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
 
 namespace Autodesk.Factory.FactoryHost
@@ -11,6 +12,15 @@ namespace Autodesk.Factory.FactoryHost
 
         /// <summary>Brings the CAD drawing's layout up to the factory model.</summary>
         void UpdateFromDataModel(object cadLayout, FactoryModel model);
+
+        /// <summary>Adds the property to the asset instance's group of that name (made when missing), in place of one of the same name.</summary>
+        void AddAssetInstanceProperty(object assetReference, string groupName, Property property);
+
+        /// <summary>Copies the asset instances of one layout into another, moved by the transform (its move in the factory model's units).</summary>
+        void CopyAssetInstances(object sourceLayout, object targetLayout, Matrix3D transform);
+
+        /// <summary>Brings the asset data of the layout's instances to the form the factory data model reads.</summary>
+        void EnsureLayoutDocumentFactoryDataModelSchemaIsUpToDate(object cadLayout);
     }
 
     /// <summary>What the CAD program hosting the product provides to it; the add-in sets these when it starts.</summary>

@@ -4,7 +4,7 @@ using Autodesk.Factory.AssetLibrary.Objects.Public;
 namespace Autodesk.Factory.Common.Dwg
 {
     /// <summary>Transforms of the drawing as component locations (an origin and three axes) and back.</summary>
-    public static class MatrixUtil
+    public static partial class MatrixUtil
     {
         public static ComponentLocation ConvertFromMatrix3dToComponentLocation(Matrix3d matrix)
         {

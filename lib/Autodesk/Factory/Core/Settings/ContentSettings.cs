@@ -26,7 +26,7 @@ namespace Autodesk.Factory.Core.Settings
     /// The settings of the asset content: the Inventor project its libraries are resolved with (the active drawing's) and the
     /// blocks batch publishing leaves out. The current settings are kept in the user's folder (SettingsManager saves them).
     /// </summary>
-    public class ContentSettings
+    public partial class ContentSettings
     {
         static ContentSettings s_current;
 

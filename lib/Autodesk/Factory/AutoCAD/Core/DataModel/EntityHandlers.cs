@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
@@ -39,12 +42,21 @@ namespace Autodesk.Factory.AutoCAD.Core.DataModel
             if (!DwgAssetIdentifier.IsAssetInstance(reference))
                 return null;
 
-            DwgAssetIdentifier.GetAssetInstanceInfo(reference.ObjectId, transaction, out var assetId, out _, out _, out _, out _,
-                out var instanceProperties, out _, out _, out _);
-            var model = new FactoryAssetInstanceModel();
+            DwgAssetIdentifier.GetAssetInstanceInfo(reference.ObjectId, transaction, out var assetId, out _, out _, out _, out var assignedId,
+                out var instanceProperties, out var parameterValues, out _, out _);
+            var position = reference.Position;
+            var model = new FactoryAssetInstanceModel
+            {
+                NativeObject = reference.ObjectId,
+                EntityId = assignedId,
+                Position = string.Join(",", new[] { position.X, position.Y, position.Z }.Select(v => v.ToString("R", CultureInfo.InvariantCulture))),
+            };
             model.Recipe.AssetID = assetId;
             if (!string.IsNullOrEmpty(instanceProperties))
                 model.InstanceProperties = SerializableUtil.DeserializeFromString<FactoryAssetInstancePropertyModel>(instanceProperties);
+            // The key parameter values are kept as the XML of their list.
+            if (!string.IsNullOrEmpty(parameterValues))
+                model.KeyParameterList = SerializableUtil.DeserializeFromString<List<AssetKeyParameter>>(parameterValues);
             return model;
         }
     }

@@ -7,14 +7,14 @@ using Autodesk.Factory.Utils;
 namespace Autodesk.Factory.Core.AssetService.Objects
 {
     /// <summary>A form of an asset family, known by its id (the id ends the names of its blocks).</summary>
-    public class Variant
+    public partial class Variant
     {
         public string VariantName { get; set; }
         public Guid ID { get; set; }
     }
 
     /// <summary>An asset family of the library: its drawing file (holding the blocks of its variants) and its variants.</summary>
-    public class Family
+    public partial class Family
     {
         public Guid Id { get; set; }
         public string DisplayName { get; set; }

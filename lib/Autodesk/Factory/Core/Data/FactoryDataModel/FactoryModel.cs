@@ -3,8 +3,11 @@ using Autodesk.Factory.Core.Data.AssetService.Objects;
 
 namespace Autodesk.Factory.Core.Data.FactoryDataModel
 {
-    /// <summary>The CAD domain a factory model is taken from.</summary>
-    public enum DomainType { AutoCAD }
+    /// <summary>
+    /// The domain a factory model is taken from: the CAD program's, the active (current) drawing's, its layout or its process
+    /// layout. A drawing's model holds its layout domain whichever is asked for.
+    /// </summary>
+    public enum DomainType { AutoCAD, Active, Current, Layout, ProcessLayout }
 
     /// <summary>A factory layout as data, apart from any drawing: its layout domain with the asset instances placed in it.</summary>
     public class FactoryModel
@@ -40,7 +43,7 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     }
 
     /// <summary>An asset placed in a layout, with its instance properties.</summary>
-    public class FactoryAssetInstanceModel
+    public partial class FactoryAssetInstanceModel
     {
         public FactoryAssetInstancePropertyModel InstanceProperties { get; set; } = FactoryAssetInstancePropertyModel.Create();
 
@@ -49,7 +52,7 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
     }
 
     /// <summary>The asset an instance is made from, known by its id.</summary>
-    public class FactoryAssetRecipe
+    public partial class FactoryAssetRecipe
     {
         public string AssetID { get; set; }
     }

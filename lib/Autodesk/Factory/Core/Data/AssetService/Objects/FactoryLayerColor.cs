@@ -18,8 +18,10 @@ namespace Autodesk.Factory.Core.Data.AssetService.Objects
         public string Name { get; set; }
         public string Value { get; set; }
         public PropertyDataType DataType { get; set; }
+        /// <summary>The category the property is shown under; none when null.</summary>
+        public string Category { get; set; }
 
         /// <summary>The property as an asset instance keeps it.</summary>
-        public Property ConvertToProperty() => new Property { InvariantName = Name, Value = Value, ExpressionResult = Value, DataType = DataType };
+        public Property ConvertToProperty() => new Property { InvariantName = Name, Value = Value, ExpressionResult = Value, DataType = DataType, Category = Category };
     }
 }
