@@ -13,10 +13,12 @@ namespace Autodesk.Factory.AutoCAD.Core.DwgResources
     {
         public const string AssetDataKey = "FACT_ASSET_DATA";
 
-        /// <summary>The object's asset data record, opened as the object is; null when it has none and none is to be made.</summary>
+        /// <summary>The object's asset data record, opened as the object is (for write when it is to be made if missing: the
+        /// object is then opened for write); null when it has none and none is to be made.</summary>
         public static Xrecord GetAssetDataXrecord(DBObject dbObject, bool createIfMissing)
         {
             var tr = dbObject.Database.TransactionManager.TopTransaction;
+            if (createIfMissing && !dbObject.IsWriteEnabled) dbObject.UpgradeOpen();
             var mode = dbObject.IsWriteEnabled ? OpenMode.ForWrite : OpenMode.ForRead;
             if (dbObject.ExtensionDictionary.IsNull)
             {

@@ -1,0 +1,220 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.Factory.AutoCAD.Addin;
+using Autodesk.Factory.AutoCAD.Addin.Commands;
+using Autodesk.Factory.AutoCAD.Addin.Objects;
+using Autodesk.Factory.AutoCAD.Addin.Properties;
+using Autodesk.Factory.AutoCAD.Core.DwgResources;
+using Autodesk.Factory.AutoCAD.Runtime;
+using Autodesk.Factory.AutoCAD.Runtime.Entities;
+using Autodesk.Factory.AutoCAD.Runtime.Objects;
+using Autodesk.Factory.Core.AssetBrowser.Properties;
+using Autodesk.Factory.Core.AssetService.Objects;
+using Autodesk.Factory.Core.Main;
+using Autodesk.Factory.DwgUtils;
+using Autodesk.Factory.Utils;
+using CadHost;
+using Xunit;
+using static Drawing;
+
+namespace Tests.Part001
+{
+    /// <summary>Placing assets and the commands on placed ones (part 001's step 2), begun behind the licence check.</summary>
+    public class PlacingTests
+    {
+        /// <summary>The command's own OnExecute: a factory command's on the drawing's factory document (its base's, which
+        /// hides the optimization indicators, names a WPF window and can't run under Mono).</summary>
+        static void Run(AddinCommand command, object document) =>
+            command.GetType().GetMethod("OnExecute", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { document.GetType() }, null)
+                .Invoke(command, new[] { document });
+
+        static string Output(Action work)
+        {
+            var output = new StringWriter();
+            var before = Console.Out;
+            Console.SetOut(output);
+            try { work(); }
+            finally { Console.SetOut(before); }
+            return output.ToString();
+        }
+
+        static void InNewDrawing(Action<Document> work)
+        {
+            var doc = Application.DocumentManager.Add(null);
+            try { work(doc); }
+            finally { doc.CloseAndDiscard(); }
+        }
+
+        /// <summary>A family "Press" of the asset library (a folder of its own, the user's put back afterwards) whose drawing holds a block per variant.</summary>
+        static void WithLibraryFamily(Action<Family> work, params string[] variantNames)
+        {
+            var service = FactoryCore.AssetDataService;
+            var userFolder = service.LibraryFolder;
+            service.LibraryFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            try
+            {
+                var family = new Family { Id = Guid.NewGuid(), DisplayName = "Press", DwgFilePath = "Press.dwg",
+                    Variants = variantNames.Select(name => new Variant { VariantName = name, ID = Guid.NewGuid() }).ToList() };
+                var drawing = new Database(true, true);
+                foreach (var variant in family.Variants)
+                    Block(drawing, "Press_" + variant.ID, new DBPoint(new Point3d(2, 1, 0)));
+                drawing.SaveAs(Path.Combine(service.LibraryFolder, "Press.dwg"), DwgVersion.Current);
+                File.WriteAllText(Path.Combine(service.LibraryFolder, family.Id + ".xml"), SerializableUtil.SerializeToString(family));
+                work(service.SearchResult(family.Id));
+            }
+            finally
+            {
+                Directory.Delete(service.LibraryFolder, true);
+                service.LibraryFolder = userFolder;
+            }
+        }
+
+        static ObjectId Block(Database db, string name, params Entity[] entities)
+        {
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var block = new BlockTableRecord { Name = name };
+                ((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite)).Add(block);
+                tr.AddNewlyCreatedDBObject(block, true);
+                foreach (var entity in entities) block.AppendEntity(entity);
+                tr.Commit();
+                return block.ObjectId;
+            }
+        }
+
+        /// <summary>A reference of the block carrying the asset data values (family id, name, tag, tag ext, assigned id, properties, key parameters).</summary>
+        static ObjectId Asset(Database db, ObjectId block, params string[] assetData)
+        {
+            ObjectId id;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                id = AssetUtils.AddBlockReference(db, new BlockReference(Point3d.Origin, block), tr);
+                DwgAssetIdentifier.GetAssetDataXrecord(tr.GetObject(id, OpenMode.ForWrite), true).Data =
+                    new ResultBuffer(assetData.Select(v => new TypedValue(1, v)).ToArray());
+                tr.Commit();
+            }
+            return id;
+        }
+
+        static int ModelSpaceCount(Database db)
+        {
+            using (var tr = db.TransactionManager.StartTransaction())
+                return ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead)).Cast<ObjectId>().Count();
+        }
+
+        [Fact]
+        public void TheBlockOfTheChosenVariantOfALibraryFamilyComesIntoTheDrawing()
+        {
+            WithLibraryFamily(family => InNewDrawing(doc =>
+            {
+                var asset = new AssetInstance(doc, family.DwgFilePath) { AssetContext = new AssetInstanceContext { AssetFamily = family, ActiveAssetVariant = "Large" } };
+                var block = asset.GetAssetBlockId();
+                using (var tr = doc.Database.TransactionManager.StartTransaction())
+                    Assert.Equal("Press_" + family.Variants[1].ID, ((BlockTableRecord)tr.GetObject(block, OpenMode.ForRead)).Name);
+            }), "Small", "Large");
+        }
+
+        [Fact]
+        public void PlacingAddsNothingWithoutAPickedAssetOrForAFamilyWhoseDrawingIsMissing()
+        {
+            InNewDrawing(doc =>
+            {
+                var command = new AssetInstanceCommand();
+                var factoryDoc = FactoryDocument.Add(doc);
+                Run(command, factoryDoc);
+                doc.SetValue<object>("FACT_AssetContext", new AssetVariantContext(
+                    new Family { Id = Guid.NewGuid(), DwgFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg") }, null));
+                Assert.Contains(BrowserResources.AssetMissingMessage_Caption, Output(() => Run(command, factoryDoc)));
+                Assert.Equal(0, ModelSpaceCount(doc.Database));
+            });
+        }
+
+        static ObjectId[] SelectedAfter(AddinCommand command, FactoryDocument doc, params ObjectId[] picked)
+        {
+            doc.NativeDocument.Editor.SetImpliedSelection(picked);
+            Run(command, doc);
+            var selection = doc.NativeDocument.Editor.SelectImplied();
+            return selection.Status == PromptStatus.OK ? selection.Value.GetObjectIds() : new ObjectId[0];
+        }
+
+        [Fact]
+        public void SelectingTheSameAssetNeedsExactlyOnePickedAssetInstance()
+        {
+            InNewDrawing(doc =>
+            {
+                var factoryDoc = FactoryDocument.Add(doc);
+                var db = doc.Database;
+                var block = Block(db, "Press", new DBPoint(Point3d.Origin));
+                var family = Guid.NewGuid().ToString();
+                var first = Asset(db, block, family, "Press");
+                var second = Asset(db, block, family, "Press");
+                Asset(db, block, family, "Press");
+                var plain = Append(db, new BlockReference(Point3d.Origin, block));
+
+                Assert.Empty(SelectedAfter(new SelectSameAssetCommand(), factoryDoc));
+                Assert.Equal(new[] { first, second }, SelectedAfter(new SelectSameAssetCommand(), factoryDoc, first, second));
+                Assert.Equal(new[] { plain }, SelectedAfter(new SelectSameAssetCommand(), factoryDoc, plain));
+            });
+        }
+
+        [Fact]
+        public void TheVariantChosenInTheBlockReferenceMenuIsStoredWhereTheReplacementCommandReadsItAndTheCommandIsSent()
+        {
+            WithLibraryFamily(family => InNewDrawing(doc =>
+            {
+                var small = family.Variants[0];
+                var asset = Asset(doc.Database, Block(doc.Database, "Press_" + small.ID, new DBPoint(Point3d.Origin)), family.Id.ToString(), "Press");
+                Run(new AssetReplaceVariantCommand(), doc);
+
+                FactoryBlockReferenceContextMenu.Attach();
+                var menu = UserInterface.ObjectContextMenus.Single(m => m.Class == RXObject.GetClass(typeof(BlockReference))).Menu;
+                try
+                {
+                    doc.Editor.SetImpliedSelection(new[] { asset });
+                    menu.OpenMenu();
+                    var variants = menu.MenuItems.Single().MenuItems.Single(i => i.Text == Resources.Asset_Variant_Context_Menu_Title).MenuItems;
+                    Assert.Equal(new[] { ("Small", true), ("Large", false) }, variants.Select(i => (i.Text, i.Checked)));
+                    variants[0].PerformClick();
+                    Assert.False(CommandLine.HasQueued);
+
+                    variants[1].PerformClick();
+                    var context = doc.GetValue<AssetVariantsReplacementContext>(AssetReplaceVariantCommand.COMMAND_STRING);
+                    Assert.Equal(("Press_" + small.ID, "Large", asset, family.Id),
+                        (context.ReplacingVariantName, context.NewVariantName, (ObjectId)context.OriginalAssetId, context.AssetFamily.Id));
+                    var sent = new List<string>();
+                    while (CommandLine.HasQueued) sent.Add(CommandLine.Prompt(""));
+                    Assert.Contains("_" + AssetReplaceVariantCommand.COMMAND_STRING, sent);
+                }
+                finally { FactoryBlockReferenceContextMenu.Detach(); }
+            }), "Small", "Large");
+        }
+
+        [Fact]
+        public void EditBlockRunsOnlyInTheAssetBuilderWhereItFinishesItBeforeOpeningTheBlockEditor()
+        {
+            InNewDrawing(doc =>
+            {
+                var factoryDoc = FactoryDocument.Add(doc);
+                var command = new EditBlockCommand();
+                Assert.Contains(Resources.WarningMsg_WhenExecuteABCommandOutOfAB, Output(command.ACADEntryPoint));
+
+                factoryDoc.NewAssetBuilderContext();
+                var context = factoryDoc.AssetBuilderContext;
+                context.SelectedBlockID = Block(doc.Database, "Press", new DBPoint(Point3d.Origin));
+                context.NeedCloseDocument = true;
+                // Neither command is registered here (the finish is step 3's, the block editor the host's): the host names each.
+                var output = Output(() => Run(command, factoryDoc)).ToUpperInvariant();
+                Assert.InRange(output.IndexOf("FACT_FINISHASSETBUILDER"), 0, output.IndexOf("BEDIT") - 1);
+                Assert.Equal((false, true), (context.NeedCloseDocument, context.EnterBlockEditorThroughAssetBuilder));
+            });
+        }
+    }
+}
