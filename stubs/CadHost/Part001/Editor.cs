@@ -27,7 +27,8 @@ namespace Autodesk.AutoCAD.EditorInput
     }
 
     /// <summary>Which objects a selection takes: the stand-in filters by object type (code 0, names separated by commas,
-    /// matched against the class's DXF name).</summary>
+    /// matched against the class's DXF name); all of them must match, or any of those grouped by "&lt;OR" ... "OR&gt;"
+    /// (code -4; "&lt;AND" ... "AND&gt;" groups likewise).</summary>
     public partial class SelectionFilter
     {
         readonly TypedValue[] m_values;
@@ -36,8 +37,34 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public TypedValue[] GetFilter() => (TypedValue[])m_values.Clone();
 
-        internal bool Allows(DBObject obj) => m_values.Where(v => v.TypeCode == (int)DxfCode.Start).All(v =>
-            ((string)v.Value).Split(',').Any(name => string.Equals(name.Trim(), Runtime.RXObject.GetClass(obj.GetType()).DxfName, StringComparison.OrdinalIgnoreCase)));
+        internal bool Allows(DBObject obj)
+        {
+            int i = 0;
+            return Allows(obj, ref i, true);
+        }
+
+        /// <summary>The group from i on (to its closing operator, where i is left): all of its tests, or any.</summary>
+        bool Allows(DBObject obj, ref int i, bool all)
+        {
+            bool allowed = all;
+            for (; i < m_values.Length; i++)
+            {
+                var v = m_values[i];
+                bool test;
+                if (v.TypeCode == (int)DxfCode.Operator)
+                {
+                    var op = ((string)v.Value).Trim();
+                    if (!op.StartsWith("<")) return allowed;
+                    i++;
+                    test = Allows(obj, ref i, !op.Equals("<OR", StringComparison.OrdinalIgnoreCase));
+                }
+                else if (v.TypeCode == (int)DxfCode.Start)
+                    test = ((string)v.Value).Split(',').Any(name => string.Equals(name.Trim(), Runtime.RXObject.GetClass(obj.GetType()).DxfName, StringComparison.OrdinalIgnoreCase));
+                else continue;
+                allowed = all ? allowed && test : allowed || test;
+            }
+            return allowed;
+        }
     }
 
     public sealed partial class Editor

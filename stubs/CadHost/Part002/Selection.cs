@@ -113,24 +113,30 @@ namespace Autodesk.AutoCAD.EditorInput
             return ids.Length > 0 ? new PromptSelectionResult(PromptStatus.OK, SelectionSet.FromObjectIds(ids)) : new PromptSelectionResult(PromptStatus.Error, null);
         }
 
-        /// <summary>Each line names entities by handle (hexadecimal, separated by spaces or commas); those the filter (if any)
-        /// allows join the selection unless a SelectionAdded handler takes them out. Enter ends it: an empty selection is an error.</summary>
+        /// <summary>Each line names entities by handle (hexadecimal, separated by spaces or commas) or is a keyword of the
+        /// options; the entities the options and the filter (if any) accept join the selection unless a SelectionAdded
+        /// handler takes them out. Enter ends it, and so does the first line that selects anything where the options ask
+        /// for a single selection: an empty selection is an error.</summary>
         public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
         {
             var selected = new List<ObjectId>();
             for (string line; (line = CommandLine.Prompt(options.Message)) != null;)
             {
-                if (line.Trim().Length == 0)
+                if (line.Trim().Length > 0)
                 {
-                    var set = SelectionSet.FromObjectIds(selected.ToArray());
-                    RaisePromptForSelectionEnding(set);
-                    return set.Count > 0 ? new PromptSelectionResult(PromptStatus.OK, set) : new PromptSelectionResult(PromptStatus.Error, null);
+                    if (options.TakeKeyword(line)) continue;
+                    var found = line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Entity)
+                        .Where(id => !id.IsNull && (options.AllowDuplicates || !selected.Contains(id)) && options.Accepts((Entity)Document.Database.Find(id))
+                                     && (filter == null || filter.Allows(Document.Database.Find(id)))).ToArray();
+                    var e = new SelectionAddedEventArgs(SelectionSet.FromObjectIds(found), SelectionFlags.Normal);
+                    SelectionAdded?.Invoke(this, e);
+                    selected.AddRange(found.Where((id, i) => !e.Removed.Contains(i)));
+                    WriteMessage($"{found.Length} found\n");
+                    if (!options.SingleOnly || selected.Count == 0) continue;
                 }
-                var found = line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Entity).Where(id => !id.IsNull && !selected.Contains(id) && (filter == null || filter.Allows(Document.Database.Find(id)))).ToArray();
-                var e = new SelectionAddedEventArgs(SelectionSet.FromObjectIds(found), SelectionFlags.Normal);
-                SelectionAdded?.Invoke(this, e);
-                selected.AddRange(found.Where((id, i) => !e.Removed.Contains(i)));
-                WriteMessage($"{found.Length} found\n");
+                var set = SelectionSet.FromObjectIds(selected.ToArray());
+                RaisePromptForSelectionEnding(set);
+                return set.Count > 0 ? new PromptSelectionResult(PromptStatus.OK, set) : new PromptSelectionResult(PromptStatus.Error, null);
             }
             return new PromptSelectionResult(PromptStatus.Cancel, null);
         }

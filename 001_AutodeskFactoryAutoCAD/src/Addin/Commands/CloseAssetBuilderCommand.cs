@@ -30,7 +30,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 		[CommandMethod("FACT", COMMAND_STRING, null, CommandFlags.Modal)]
 		public override void ACADEntryPoint()
 		{
-			if (Autodesk.Factory.AutoCAD.Addin.Commands.AddinCommand.IsExecuteCommandsInsideAB())
+			if (Autodesk.Factory.AutoCAD.Addin.AddinCommand.IsExecuteCommandsInsideAB())
 			{
 				Execute();
 			}

@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
-using Autodesk.Factory.AutoCAD.Addin.Util;
 using Autodesk.Factory.AutoCAD.Core.Utilities;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
 namespace Autodesk.Factory.AutoCAD.Addin.Commands

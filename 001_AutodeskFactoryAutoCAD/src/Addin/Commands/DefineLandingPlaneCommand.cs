@@ -29,7 +29,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 		[CommandMethod("FACT", COMMAND_STRING, null, CommandFlags.Redraw)]
 		public override void ACADEntryPoint()
 		{
-			if (Autodesk.Factory.AutoCAD.Addin.Commands.AddinCommand.IsExecuteCommandsInsideAB())
+			if (Autodesk.Factory.AutoCAD.Addin.AddinCommand.IsExecuteCommandsInsideAB())
 			{
 				Execute();
 			}
@@ -297,7 +297,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 				y = x.CrossProduct(z);
 			}
 
-			var bottomCenter = FactDocument.AssetBuilderContext.SelectedBlockExtents.GetExtentsBottomCenter();
+			var bottomCenter = AssetBuilderUtil.GetExtentsBottomCenter(FactDocument.AssetBuilderContext.SelectedBlockExtents);
 			// Maps the block's bottom-center frame onto the plane's center frame, so the model's
 			// base sits on the picked surface.
 			var matrix = Matrix3d.AlignCoordinateSystem(centerPt, x.GetNormal(), y.GetNormal(), z.GetNormal(), bottomCenter, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis);

@@ -9,16 +9,11 @@ using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.Core.Misc;
 using System.Windows;
-using Autodesk.Factory.AutoCAD.Addin.FactoryApi;
-using Autodesk.Factory.Core.Log;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
 using Autodesk.Factory.AutoCAD.Runtime;
-using Autodesk.Factory.DataObject.Asset;
-using Microsoft.Practices.Unity;
-using Autodesk.Factory.Core.Data.Services;
 
 [assembly: CommandClass(typeof(Autodesk.Factory.AutoCAD.Addin.Commands.EnterAssetBuilderCommand))]
 
@@ -77,7 +72,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 				if (!IsEditAsset)
 					blockBrowser.Show(doc.NativeDocument);
 				else
-					blockBrowser.Hide(isClosing: false);
+					blockBrowser.Hide(temporary: false);
 			}
 			ObjectId id = ObjectId.Null;
 			ObjectId dictId = ObjectId.Null;
@@ -199,7 +194,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
 			AssetBuilderEnvironmentHelper.ActiveAssetBuilderTab();
 			// Records the entry, matched by the leave call in the finish command.
-			doc.SaveEnterLeaveAB(enter: true);
+			AssetBuilderUtil.SaveEnterLeaveAB(doc, bEnter: true);
 		}
 
 		public bool IsEditAsset { get; set; }
@@ -241,7 +236,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 				}
 				var br = (BlockReference)trans.GetObject(id, OpenMode.ForWrite);
 				var btr = (BlockTableRecord)trans.GetObject(br.BlockTableRecord, OpenMode.ForRead);
-				if (btr.BlockCanBePublished())
+				if (AssetBuilderUtil.BlockCanBePublished(btr))
 					return btr;
 				bUnqualifiedBlockSelectedinGraphics = true;
 			}

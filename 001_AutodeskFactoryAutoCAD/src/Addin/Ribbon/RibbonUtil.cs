@@ -158,7 +158,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
                 Text = text,
                 ShowText = true,
                 ToolTip = new RibbonToolTip { Title = text, Content = toolTip },
-                CommandHandler = new SendCommandHandler(),
+                CommandHandler = new SendStringToExecuteCommandHandler(),
                 CommandParameter = "_" + command + " ",
             };
         }
@@ -180,28 +180,6 @@ namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
         {
             if (ComponentManager.Ribbon?.FindItem(id, false, true) is RibbonToggleButton button && button.IsChecked != isChecked)
                 button.IsChecked = isChecked;
-        }
-
-        /// <summary>Runs a button's command parameter as a command line in the active drawing.</summary>
-        private sealed class SendCommandHandler : ICommand
-        {
-            public event EventHandler CanExecuteChanged
-            {
-                add { }
-                remove { }
-            }
-
-            public bool CanExecute(object parameter)
-            {
-                return true;
-            }
-
-            public void Execute(object parameter)
-            {
-                var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                if (doc != null && parameter is RibbonItem item && item.CommandParameter is string command)
-                    doc.SendStringToExecute(command, true, false, true);
-            }
         }
     }
 }
