@@ -210,7 +210,8 @@ namespace Tests.Part001
                 var context = factoryDoc.AssetBuilderContext;
                 context.SelectedBlockID = Block(doc.Database, "Press", new DBPoint(Point3d.Origin));
                 context.NeedCloseDocument = true;
-                // Neither command is registered here (the finish is step 3's, the block editor the host's): the host names each.
+                // Each command run is named in the output: by the host when it doesn't know it, else as it starts.
+                doc.CommandWillStart += (sender, e) => Console.Write(e.GlobalCommandName);
                 var output = Output(() => Run(command, factoryDoc)).ToUpperInvariant();
                 Assert.InRange(output.IndexOf("FACT_FINISHASSETBUILDER"), 0, output.IndexOf("BEDIT") - 1);
                 Assert.Equal((false, true), (context.NeedCloseDocument, context.EnterBlockEditorThroughAssetBuilder));
