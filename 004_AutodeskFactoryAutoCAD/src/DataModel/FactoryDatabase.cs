@@ -81,7 +81,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Solvers
         /// <summary>Forgets the flows found, until the next analysis.</summary>
         public void Initialize() => m_flows.Clear();
 
-        public void Analyze()
+        public OptimizationResult Analyze()
         {
             m_flows.Clear();
             using (var tr = m_database.NativeDatabase.TransactionManager.StartTransaction())
@@ -104,6 +104,7 @@ namespace Autodesk.Factory.AutoCAD.Core.Solvers
                 m_largestFlow = Math.Max(m_largestFlow, m_flows.Values.Max());
             CalculateStationData();
             HaveEverDoneAnalyze = true;
+            return CalculateResult();
         }
 
         /// <summary>
