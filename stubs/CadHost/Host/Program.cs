@@ -5,9 +5,10 @@ namespace CadHost
 {
     public static class Program
     {
-        /// <summary>Loads the plug-ins named, then runs commands (those queued, then standard input's) until the input ends.</summary>
+        /// <summary>Started as the console (/i, /s), runs the script on the drawing; else loads the plug-ins named, then runs commands (those queued, then standard input's) until the input ends.</summary>
         public static int Main(string[] args)
         {
+            if (ScriptConsole.IsConsole(args)) return ScriptConsole.Run(args);
             CommandLine.Input = Console.In;
             foreach (var path in args) Host.Load(path);
             for (string line; (line = Host.NextCommand()) != null;)

@@ -34,7 +34,7 @@ namespace Autodesk.Windows
     /// <summary>Told of what happens in the shown dialog; true keeps a clicked dialog open.</summary>
     public delegate bool TaskDialogCallback(ActiveTaskDialog dialog, TaskDialogCallbackArgs e, object sender);
 
-    public class TaskDialog
+    public partial class TaskDialog
     {
         public string WindowTitle { get; set; }
         public string MainInstruction { get; set; }

@@ -18,7 +18,6 @@ using Autodesk.Factory.Core.AssetPublish.ViewModels;
 using Autodesk.Factory.Core.AssetPublish.Views;
 
 using Autodesk.Factory.Web.Storage.IO;
-using Autodesk.Factory.Runtime;
 using System.Windows.Interop;
 
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
@@ -108,7 +107,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                     cancelPublish = true;
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
             }
             finally
@@ -121,7 +120,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                     vm.Dispose();
                     CloseProgressDialog();
                 }
-                catch (Exception)
+                catch (System.Exception)
                 {
                     // Ignore any dispose errors caused by cancelation.
                 }

@@ -27,6 +27,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
     using System.Windows.Interop;
     using System.Windows.Threading;
     using FactoryResources = AutoCAD.Addin.Properties.Resources;
+    using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
     #endregion
 
@@ -151,7 +152,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                             // component directory. For example, C:\Lib\Pumps\P1 gives
                             // C:\Lib\Pumps.
                             pubViewModel.PublishDestinationViewModel.TargetCategoryPath = Path.GetDirectoryName(orgAsset.ComponentDirectoryPath);
-                            pubViewModel.PublishDestinationViewModel.PublishTarget = Core.AssetPublish.Objects.PublishTargetType.None;
+                            pubViewModel.PublishDestinationViewModel.PublishTarget = Autodesk.Factory.Core.AssetPublish.Objects.PublishTargetType.None;
                         }
 
                         // Retrieve the asset again in case the show/hide asset url property has been updated by PublishAssetViewModel.Prepare()

@@ -20,14 +20,19 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
         /// <summary>The block's asset data; new (as the asset builder makes it) for a block without any.</summary>
         private readonly ACADAssetData m_assetData;
 
+        /// <summary>Whether the block had asset data when it was read (or saved last).</summary>
+        private bool m_wasAsset;
+
         /// <summary>The block definition, with the destination it was published to last as its asset data keeps it.</summary>
         public AssetBlockViewModel(BlockTableRecord blockDef)
         {
             BlockDefId = blockDef.ObjectId;
+            BlockName = blockDef.Name;
             var assetData = ACADAssetPublishUtils.GetAssetDataFromBlock(blockDef, true);
             LastPublishDestination = assetData?.LastPublishDestination;
             AssetName = string.IsNullOrEmpty(assetData?.Name) ? blockDef.Name : assetData.Name;
-            IsAsset = assetData != null;
+            IsAsset = m_wasAsset = assetData != null;
+            IsPublish = true;
             m_assetData = assetData ?? new ACADAssetData
             {
                 Name = blockDef.Name,
@@ -41,6 +46,17 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
         }
 
         public ObjectId BlockDefId { get; private set; }
+
+        /// <summary>The block definition's name.</summary>
+        public string BlockName { get; private set; }
+
+        /// <summary>Whether the block is to be published (chosen in the publish dialog).</summary>
+        public bool IsPublish { get; set; }
+
+        /// <summary>Whether the asset data shown differs from the block's: its asset flag, name or extrusion height.</summary>
+        public bool IsModified =>
+            IsAsset != m_wasAsset || AssetName != (string.IsNullOrEmpty(m_assetData.Name) ? BlockName : m_assetData.Name)
+            || ExtrusionHeight != m_assetData.ExtrusionHeight.ToString(CultureInfo.CurrentCulture);
 
         /// <summary>Where the block was published to last; null or empty while it was never published.</summary>
         public string LastPublishDestination { get; set; }
@@ -78,6 +94,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
                 m_assetData.ExtrusionHeight = height;
             m_assetData.LastPublishDestination = LastPublishDestination;
             ACADAssetPublishUtils.SetAssetDataToBlock(BlockDefId, m_assetData);
+            m_wasAsset = true;
         }
 
         /// <summary>Highlights the references of the block definition, after removing the highlight of the one before.</summary>

@@ -4,8 +4,11 @@ using Autodesk.Factory.Web.Storage.CaaS;
 
 namespace Autodesk.Factory.Core.AssetPublish.Objects
 {
-    /// <summary>Where an asset is published to: a library, the gallery or the user's favourites.</summary>
-    public enum PublishTargetType { Library, Gallery, Favorites }
+    /// <summary>
+    /// Where an asset is published to: a library, the gallery, the user's favourites, a folder of the user's own (the
+    /// asset's folder holding its family as Family.xml), the online library (the publishing service), or nowhere chosen yet.
+    /// </summary>
+    public enum PublishTargetType { Library, Gallery, Favorites, LocalFileSystem, CLOUD, None }
 
     /// <summary>A 3D asset built from a block for publishing: the folder it was built in (its family's .xml and files) and the properties its instances get.</summary>
     public class Acad3dAssetPublishInformation

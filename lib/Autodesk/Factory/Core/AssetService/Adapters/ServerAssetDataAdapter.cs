@@ -1,4 +1,5 @@
 using System.IO;
+using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Main;
 
 namespace Autodesk.Factory.Core.AssetService.Adapters
@@ -11,6 +12,9 @@ namespace Autodesk.Factory.Core.AssetService.Adapters
 
         /// <summary>The local folder of a category of the library.</summary>
         public abstract string GetCategoryLocalPath(string categoryPath);
+
+        /// <summary>The file a published family is written to: "id.xml" in the library folder.</summary>
+        public virtual string GetFamilyFilePath(Family family, string familyFolder) => Path.Combine(LibraryFolder, family.Id + ".xml");
     }
 
     /// <summary>

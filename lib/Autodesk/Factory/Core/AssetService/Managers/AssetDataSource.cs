@@ -13,8 +13,8 @@ namespace Autodesk.Factory.Core.AssetService.Managers
 {
     /// <summary>
     /// A library that assets are published to, reached through its data adapter. An asset comes built in a folder of its
-    /// own (its family's .xml file and the files it names); published, its family is the file "id.xml" at the top of the
-    /// library folder, and its drawing, 3D view and component files lie in the family's folder: a new one's named after the asset in
+    /// own (its family's .xml file and the files it names); published, its family is the file the adapter names ("id.xml" at
+    /// the top of the library folder, or a local folder's asset's Family.xml), and its drawing, 3D view and component files lie in the family's folder: a new one's named after the asset in
     /// its category's folder.
     /// </summary>
     public class AssetDataSource
@@ -77,10 +77,17 @@ namespace Autodesk.Factory.Core.AssetService.Managers
             return true;
         }
 
-        /// <summary>Copies the family's files into its folder and writes its .xml (with the options it is published with) to the library.</summary>
+        /// <summary>The library's top category (its whole folder).</summary>
+        public Category RootCategory => new Category(this, DataAdapter.GetCategoryLocalPath(string.Empty));
+
+        /// <summary>
+        /// Copies the family's files into its folder and writes its .xml (with the options it is published with) where the
+        /// adapter keeps it (the library's "id.xml"); the files it names are relative to that .xml's folder.
+        /// </summary>
         void Write(Family family, string familyFolder, PublishOptions options)
         {
-            string libraryFolder = DataAdapter.LibraryFolder;
+            string familyFile = DataAdapter.GetFamilyFilePath(family, familyFolder);
+            string libraryFolder = Path.GetDirectoryName(familyFile);
             Directory.CreateDirectory(familyFolder);
             Directory.CreateDirectory(libraryFolder);
             family.DwgFilePath = Copy(family.DwgFilePath, familyFolder, libraryFolder);
@@ -95,7 +102,7 @@ namespace Autodesk.Factory.Core.AssetService.Managers
                     options.ProductVersions?.Select(version => new XElement("ProductVersion", version)),
                     Properties("IndexedProperty", options.IndexedProperties),
                     Properties("NonIndexedProperty", options.NonIndexedProperties)));
-            document.Save(Path.Combine(libraryFolder, family.Id + ".xml"));
+            document.Save(familyFile);
         }
 
         static IEnumerable<XElement> Properties(string name, IEnumerable<FamilyProperty> properties) =>

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
+using Autodesk.Factory.Core.AssetPublish.Objects;
+using Autodesk.Factory.Core.AssetService.Adapters;
 
 namespace Autodesk.Factory.Core.AssetService.Objects
 {
@@ -15,6 +17,16 @@ namespace Autodesk.Factory.Core.AssetService.Objects
     public class ServerFamily : Family
     {
         Task m_download;
+
+        /// <summary>How the family's library is reached.</summary>
+        [XmlIgnore]
+        public AssetDataAdapter DataAdapter { get; set; }
+
+        /// <summary>The category of the library the family was published to.</summary>
+        public string ServerCategoryPath { get; set; }
+
+        /// <summary>The kind of target the family was published to.</summary>
+        public PublishTargetType ServerTargetType { get; set; }
 
         [XmlIgnore]
         public LiveState LiveState
