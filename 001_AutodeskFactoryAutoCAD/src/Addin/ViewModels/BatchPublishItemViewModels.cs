@@ -29,8 +29,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
 
         public virtual BlockBrowserPreviewType PreviewType => BlockBrowserPreviewType.None;
 
-        /// <summary>The item's preview image; none but a block's.</summary>
-        public virtual ImageSource Thumbnail => null;
+        /// <summary>The item's preview image; none but a block's. (Not virtual: a WPF type in a virtual member's signature keeps the class from loading where WPF is missing.)</summary>
+        public ImageSource Thumbnail => (this as BatchPublishBlockViewModel)?.ReadThumbnail();
     }
 
     /// <summary>
@@ -181,19 +181,16 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
         public override BlockBrowserPreviewType PreviewType => BlockBrowserPreviewType.BlockPreview;
 
         /// <summary>The block's preview, read from its drawing.</summary>
-        public override ImageSource Thumbnail
+        internal ImageSource ReadThumbnail()
         {
-            get
+            using (Database db = new Database(false, true))
             {
-                using (Database db = new Database(false, true))
+                db.ReadDwgFile(PathName, FileOpenMode.OpenForReadAndAllShare, true, null);
+                using (Transaction transaction = db.TransactionManager.StartTransaction())
                 {
-                    db.ReadDwgFile(PathName, FileOpenMode.OpenForReadAndAllShare, true, null);
-                    using (Transaction transaction = db.TransactionManager.StartTransaction())
-                    {
-                        var blockTable = (BlockTable)transaction.GetObject(db.BlockTableId, OpenMode.ForRead);
-                        var blockDef = (BlockTableRecord)transaction.GetObject(blockTable[Name], OpenMode.ForRead);
-                        return Autodesk.AutoCAD.Windows.Data.CMLContentSearchPreviews.GetBlockTRThumbnail(blockDef);
-                    }
+                    var blockTable = (BlockTable)transaction.GetObject(db.BlockTableId, OpenMode.ForRead);
+                    var blockDef = (BlockTableRecord)transaction.GetObject(blockTable[Name], OpenMode.ForRead);
+                    return Autodesk.AutoCAD.Windows.Data.CMLContentSearchPreviews.GetBlockTRThumbnail(blockDef);
                 }
             }
         }
