@@ -38,6 +38,9 @@ namespace Spreadsheet
         /// <summary>A new workbook holding a copy of the template file's sheets, maps and data; it has no file until saved.</summary>
         public Workbook Add(string template) => Opened(new Workbook(this, template, null));
 
+        /// <summary>A new workbook with one empty worksheet (Sheet1); it has no file until saved.</summary>
+        public Workbook Add() => Opened(new Workbook(this, null, null));
+
         /// <summary>Opens the workbook file; it is saved back there by Save or Close(true).</summary>
         public Workbook Open(string fileName) => Opened(new Workbook(this, fileName, Path.GetFullPath(fileName)));
 
@@ -58,7 +61,7 @@ namespace Spreadsheet
         internal Workbook(Workbooks workbooks, string sourceFile, string fullName)
         {
             m_workbooks = workbooks;
-            var bytes = File.ReadAllBytes(sourceFile);
+            var bytes = sourceFile == null ? BlankWorkbook() : File.ReadAllBytes(sourceFile);
             m_stream.Write(bytes, 0, bytes.Length);
             Document = SpreadsheetDocument.Open(m_stream, true);
             if (Document.DocumentType != DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook)
@@ -66,6 +69,20 @@ namespace Spreadsheet
             FullName = fullName;
             XmlMaps = new XmlMaps(this);
             Worksheets = new Sheets(this);
+        }
+
+        static byte[] BlankWorkbook()
+        {
+            var stream = new MemoryStream();
+            using (var document = SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            {
+                var workbookPart = document.AddWorkbookPart();
+                var worksheetPart = workbookPart.AddNewPart<WorksheetPart>();
+                worksheetPart.Worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(new SheetData());
+                workbookPart.Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook(new DocumentFormat.OpenXml.Spreadsheet.Sheets(
+                    new Sheet { Name = "Sheet1", SheetId = 1, Id = workbookPart.GetIdOfPart(worksheetPart) }));
+            }
+            return stream.ToArray();
         }
 
         /// <summary>The workbook's file; null for a new workbook not saved yet.</summary>

@@ -178,7 +178,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             if (! File.Exists(exportFileName))
             {
                 string factoryDataModelTemplate = "FactoryDataModelTemplate.xlsx";
-                File.Copy(Path.Combine(Core.FactoryCoreSettings.FactorySuiteAppDataPath, factoryDataModelTemplate), exportFileName);
+                File.Copy(Path.Combine(Autodesk.Factory.Core.Main.FactoryCoreSettings.FactorySuiteAppDataPath, factoryDataModelTemplate), exportFileName);
             }
 
             // Each step opens, imports into and closes the workbook on its own. A failure reported

@@ -26,6 +26,7 @@ using Autodesk.Factory.Core.Utilities;
 using Autodesk.Factory.Core.Wpf.Dialogs;
 using Autodesk.Factory.Linq;
 using Autodesk.Factory.Models;
+using Exception = System.Exception;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
 {

@@ -74,7 +74,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         /// <summary>
         /// Entry point for FACT_InportFactoryData command from command line or script
         /// </summary>
-        [CommandMethod("FACT", COMMAND_STRING, null, CommandFlags.NoPaperSpace | CommandFlags.NoBlockEditor)]
+        [Autodesk.AutoCAD.Runtime.CommandMethod("FACT", COMMAND_STRING, null, Autodesk.AutoCAD.Runtime.CommandFlags.NoPaperSpace | Autodesk.AutoCAD.Runtime.CommandFlags.NoBlockEditor)]
         public override void ACADEntryPoint()
         {
             Execute();

@@ -51,7 +51,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
             }
         }
 
-        /// <summary>Brings the drawing's layers (found by name) to the model's.</summary>
+        /// <summary>Brings the drawing's layers (found by name) and asset instances (found by id, else placed) to the model's.</summary>
         public void UpdateFromDataModel(object cadLayout, FactoryModel model)
         {
             var database = (Database)cadLayout;
@@ -63,6 +63,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                     if (!string.IsNullOrEmpty(layerModel.LayerName) && layers.Has(layerModel.LayerName))
                         m_layerHandler.UpdateLayer((LayerTableRecord)transaction.GetObject(layers[layerModel.LayerName], OpenMode.ForWrite), layerModel);
                 }
+                UpdateAssetInstances(transaction, database, model.LayoutDomain);
                 transaction.Commit();
             }
         }

@@ -17,6 +17,9 @@ namespace Autodesk.Factory.Core.Misc
 
         public static void ReportError(string title, string message) => Reporter.ReportError(title, message, string.Empty);
 
+        /// <summary>Reports the error with its detail (such as the message of the exception behind it).</summary>
+        public static void ReportError(string title, string message, string detail) => Reporter.ReportError(title, message, detail);
+
         public static int ReportError(string title, string message, string detail, string[] buttonOptions, int defaultButton) =>
             Reporter.ReportError(title, message, detail, buttonOptions, defaultButton);
 

@@ -49,6 +49,8 @@ namespace Autodesk.Factory.AutoCAD.Core.DataModel
             {
                 NativeObject = reference.ObjectId,
                 EntityId = assignedId,
+                LayerName = reference.Layer,
+                Visible = reference.Visible,
                 Position = string.Join(",", new[] { position.X, position.Y, position.Z }.Select(v => v.ToString("R", CultureInfo.InvariantCulture))),
             };
             model.Recipe.AssetID = assetId;

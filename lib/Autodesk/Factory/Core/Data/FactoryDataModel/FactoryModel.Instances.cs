@@ -29,7 +29,7 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
             KeyParameterList.All(p => other.KeyParameterList.Any(o => string.Equals(o.Name, p.Name, StringComparison.OrdinalIgnoreCase) && o.Value == p.Value));
     }
 
-    public partial class FactoryAssetRecipe
+    public partial class RecipeDefinition
     {
         /// <summary>The version of the asset the instance was made from.</summary>
         public string Version { get; set; }

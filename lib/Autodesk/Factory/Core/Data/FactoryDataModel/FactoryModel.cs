@@ -48,11 +48,11 @@ namespace Autodesk.Factory.Core.Data.FactoryDataModel
         public FactoryAssetInstancePropertyModel InstanceProperties { get; set; } = FactoryAssetInstancePropertyModel.Create();
 
         /// <summary>What the instance is made from: its asset.</summary>
-        public FactoryAssetRecipe Recipe { get; set; } = new FactoryAssetRecipe();
+        public RecipeDefinition Recipe { get; set; } = new RecipeDefinition();
     }
 
     /// <summary>The asset an instance is made from, known by its id.</summary>
-    public partial class FactoryAssetRecipe
+    public partial class RecipeDefinition
     {
         public string AssetID { get; set; }
     }
