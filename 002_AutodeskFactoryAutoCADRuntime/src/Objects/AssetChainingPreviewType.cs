@@ -21,6 +21,18 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
         /// <summary>
         /// A closing segment
         /// </summary>
-        Close = 3
+        Close = 3,
+        /// <summary>
+        /// A straight line segment (the name the add-in knows it by)
+        /// </summary>
+        Linework = LineStraight,
+        /// <summary>
+        /// A turn, from the start through a second point to the end (the name the add-in knows it by)
+        /// </summary>
+        ArcTurn = Turn,
+        /// <summary>
+        /// An arc segment (the name the add-in knows it by)
+        /// </summary>
+        Curve = Arc
     }
 }

@@ -35,7 +35,15 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Requests
         /// <summary>
         /// There is an unknow polyline error
         /// </summary>
-        OtherErrors
+        OtherErrors,
+        /// <summary>
+        /// the polyline is valid (the name the add-in knows OK by)
+        /// </summary>
+        Valid = OK,
+        /// <summary>
+        /// The polyline has a segment that has an invalid arc (the name the add-in knows InvalidArc by)
+        /// </summary>
+        InvalidLineArcAlternate = InvalidArc
     }
 
     

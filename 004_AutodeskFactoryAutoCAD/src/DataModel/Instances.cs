@@ -113,6 +113,9 @@ namespace Autodesk.Factory.Models
 
         public Representation2DData(ObjectId<Resource> resource) { m_resource = resource; }
 
+        /// <summary>The handle of the station's base point; 0 when it has none.</summary>
+        public long BasePointHandle => ResourceService.GetBasePointHandle(this);
+
         public IEnumerable<ObjectId> ObjectIds => m_resource.Use(r => r.Entities).Where(id => id.IsValid && !id.IsErased).ToList();
 
         public IEnumerable<long> EntityHandles

@@ -1,9 +1,10 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
+using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
-using Autodesk.Factory.AutoCAD.Common.Dwg;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
+using SelectionSet = Autodesk.AutoCAD.EditorInput.SelectionSet;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
 using Autodesk.Factory.Common.Dwg;
 using Autodesk.Factory.Core.Browser;
@@ -105,7 +106,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.API
         {
             var document = AcApplication.DocumentManager.MdiActiveDocument;
             // Uses the active drawing, adding a factory document for it if needed.
-            FactoryDocument factoryDoc = FactoryDocument.Add(document, callInEventHandler: true);
+            FactoryDocument factoryDoc = FactoryDocument.Add(document);
             // Create Selection Set
             var selectedObjIds = factoryDoc.NativeDatabase.Convert(resourceGeometriesHandles);
             // Create Connection Pt
@@ -132,7 +133,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.API
         private static void AddNode(FactoryDocument factoryDoc, BrowserNodeViewModel newNode)
         {
             PaletteContainer.GetPaletteSet<ResourceBrowserPalette>().ActivateTab(ResourceBrowserPalette.ResourceBrowserTab.Resources, true);
-            factoryDoc.GetBrowserViewModel(ResourceBrowserPalette.ResourceBrowserTab.Resources).AddSelectedNode(newNode, updateModel: false);
+            factoryDoc.GetBrowserViewModel(ResourceBrowserPalette.ResourceBrowserTab.Resources).AddSelectedNode(newNode, raiseSelectChangeEvent: false);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
+using AcApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Models;
 using System.Linq;
@@ -19,7 +20,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.API
             }
 
             var document = AcApplication.DocumentManager.MdiActiveDocument;
-            FactoryDocument factoryDoc = FactoryDocument.Add(document, callInEventHandler: true);
+            FactoryDocument factoryDoc = FactoryDocument.Add(document);
             var rootResourceInstance = factoryDoc.ResourceService.FactoryModel.ModelsContainer.RootResourceInstance;
             if (rootResourceInstance == null)
             {

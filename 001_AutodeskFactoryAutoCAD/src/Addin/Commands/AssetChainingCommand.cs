@@ -19,7 +19,6 @@ using Autodesk.Factory.Common.Dwg.Extensions;
 using Autodesk.Factory.Core.AssetChaining;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
-using Autodesk.Factory.AutoCAD.Runtime.DatabaseServices;
 using Autodesk.Factory.Core.Main;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands

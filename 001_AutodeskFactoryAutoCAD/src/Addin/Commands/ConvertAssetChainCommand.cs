@@ -15,6 +15,7 @@ using Autodesk.Factory.AutoCAD.Core.Utilities;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Common.Dwg.Extensions;
 using Autodesk.Factory.Core.AssetService.Utility;
+using Visibility = System.Windows.Visibility;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
 {

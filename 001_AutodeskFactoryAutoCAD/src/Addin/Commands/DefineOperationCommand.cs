@@ -11,6 +11,7 @@ using Autodesk.Factory.AutoCAD.Runtime.Utilities;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
+using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Runtime;

@@ -9,7 +9,6 @@ using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
-using Autodesk.Factory.AutoCAD.Runtime.Resources;
 using Autodesk.Factory.Core;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Core.Misc;

@@ -13,7 +13,6 @@ using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.AutoCAD.Runtime.Requests;
 using Autodesk.Factory.Core.Browser;
 using Autodesk.Factory.Core.Main;
-using Autodesk.Factory.Core.Messaging;
 using Autodesk.Factory.Models;
 using System;
 using System.Collections.Generic;

@@ -9,6 +9,7 @@ using Autodesk.Factory.AutoCAD.Models;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Models;
+using DwgResources = Autodesk.Factory.AutoCAD.Core.DwgResources;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Objects
 {

@@ -116,7 +116,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Views
                 {
                     // The "varies" marker (mixed selection) is not numeric, so it is restored
                     // as-is rather than parsed.
-                    if (currentParameter.InternalDataValue == Resources.Resource_Property_Varies)
+                    if (currentParameter.InternalDataValue == Properties.Resources.Resource_Property_Varies)
                     {
                         currentParameter.DataValue = currentParameter.InternalDataValue;
                         return;
@@ -125,7 +125,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Views
                     double currentValue = 0;
                     // A production rate in plain units is stored as shown and needs no unit
                     // conversion.
-                    if ((currentParameter.DisplayName == Resources.Options_DesiredProductionRate) && FactoryUnits.GetCostRateUnitEnum(currentParameter.Unit) == CostRateUnit.unit)
+                    if ((currentParameter.DisplayName == Properties.Resources.Options_DesiredProductionRate) && FactoryUnits.GetCostRateUnitEnum(currentParameter.Unit) == CostRateUnit.unit)
                     {
                         currentValue = double.Parse(currentParameter.InternalDataValue, CultureInfo.CurrentCulture);
                     }
@@ -146,7 +146,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Views
                 {
                     // An invalid identifier is replaced by a suffixed variant of the typed text
                     // that no existing resource uses.
-                    if (currentParameter.DisplayName == Resources.Identifier)
+                    if (currentParameter.DisplayName == Properties.Resources.Identifier)
                     {
                         // Collects the non-empty identifiers of the resource root's children; the
                         // query is lazy and is evaluated again on every Contains check.
@@ -163,7 +163,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Views
                         // the existing identifiers.
                         do
                         {
-                            uniqueName = string.Format(CultureInfo.CurrentCulture, Resources.MakeUniqueNameFormat, displayValue, i);
+                            uniqueName = string.Format(CultureInfo.CurrentCulture, Properties.Resources.MakeUniqueNameFormat, displayValue, i);
                             i++;
                         } while (idTable.Contains(uniqueName));
                         // Set unique name.

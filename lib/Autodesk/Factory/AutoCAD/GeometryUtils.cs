@@ -67,7 +67,7 @@ namespace Autodesk.Factory.AutoCAD
             curve is LinearEntity2d line ? line.Direction : curve is CircularArc2d arc ? arc.GetTangent(point).Direction : (Vector2d?)null;
 
         /// <summary>The box around the entities; those without extents are left out.</summary>
-        public static Extents3d CalculateGeometryBox(IEnumerable<ObjectId> entityIds)
+        public static Extents3d CalculateGeometryBox(this IEnumerable<ObjectId> entityIds)
         {
             Point3d? min = null, max = null;
             foreach (var id in entityIds)

@@ -37,7 +37,7 @@ namespace Autodesk.Factory.AutoCAD.DatabaseServices
 
         public void ForWrite(Action<T> work) => UseForWrite(work);
 
-        TResult Open<TResult>(OpenMode mode, Func<T, TResult> work) => ObjectIdExtensions.Open(Id, mode, work);
+        TResult Open<TResult>(OpenMode mode, Func<T, TResult> work) => FactoryObjectIdExtensions.Open(Id, mode, work);
 
         public static implicit operator ObjectId(ObjectId<T> id) => id.Id;
 

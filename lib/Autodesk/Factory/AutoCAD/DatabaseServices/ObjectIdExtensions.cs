@@ -2,14 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.Factory.AutoCAD.DatabaseServices
 {
-    public static class ObjectIdExtensions
+    public static class FactoryObjectIdExtensions
     {
         /// <summary>The objects, opened for read in the top transaction.</summary>
         public static IEnumerable<T> GetObjects<T>(this IEnumerable<ObjectId<T>> ids) where T : DBObject =>
             ids.Select(id => id.GetObject(OpenMode.ForRead));
+
+        /// <summary>The objects of the type (or derived from it) among the ids, opened in the top transaction.</summary>
+        public static IEnumerable<T> OfType<T>(this IEnumerable<ObjectId> ids, OpenMode mode) where T : DBObject =>
+            ids.Where(id => id.ObjectClass.IsDerivedFrom(RXObject.GetClass(typeof(T)))).Select(id => (T)id.GetObject(mode));
 
         /// <summary>Whether the two sequences hold as many ids.</summary>
         public static bool CountEqual(this IEnumerable<ObjectId> ids, IEnumerable<ObjectId> others) => ids.Count() == others.Count();

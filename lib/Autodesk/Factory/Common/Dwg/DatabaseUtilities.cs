@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
@@ -5,7 +7,7 @@ using Autodesk.Factory.DwgUtils;
 
 namespace Autodesk.Factory.Common.Dwg
 {
-    /// <summary>Factors that turn a length in a fixed unit into the drawing's units.</summary>
+    /// <summary>Factors that turn a length in a fixed unit into the drawing's units, and the drawing's objects found by handle.</summary>
     public static class DatabaseUtilities
     {
         public static double GetFeetToInsunitsConversionFactor(Database database) =>
@@ -17,6 +19,10 @@ namespace Autodesk.Factory.Common.Dwg
         /// <summary>The factor that turns a length in the drawing's units into centimeters, the unit lengths are kept in.</summary>
         public static double GetUnitsConversionFactor(Database database) =>
             UnitsConverter.GetConversionFactor(database.GetInsunits(), UnitsValue.Centimeters);
+
+        /// <summary>The drawing's ids of the objects of the handles.</summary>
+        public static List<ObjectId> Convert(this Database database, IEnumerable<long> handles) =>
+            handles.Select(handle => database.GetObjectId(false, new Handle(handle), 0)).ToList();
 
         /// <summary>The database of a drawing, document, object or object id; null for anything else.</summary>
         public static Database GetDatabase(object nativeObject)

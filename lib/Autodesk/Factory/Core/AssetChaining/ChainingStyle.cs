@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
+using Autodesk.Factory.Core.AssetService.Objects;
+using Autodesk.Factory.Utils;
 
 namespace Autodesk.Factory.Core.AssetChaining
 {
@@ -27,8 +29,11 @@ namespace Autodesk.Factory.Core.AssetChaining
         internal SegmentParameter Parameter(string name) => SegmentParameters.FirstOrDefault(p => p.Name == name);
     }
 
-    /// <summary>A straight run of assets.</summary>
-    public class StraightSegment : ChainSegment { }
+    /// <summary>A straight run of assets, as wide as Width (centimetres).</summary>
+    public class StraightSegment : ChainSegment
+    {
+        public double Width { get; set; }
+    }
 
     /// <summary>A piece that turns the chain; its Angle parameter bounds the turn.</summary>
     public abstract class TurnSegment : ChainSegment { }
@@ -46,7 +51,14 @@ namespace Autodesk.Factory.Core.AssetChaining
     /// <summary>How assets of a family are chained: the segments a chain may be built from.</summary>
     public class ChainingStyle
     {
+        /// <summary>The unit system the style is made for.</summary>
+        public UnitType UnitType { get; set; }
+
         public List<ChainSegment> ChainSegments { get; set; } = new List<ChainSegment>();
+
+        /// <summary>The route of the chain being built with the style.</summary>
+        [XmlIgnore]
+        public ChainRouteDescriptor ChainRoute { get; set; }
 
         [XmlIgnore]
         public StraightSegment StraightSegmentTemplate => ChainSegments.OfType<StraightSegment>().FirstOrDefault();
@@ -58,10 +70,20 @@ namespace Autodesk.Factory.Core.AssetChaining
         public T[] GetTurnSegmentTemplate<T>() where T : TurnSegment => ChainSegments.OfType<T>().ToArray();
     }
 
-    /// <summary>The route an asset chain follows.</summary>
+    /// <summary>The route an asset chain follows: its chain family, the unit system it was drawn in, and the variants its segments take.</summary>
     public class ChainRouteDescriptor
     {
         public string Name { get; set; }
+        public Guid AssetChainFamilyId { get; set; }
+        public UnitType UnitType { get; set; }
+        public List<AssetVariant> AssetVariants { get; set; } = new List<AssetVariant>();
+    }
+
+    /// <summary>The variant a family's assets take in a chain.</summary>
+    public class AssetVariant
+    {
+        public Guid FamilyId { get; set; }
+        public Guid VariantId { get; set; }
     }
 
     /// <summary>The chaining rules a style gives: lengths in centimetres, angles in radians.</summary>
@@ -101,9 +123,13 @@ namespace Autodesk.Factory.Core.AssetChaining
             style.StraightSegmentTemplate?.Parameter("Length")?.InternalMinValue ?? 0;
     }
 
-    /// <summary>Where the chaining styles of a measurement system are kept.</summary>
+    /// <summary>Where the chaining styles of a measurement system are kept: StyleFile holds them (XML), one per unit system.</summary>
     public class ChainingStyleProvider
     {
         public string StyleFile { get; set; }
+
+        /// <summary>The file's style for the unit system; InvalidOperationException when it holds none for it.</summary>
+        public ChainingStyle GetStyle(UnitType unitType) =>
+            SerializableUtil.Load<List<ChainingStyle>>(StyleFile).First(style => style.UnitType == unitType);
     }
 }

@@ -10,8 +10,8 @@ namespace Autodesk.Factory.Core.Utilities
         Inches = Inch, Feet = Foot, Centimeters = Centimeter
     }
 
-    /// <summary>Per-time units of a rate; a production rate in units per day is the per-day unit.</summary>
-    public enum CostRateUnit { Unknown, PerSecond, PerMinute, PerHour, PerDay, UnitsPerDay = PerDay }
+    /// <summary>Per-time units of a rate; a production rate in units per day (in plain units: unit) is the per-day unit.</summary>
+    public enum CostRateUnit { Unknown, PerSecond, PerMinute, PerHour, PerDay, UnitsPerDay = PerDay, unit = UnitsPerDay }
 
     public enum EnergyConsumptionRateUnit { Watt, Kilowatt }
 
