@@ -149,7 +149,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
             var nativeDatabase = doc.Database;
 
-            var apiObject = API.Instance as IFactoryFDSAPI;
+            var apiObject = Factory.Core.PublicAPIImpl.API.Instance as IFactoryFDSAPI;
             // When the API instance does not implement IFactoryFDSAPI, the command returns with no
             // message and writes nothing. In the XML path the old file has already been deleted by
             // then.
@@ -166,7 +166,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
             var nativeDatabase = doc.Database;
 
-            var apiObject = API.Instance as IFactoryFDSAPI;
+            var apiObject = Factory.Core.PublicAPIImpl.API.Instance as IFactoryFDSAPI;
             if (apiObject == null)
                 return;
 

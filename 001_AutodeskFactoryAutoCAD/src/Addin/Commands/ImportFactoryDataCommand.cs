@@ -303,7 +303,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
             // If the API instance does not implement IFactoryFDSAPI, the import silently does
             // nothing, and the empty transaction is still committed.
-            IFactoryFDSAPI factoryApi = API.Instance as IFactoryFDSAPI;
+            IFactoryFDSAPI factoryApi = Factory.Core.PublicAPIImpl.API.Instance as IFactoryFDSAPI;
             if (factoryApi != null)
             {
                 try
@@ -334,7 +334,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             IFDSLayout layout = CreateInterfaceLayoutModelFromExcelFactoryModel(fileName);
 
             // Call the explode API
-            IFactoryFDSAPI factoryApi = API.Instance as IFactoryFDSAPI;
+            IFactoryFDSAPI factoryApi = Factory.Core.PublicAPIImpl.API.Instance as IFactoryFDSAPI;
             if (factoryApi != null)
             {
                 try
