@@ -9,8 +9,6 @@ using Autodesk.Factory.Core;
 using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.AutoCAD.Addin.Ribbon;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
-using Autodesk.Factory.AutoCAD.Addin.ControlContents;
-using Autodesk.Factory.AutoCAD.Addin.Helpers;
 
 namespace Autodesk.Factory.AutoCAD.Addin
 {

@@ -1,7 +1,6 @@
 using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.AutoCAD.Addin.Ribbon;
 using System;
-using Autodesk.Factory.AutoCAD.Core.Runtime;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.Core;
 using Autodesk.Factory.Models;

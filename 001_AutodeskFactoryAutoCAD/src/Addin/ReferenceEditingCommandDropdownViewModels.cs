@@ -1,17 +1,12 @@
 using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.AutoCAD.Addin.Ribbon;
 using System;
-using Autodesk.Factory.AutoCAD.Core.Runtime;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.Core;
 using Autodesk.Factory.Models;
-using Autodesk.Factory.AutoCAD.ApplicationServices;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
-using Autodesk.Factory.AutoCAD.Geometry;
 using Autodesk.Factory.Utils;
 using Autodesk.Factory.AutoCAD.Runtime;
-using Autodesk.Factory.AutoCAD.Addin.RealView;
-using Autodesk.Factory.AutoCAD.Addin.Utils;
 using Autodesk.Windows;
 
 namespace Autodesk.Factory.AutoCAD.Addin

@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
-using AsyncCommandsCache = Autodesk.Factory.AutoCAD.Addin.Commands.AsyncCommandsCache;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Commands
 {

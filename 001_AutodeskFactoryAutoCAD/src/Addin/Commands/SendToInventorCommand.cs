@@ -97,7 +97,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 });
                 myTask.Start();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 ErrorReporter.ReportError(AA.SyncInventor, AA.SendToInventorFailed + Environment.NewLine + Environment.NewLine + ex.Message);
             }

@@ -13,7 +13,6 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Core;
 using Autodesk.Factory.AutoCAD.Addin.Utilities;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
-using Autodesk.Factory.Core.UtilitiesBase;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Core.Misc;
 using Autodesk.Factory.DwgUtils;

@@ -20,7 +20,7 @@ namespace Autodesk.Factory.DataManagement
     /// Keeps the data of layouts that lie in the data management workspace (the folder of the signed-in vault's files; none
     /// while nobody is signed in, and then no layout is managed).
     /// </summary>
-    public static class DataManagementSystem
+    public static partial class DataManagementSystem
     {
         public static string WorkspaceFolder { get; set; }
 

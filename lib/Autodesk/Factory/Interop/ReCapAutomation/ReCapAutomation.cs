@@ -14,10 +14,13 @@ namespace Autodesk.Factory.Interop.ReCapAutomation
 
         public static bool IsReCapInstalled() => File.Exists(ProgramPath);
 
-        /// <summary>Opens the real view of a scan of a point cloud project in the program (optionally for a given view id).</summary>
+        /// <summary>
+        /// Opens the real view of a scan of a point cloud project in the program (optionally for a given view id); with no
+        /// project, the program just starts.
+        /// </summary>
         public static void loadRealView(string viewId, string projectFilePath, string scanId)
         {
-            var arguments = string.Format("--project \"{0}\" --scan \"{1}\"", projectFilePath, scanId);
+            var arguments = projectFilePath == null ? "" : string.Format("--project \"{0}\" --scan \"{1}\"", projectFilePath, scanId);
             if (!string.IsNullOrEmpty(viewId)) arguments += string.Format(" --view \"{0}\"", viewId);
             Process.Start(new ProcessStartInfo(ProgramPath, arguments) { UseShellExecute = false });
         }

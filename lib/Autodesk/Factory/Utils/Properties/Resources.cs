@@ -14,6 +14,8 @@ namespace Autodesk.Factory.Utils.Properties
 
         public static string Inventor_Not_Found_Message => s_manager.GetString(nameof(Inventor_Not_Found_Message), Culture);
 
+        public static string Navisworks_Not_Found_Message => s_manager.GetString(nameof(Navisworks_Not_Found_Message), Culture);
+
         public static string ReCap_Not_Found_Message => s_manager.GetString(nameof(ReCap_Not_Found_Message), Culture);
 
         public static string Units_Degree_Short => s_manager.GetString(nameof(Units_Degree_Short), Culture);
