@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Core.Solvers;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Core.Utilities;
@@ -59,18 +60,23 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
             analysisEngine.ResetInitialValue = true;
             analysisEngine.Analyze();
             analysisEngine.ResetInitialValue = false;
+            // Each station follows its base point while the analysis runs: moving one analyses again.
+            foreach (var station in FactoryDocument.ResourceService.FactoryModel.ModelsContainer.RootResourceInstance.ChildInstances)
+                Association.BuildAssociation(FactoryDocument, station, analysisEngine);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
 
         /// <summary>
         /// Ends the document's analysis: stations still being moved count where they are drawn again, the analysis is
-        /// made inactive and forgets its jobs and results, and the result's transient graphics go.
+        /// made inactive and forgets its jobs and results, the stations no longer follow their base points, and the
+        /// result's transient graphics go.
         /// </summary>
         public void StopAnalysis()
         {
             var database = FactoryDocument.Database;
             foreach (var station in FactoryDocument.ResourceService.FactoryModel.ModelsContainer.RootResourceInstance.ChildInstances)
                 database.AnalysisEngine.RemoveMovedResource(station);
+            Association.ResetAssociation(FactoryDocument.NativeDocument);
             database.StopOptimization();
             ClearTransients();
         }

@@ -48,7 +48,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
 
-        /// <summary>Reads "x,y[,z]"; Enter is None where allowed, end of input cancels, anything else asks again.
+        /// <summary>Reads "x,y[,z]" or a keyword; Enter is None where allowed, end of input cancels, anything else asks again.
         /// A point given is shown to the rollover monitors attached to the document.</summary>
         public PromptPointResult GetPoint(PromptPointOptions options)
         {
@@ -56,6 +56,8 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 if (line.Length == 0 && options.AllowNone)
                     return new PromptPointResult(PromptStatus.None, Point3d.Origin);
+                var keyword = options.Keywords.Match(line.Trim());
+                if (keyword != null) return new PromptPointResult(PromptStatus.Keyword, keyword.GlobalName);
                 var parts = line.Split(',');
                 if (parts.Length >= 2 && parts.Length <= 3 && parts.All(p => double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
                 {
