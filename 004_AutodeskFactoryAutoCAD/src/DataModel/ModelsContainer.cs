@@ -45,12 +45,13 @@ namespace Autodesk.Factory.Models
             using (var tr = m_database.TransactionManager.StartTransaction())
             {
                 var stations = container.RootResourceInstance.ChildInstances.Select(s => new XElement("Station",
-                    new XAttribute("Identifier", s.Identifier), new XAttribute("Name", s.DisplayName),
-                    new XAttribute("SetupCostRate", s.SetupCostRate), new XAttribute("ProcessingCostRate", s.ProcessingCostRate),
-                    new XAttribute("EnergyConsumptionRate", s.EnergyConsumptionRate), new XAttribute("PercentUptime", s.PercentUptime)));
-                var jobs = container.OperationRoots.Select(job => new XElement("Job", new XAttribute("Name", job['r'].DisplayName),
-                    new OperationInstance(job).Operations.Select(op => new XElement("Operation", new XAttribute("Name", op.DisplayName),
-                        new XAttribute("Station", op.PrimaryResourceInstance?.Identifier ?? "")))));
+                    new XElement("Identifier", s.Identifier), new XElement("Name", s.DisplayName),
+                    new XElement("SetupCostRate", s.SetupCostRate), new XElement("ProcessingCostRate", s.ProcessingCostRate),
+                    new XElement("EnergyConsumptionRate", s.EnergyConsumptionRate), new XElement("PercentUptime", s.PercentUptime)));
+                // A job is its root operation (IsRoot by default), followed by its operations, each linked from the one before.
+                var jobs = container.OperationRoots.SelectMany(job => new[] { new XElement("Operation", new XElement("Name", job['r'].DisplayName)) }.Concat(
+                    new OperationInstance(job).Operations.Select(op => new XElement("Operation", new XElement("Name", op.DisplayName),
+                        new XElement("IsRoot", false), new XElement("Station", op.PrimaryResourceInstance?.Identifier ?? "")))));
                 new XDocument(new XElement("FactoryModel", new XElement("Stations", stations), new XElement("Jobs", jobs))).Save(fileName);
                 tr.Commit();
             }

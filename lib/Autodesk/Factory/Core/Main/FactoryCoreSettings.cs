@@ -11,7 +11,7 @@ namespace Autodesk.Factory.Core.Main
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Factory");
 
         /// <summary>The product's own data files shipped with it (the factory data workbook template): the folder its assemblies are installed in.</summary>
-        public static string FactorySuiteAppDataPath => Path.GetDirectoryName(typeof(FactoryCoreSettings).Assembly.Location);
+        public static string FactorySuiteAppDataPath => Path.GetDirectoryName(new Uri(typeof(FactoryCoreSettings).Assembly.CodeBase).LocalPath);
 
         /// <summary>Whether the product offers to send its process to the simulation program (a setting in HKEY_CURRENT_USER\Software\Autodesk\Factory; off by default).</summary>
         public static bool EnableProcessSimulationIntegration =>
