@@ -6,6 +6,7 @@ using Autodesk.Factory.AutoCAD.Core.DwgResources;
 using Autodesk.Factory.Common.Dwg;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
 using Autodesk.Factory.DwgUtils;
+using Autodesk.Factory.FactoryHost;
 using Autodesk.Factory.Utils;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Objects
@@ -87,5 +88,15 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                 transaction.Commit();
             }
         }
+    }
+
+    /// <summary>
+    /// The data-model handler's copying of asset instances, which takes WPF's 3D matrix: kept out of the handler's
+    /// interface, so that the handler's class loads where WPF doesn't run.
+    /// </summary>
+    public static class FactoryDataModelHandlerExtensions
+    {
+        public static void CopyAssetInstances(this IFactoryDataModelUtility handler, object sourceLayout, object targetLayout, Matrix3D transform) =>
+            ((AutoCADFactoryDataModelUtility)handler).CopyAssetInstances(sourceLayout, targetLayout, transform);
     }
 }

@@ -1,4 +1,3 @@
-using System.Windows.Media.Media3D;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
 
 namespace Autodesk.Factory.FactoryHost
@@ -15,9 +14,6 @@ namespace Autodesk.Factory.FactoryHost
 
         /// <summary>Adds the property to the asset instance's group of that name (made when missing), in place of one of the same name.</summary>
         void AddAssetInstanceProperty(object assetReference, string groupName, Property property);
-
-        /// <summary>Copies the asset instances of one layout into another, moved by the transform (its move in the factory model's units).</summary>
-        void CopyAssetInstances(object sourceLayout, object targetLayout, Matrix3D transform);
 
         /// <summary>Brings the asset data of the layout's instances to the form the factory data model reads.</summary>
         void EnsureLayoutDocumentFactoryDataModelSchemaIsUpToDate(object cadLayout);
