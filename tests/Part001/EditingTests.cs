@@ -140,28 +140,34 @@ namespace Tests.Part001
             }
         }
 
-        /// <summary>FACT_UpdateAssets names message boxes (WPF) in OnExecute and DoUpdate, and the view model they drive lists an
-        /// instance out of date with its model from the data-model handler, which can't load here (its CopyAssetInstances names
-        /// Matrix3D); the instances it leaves out and its update of the blocks listed run here.</summary>
+        /// <summary>FACT_UpdateAssets names message boxes (WPF) in OnExecute and DoUpdate; the view model they drive (the
+        /// data-model handler set as the add-in's start sets it) lists and updates the instances out of date here.</summary>
         [Fact]
-        public void UpdateAssetsLeavesCurrentAssetsAndAssetsNotInTheLibraryAndRedefinesTheBlocksOutOfDateFromTheLibrary()
+        public void UpdateAssetsListsAnInstanceOutOfDateWithTheLibraryAndRedefinesItsBlockLeavingAssetsNotInTheLibrary()
         {
-            WithLibrary(family =>
+            var handler = Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler;
+            Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler = new Autodesk.Factory.AutoCAD.Addin.Objects.AutoCADFactoryDataModelUtility();
+            try
             {
-                var db = new Database(true, true);
-                var press = Block(db, "Press", "2");
-                var instance = Instance(db, press, family.Id);
-                Instance(db, Block(db, "Lathe", "1"), Guid.NewGuid());
-                var update = new RefreshAssetsViewModel(db);
-                Assert.True(update.IsUpToDate());
+                WithLibrary(family =>
+                {
+                    var db = new Database(true, true);
+                    var press = Block(db, "Press", "1");
+                    var instance = Instance(db, press, family.Id);
+                    Instance(db, Block(db, "Lathe", "1"), Guid.NewGuid());
+                    var update = new RefreshAssetsViewModel(db);
+                    var listed = update.AssetFamilies.Single();
+                    Assert.Equal((family.Id, instance, (object)instance), (listed.Family.Id, (ObjectId)listed.Instances.Single().Path.Single(), listed.Instances.Single().InstanceModel.NativeObject));
 
-                update.AssetFamilies.Add(new RefreshAssetsFamilyViewModel(family) { Instances = { new AssetInstance(null, new System.Collections.Generic.List<object> { instance }, db, "Press") } });
-                update.OnExecute();
-                Assert.Equal(RefreshAssetsViewModel.StatusEnum.Success, update.Status);
-                Assert.True(update.AssetFamilies.Single().Instances.Single().IsUpdateSuccessful);
-                using (var tr = db.TransactionManager.StartTransaction())
-                    Assert.Equal(new Point3d(1, 2, 0), ((DBPoint)tr.GetObject(((BlockTableRecord)tr.GetObject(press, OpenMode.ForRead)).Cast<ObjectId>().Single(), OpenMode.ForRead)).Position);
-            });
+                    update.OnExecute();
+                    Assert.Equal(RefreshAssetsViewModel.StatusEnum.Success, update.Status);
+                    Assert.True(listed.Instances.Single().IsUpdateSuccessful);
+                    using (var tr = db.TransactionManager.StartTransaction())
+                        Assert.Equal(new Point3d(1, 2, 0), ((DBPoint)tr.GetObject(((BlockTableRecord)tr.GetObject(press, OpenMode.ForRead)).Cast<ObjectId>().Single(), OpenMode.ForRead)).Position);
+                    Assert.True(new RefreshAssetsViewModel(db).IsUpToDate());
+                });
+            }
+            finally { Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler = handler; }
         }
 
         /// <summary>FACT_ReplaceWithAsset shows its family dialog (WPF) in OnExecute, and the replace itself

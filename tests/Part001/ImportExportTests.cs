@@ -7,25 +7,26 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.Factory.AutoCAD.Addin;
 using Autodesk.Factory.AutoCAD.Addin.Commands;
+using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
+using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
 using Autodesk.Factory.Core.ExportProperties;
 using Autodesk.Factory.Core.Main;
-using Autodesk.Factory.FDSAPI.Currency;
 using Autodesk.Factory.Models;
-using Autodesk.Factory.PublicAPI;
+using Autodesk.Factory.Utils;
 using CadHost;
 using Microsoft.Win32;
 using Xunit;
 using static Drawing;
+using Host = Autodesk.Factory.FactoryHost.Host;
 
 namespace Tests.Part001
 {
-    /// <summary>Data import and export (part 001's step 7), begun behind the licence check. The layout and property-report
-    /// commands reach the drawing through the data-model handler (Host.FactoryDataModelHandler), which can't load here (its
-    /// CopyAssetInstances names WPF's Matrix3D): their steps on either side of it run here.</summary>
+    /// <summary>Data import and export (part 001's step 7), begun behind the licence check. The layout, model and property-report
+    /// commands reach the drawing through the data-model handler (Host.FactoryDataModelHandler), set here as the add-in's start sets it.</summary>
     public class ImportExportTests
     {
         static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method,
@@ -165,39 +166,160 @@ namespace Tests.Part001
             finally { foreach (var file in files) File.Delete(file); }
         }
 
-        /// <summary>FACT_ExportFactoryData reads the drawing's layout, and FACT_ImportFactoryData brings a layout into the drawing,
-        /// through the data-model handler: the layout's way through the workbook's three XML maps (made from the shipped
-        /// template, as the export makes it) runs here.</summary>
-        [Fact]
-        public void ALayoutExportedToAWorkbookIsImportedWithTheSameAssetsAtTheSamePlacesWithTheirKeyParametersAndProperties()
+        /// <summary>Runs the work as the add-in's start leaves it (its data-model handler), with the switch on and a family "Press" in
+        /// an asset library of its own; the handler, the switch and the user's library folder put back afterwards.</summary>
+        static void WithAddinAndFamily(string switchVariable, Action<Family> work)
         {
-            var workbook = TempFile(".xlsx");
-            WithSpreadsheetProgram(true, () =>
+            var (handler, userValue) = (Host.FactoryDataModelHandler, Environment.GetEnvironmentVariable(switchVariable));
+            var service = FactoryCore.AssetDataService;
+            var userFolder = service.LibraryFolder;
+            service.LibraryFolder = Directory.CreateDirectory(TempFile("")).FullName;
+            try
+            {
+                Host.FactoryDataModelHandler = new AutoCADFactoryDataModelUtility();
+                Environment.SetEnvironmentVariable(switchVariable, "1");
+                var family = new Family { Id = Guid.NewGuid(), DisplayName = "Press", DwgFilePath = "Press.dwg" };
+                var drawing = new Database(true, true);
+                using (var tr = drawing.TransactionManager.StartTransaction())
+                {
+                    var block = new BlockTableRecord { Name = "Press" };
+                    ((BlockTable)tr.GetObject(drawing.BlockTableId, OpenMode.ForWrite)).Add(block);
+                    tr.AddNewlyCreatedDBObject(block, true);
+                    block.AppendEntity(new DBPoint(new Point3d(2, 1, 0)));
+                    tr.Commit();
+                }
+                drawing.SaveAs(Path.Combine(service.LibraryFolder, "Press.dwg"), DwgVersion.Current);
+                File.WriteAllText(Path.Combine(service.LibraryFolder, family.Id + ".xml"), SerializableUtil.SerializeToString(family));
+                work(family);
+            }
+            finally
+            {
+                Directory.Delete(service.LibraryFolder, true);
+                (service.LibraryFolder, Host.FactoryDataModelHandler) = (userFolder, handler);
+                Environment.SetEnvironmentVariable(switchVariable, userValue);
+            }
+        }
+
+        /// <summary>Two instances of the family placed through the data-model handler, with a key parameter and a custom property each.</summary>
+        static void PlaceAssets(Database db, Family family)
+        {
+            var model = new FactoryModel();
+            foreach (var (id, position, visible) in new[] { ("1", "1,2,0", true), ("2", "5,0,0", false) })
+            {
+                var instance = new FactoryAssetInstanceModel { EntityId = id, LayerName = "Machines", Position = position, Visible = visible };
+                instance.Recipe.AssetID = family.Id.ToString();
+                instance.KeyParameterList.Add(new AssetKeyParameter { Name = "Width", Value = id });
+                instance.InstanceProperties.CustomPropertiesGroup(true).AddProperty(new Property { InvariantName = "Colour", Value = "Red" });
+                model.LayoutDomain.AssetInstanceList.Add(instance);
+            }
+            Host.FactoryDataModelHandler.UpdateFromDataModel(db, model);
+        }
+
+        static FactoryLayoutModel LayoutModel(Database db) => Host.FactoryDataModelHandler.GetFactoryModelFromCADLayout(db, DomainType.Layout).LayoutDomain;
+
+        /// <summary>The drawing's asset instances as the data-model handler reads them.</summary>
+        static string Layout(Database db) => string.Join("; ", LayoutModel(db).AssetInstanceList.Select(i => string.Join(" ", i.EntityId, i.Recipe.AssetID,
+            i.LayerName, i.Position, i.Visible, string.Join(",", i.KeyParameterList.Select(p => p.Name + "=" + p.Value)),
+            string.Join(",", i.InstanceProperties.InstancePropertyGroups.SelectMany(g => g.Properties.Select(p => g.Name + "." + p.InvariantName + "=" + p.Value))))));
+
+        static string Placed(Family family) => $"1 {family.Id} Machines 1,2,0 True Width=1 Custom.Colour=Red; 2 {family.Id} Machines 5,0,0 False Width=2 Custom.Colour=Red";
+
+        /// <summary>FACT_ImportFactoryData's steps after its file prompt, which reads a typed name only as a keyword (the host's
+        /// command line answers a file prompt as the other commands read it).</summary>
+        static void ImportFactoryData(FactoryDocument factoryDoc, string file)
+        {
+            var import = new ImportFactoryDataCommand();
+            typeof(ImportFactoryDataCommand).GetField("ACADDocument", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(import, factoryDoc.NativeDocument);
+            Call(import, file.EndsWith(".xml") ? "LoadModelFromXML" : "LoadModelFromXls", file);
+        }
+
+        /// <summary>The workbook is made from the shipped template; the layout goes through the layout API both ways.</summary>
+        [Fact]
+        public void ALayoutExportedToAWorkbookOrAnXmlFileIsImportedIntoANewDrawingWithTheSameAssetsAtTheSamePlaces()
+        {
+            WithAddinAndFamily("FactoryEnableImportExportLayout", family => WithSpreadsheetProgram(true, () =>
+            {
+                foreach (var file in new[] { ".xlsx", ".xml" }.Select(TempFile))
+                {
+                    try
+                    {
+                        InNewDrawing(factoryDoc =>
+                        {
+                            PlaceAssets(factoryDoc.NativeDatabase, family);
+                            CommandLine.Enqueue(file);
+                            Call(new ExportFactoryDataCommand(), "OnExecute", factoryDoc);
+                        });
+                        InNewDrawing(factoryDoc =>
+                        {
+                            ImportFactoryData(factoryDoc, file);
+                            Assert.Equal(Placed(family), Layout(factoryDoc.NativeDatabase));
+                        });
+                    }
+                    finally { File.Delete(file); }
+                }
+            }));
+        }
+
+        [Fact]
+        public void ImportFactoryDataReportsAnAssetTheLibraryDoesNotHaveAndPlacesNothing()
+        {
+            var file = TempFile(".xml");
+            try
+            {
+                string asset = null;
+                WithAddinAndFamily("FactoryEnableImportExportLayout", family => InNewDrawing(factoryDoc =>
+                {
+                    PlaceAssets(factoryDoc.NativeDatabase, family);
+                    CommandLine.Enqueue(file);
+                    Call(new ExportFactoryDataCommand(), "OnExecute", factoryDoc);
+                    asset = family.Id.ToString();
+                }));
+                WithAddinAndFamily("FactoryEnableImportExportLayout", family => InNewDrawing(factoryDoc =>
+                {
+                    Assert.Contains(asset, Output(() => ImportFactoryData(factoryDoc, file)));
+                    Assert.Equal("", Layout(factoryDoc.NativeDatabase));
+                }));
+            }
+            finally { File.Delete(file); }
+        }
+
+        /// <summary>Both commands stay off unless FactoryEnableFDMWriteButton is "1"; the model's file in the temporary folder is put back.</summary>
+        [Fact]
+        public void WriteModelWritesTheDrawingsFactoryModelThatLoadModelBringsIntoANewDrawingWhenSwitchedOn()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "FactoryDataModels", WriteFDMCommand.testXmlFileName);
+            var (userFile, userFolder) = (File.Exists(file) ? File.ReadAllBytes(file) : null, Directory.Exists(Path.GetDirectoryName(file)));
+            WithAddinAndFamily("FactoryEnableFDMWriteButton", family =>
             {
                 try
                 {
-                    var layout = new FDSLayout { AssetInstanceList = new IFDSAssetInstance[] {
-                        new FDSAssetInstance { InstanceID = "1", AssetID = "Press", AssetVersion = "2", LayerName = "Machines", Position = "(1,2,0)",
-                            ParameterList = new IFDSAssetParameter[] { new FDSAssetParameter { Name = "Width", Value = "3" } },
-                            InstancePropertyList = new IFDSInstanceProperty[] { new FDSAssetInstanceProperty { Name = "Colour", Value = "Red", EditableByUser = true } } },
-                        new FDSAssetInstance { InstanceID = "2", AssetID = "Saw", AssetVersion = "1", LayerName = "0", Position = "(5,0,0)", Visible = false } } };
-                    var export = new ExportFactoryDataCommand();
-                    Call(export, "ConvertInterfaceModelToExcelModel", layout);
-                    File.Copy(Path.Combine(FactoryCoreSettings.FactorySuiteAppDataPath, "FactoryDataModelTemplate.xlsx"), workbook);
-                    foreach (var save in new[] { "SaveAssetInstancesToXls", "SaveKeyParametersToXls", "SaveInstancePropertiesToXls" })
-                        Call(export, save, workbook);
-
-                    var import = new ImportFactoryDataCommand();
-                    Assert.True((bool)Call(import, "LoadAssetInstancesFromXls", workbook));
-                    Call(import, "LoadKeyParametersFromXls", workbook);
-                    Call(import, "LoadInstancePropertiesFromXls", workbook);
-                    var imported = (IFDSLayout)Call(import, "CreateInterfaceLayoutModelFromExcelFactoryModel", workbook);
-                    string Describe(IFDSLayout l) => string.Join("; ", l.AssetInstanceList.Select(i => string.Join(" ", i.InstanceID, i.AssetID, i.AssetVersion, i.LayerName, i.Position, i.Visible,
-                        string.Join(",", i.ParameterList.Select(p => p.Name + "=" + p.Value)), string.Join(",", i.InstancePropertyList.Select(p => p.Name + "=" + p.Value + " " + p.EditableByUser)))));
-                    Assert.Equal(Describe(layout), Describe(imported));
-                    Assert.Equal(workbook, ((FDSLayout)imported).LayoutFilePath);
+                    File.Delete(file);
+                    InNewDrawing(factoryDoc =>
+                    {
+                        PlaceAssets(factoryDoc.NativeDatabase, family);
+                        Environment.SetEnvironmentVariable("FactoryEnableFDMWriteButton", "true");
+                        Call(new WriteFDMCommand(), "OnExecute", factoryDoc);
+                        Assert.False(File.Exists(file));
+                        Environment.SetEnvironmentVariable("FactoryEnableFDMWriteButton", "1");
+                        Call(new WriteFDMCommand(), "OnExecute", factoryDoc);
+                    });
+                    InNewDrawing(factoryDoc =>
+                    {
+                        Environment.SetEnvironmentVariable("FactoryEnableFDMWriteButton", "true");
+                        Call(new LoadFDMCommand(), "OnExecute", factoryDoc);
+                        Assert.Equal("", Layout(factoryDoc.NativeDatabase));
+                        Environment.SetEnvironmentVariable("FactoryEnableFDMWriteButton", "1");
+                        Call(new LoadFDMCommand(), "OnExecute", factoryDoc);
+                        Assert.Equal(Placed(family), Layout(factoryDoc.NativeDatabase));
+                        Assert.Equal(new[] { "._zoom", "_e" }, Enumerable.Range(0, 2).Select(i => CommandLine.Prompt("")));
+                    });
                 }
-                finally { File.Delete(workbook); }
+                finally
+                {
+                    if (userFile != null) File.WriteAllBytes(file, userFile);
+                    else if (userFolder) File.Delete(file);
+                    else Directory.Delete(Path.GetDirectoryName(file), true);
+                }
             });
         }
 
@@ -242,13 +364,13 @@ namespace Tests.Part001
         }
 
         /// <summary>FACT_AssetPropertyReport and FACT_ImportPropertyReport first need the spreadsheet program; past that they name
-        /// WPF message boxes (GenerateExcelReport, ImportExcelReport). The report they write and read runs here: read back
-        /// unchanged, it writes nothing to the drawing (a changed value goes through the data-model handler).</summary>
+        /// WPF message boxes (GenerateExcelReport, ImportExcelReport). The report they write and read runs here, over the
+        /// drawing's layout as the data-model handler reads it.</summary>
         [Fact]
-        public void ThePropertyReportHasARowPerInstanceWithItsCustomPropertiesAndReadBackUnchangedLeavesThemAndNeedsTheSpreadsheetProgram()
+        public void ThePropertyReportHasARowPerInstanceWithItsCustomPropertiesAndAValueChangedInItIsWrittenToTheInstance()
         {
             var report = TempFile(".xlsx");
-            InNewDrawing(factoryDoc =>
+            WithAddinAndFamily("FactoryEnableImportExportLayout", family => InNewDrawing(factoryDoc =>
             {
                 WithSpreadsheetProgram(false, () =>
                 {
@@ -259,23 +381,21 @@ namespace Tests.Part001
                 {
                     try
                     {
-                        var layout = new FactoryLayoutModel();
-                        foreach (var (id, colour) in new[] { ("1", "Red"), ("2", "Blue") })
-                        {
-                            var instance = new FactoryAssetInstanceModel { EntityId = id };
-                            instance.InstanceProperties.CustomPropertiesGroup(true).AddProperty(new Property { InvariantName = "Colour", Value = colour });
-                            layout.AssetInstanceList.Add(instance);
-                        }
-                        ExportAssetPropertiesUtil.Export(layout, report, true);
-                        var sheet = new Spreadsheet.Application().Workbooks.Open(report).Worksheets[1];
-                        Assert.Equal(new object[] { "InstanceID", "Custom.Colour", "1", "Red", "2", "Blue" },
+                        var db = factoryDoc.NativeDatabase;
+                        PlaceAssets(db, family);
+                        ExportAssetPropertiesUtil.Export(LayoutModel(db), report, true);
+                        var workbook = new Spreadsheet.Application().Workbooks.Open(report);
+                        var sheet = workbook.Worksheets[1];
+                        Assert.Equal(new object[] { "InstanceID", "Custom.Colour", "1", "Red", "2", "Red" },
                             new[] { (1, 1), (1, 2), (2, 1), (2, 2), (3, 1), (3, 2) }.Select(c => sheet.Cells[c.Item1, c.Item2].Value));
-                        ImportAssetPropertiesUtil.Import(layout, report);
-                        Assert.Equal(new[] { "Red", "Blue" }, layout.AssetInstanceList.Select(i => i.InstanceProperties.CustomPropertiesGroup(false).Properties.Single().Value));
+                        sheet.Cells[3, 2].Value = "Blue";
+                        workbook.Close(true);
+                        ImportAssetPropertiesUtil.Import(LayoutModel(db), report);
+                        Assert.Equal(Placed(family).Replace("Width=2 Custom.Colour=Red", "Width=2 Custom.Colour=Blue"), Layout(db));
                     }
                     finally { File.Delete(report); }
                 });
-            });
+            }));
         }
     }
 }

@@ -13,11 +13,13 @@ using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
+using Autodesk.Factory.AutoCAD.Core.Utilities;
 using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Entities;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Core.AssetBrowser.Properties;
 using Autodesk.Factory.Core.AssetService.Objects;
+using Autodesk.Factory.Core.Data.FactoryDataModel;
 using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.DwgUtils;
 using Autodesk.Factory.Utils;
@@ -145,10 +147,19 @@ namespace Tests.Part001
             return selection.Status == PromptStatus.OK ? selection.Value.GetObjectIds() : new ObjectId[0];
         }
 
-        [Fact]
-        public void SelectingTheSameAssetNeedsExactlyOnePickedAssetInstance()
+        /// <summary>Runs the work with the drawing's data-model handler set as the add-in's start sets it (the one before put back).</summary>
+        static void WithDataModelHandler(Action work)
         {
-            InNewDrawing(doc =>
+            var before = Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler;
+            Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler = new AutoCADFactoryDataModelUtility();
+            try { work(); }
+            finally { Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler = before; }
+        }
+
+        [Fact]
+        public void SelectingTheSameAssetSelectsTheReferencesOfThePickedInstancesFamilyAndNeedsExactlyOnePickedAssetInstance()
+        {
+            WithDataModelHandler(() => InNewDrawing(doc =>
             {
                 var factoryDoc = FactoryDocument.Add(doc);
                 var db = doc.Database;
@@ -156,12 +167,85 @@ namespace Tests.Part001
                 var family = Guid.NewGuid().ToString();
                 var first = Asset(db, block, family, "Press");
                 var second = Asset(db, block, family, "Press");
-                Asset(db, block, family, "Press");
+                Asset(db, block, Guid.NewGuid().ToString(), "Press");
                 var plain = Append(db, new BlockReference(Point3d.Origin, block));
 
                 Assert.Empty(SelectedAfter(new SelectSameAssetCommand(), factoryDoc));
-                Assert.Equal(new[] { first, second }, SelectedAfter(new SelectSameAssetCommand(), factoryDoc, first, second));
+                Assert.Equal(new[] { second, plain }, SelectedAfter(new SelectSameAssetCommand(), factoryDoc, second, plain));
                 Assert.Equal(new[] { plain }, SelectedAfter(new SelectSameAssetCommand(), factoryDoc, plain));
+                Assert.Equal(new[] { first, second }, SelectedAfter(new SelectSameAssetCommand(), factoryDoc, second));
+            }));
+        }
+
+        [Fact]
+        public void SelectingTheSameConfigurationSelectsTheFamilysReferencesWithTheSameKeyParameterValuesOnly()
+        {
+            WithDataModelHandler(() => InNewDrawing(doc =>
+            {
+                var db = doc.Database;
+                var block = Block(db, "Press", new DBPoint(Point3d.Origin));
+                var family = Guid.NewGuid().ToString();
+                string Width(string name, string value) =>
+                    SerializableUtil.SerializeToString(new List<AssetKeyParameter> { new AssetKeyParameter { Name = name, Value = value } });
+                var first = Asset(db, block, family, "Press", "", "", "", "", Width("Width", "1"));
+                Asset(db, block, family, "Press", "", "", "", "", Width("Width", "2"));
+                var third = Asset(db, block, family, "Press", "", "", "", "", Width("WIDTH", "1"));
+                Asset(db, block, Guid.NewGuid().ToString(), "Press", "", "", "", "", Width("Width", "1"));
+                Assert.Equal(new[] { first, third }, SelectedAfter(new SelectSameConfigurationCommand(), FactoryDocument.Add(doc), third));
+            }));
+        }
+
+        [Fact]
+        public void UpdatingAllDisplaysShowsEachAssetInstancesTagResultsInItsAnnotationAttributes()
+        {
+            WithDataModelHandler(() => InNewDrawing(doc =>
+            {
+                var db = doc.Database;
+                var block = Block(db, "Press", new DBPoint(Point3d.Origin), new DBPoint(new Point3d(4, 2, 0)));
+                var tagged = Asset(db, block, Guid.NewGuid().ToString(), "Press", "P-01", "Line 2");
+                Asset(db, block, Guid.NewGuid().ToString(), "Press", "P-02", "Line 3");
+                using (var tr = db.TransactionManager.StartTransaction())
+                {
+                    AnnotationUtils.AddAnnotationAttributes(db, tr, (BlockReference)tr.GetObject(tagged, OpenMode.ForWrite), "Press", "", "Arial", 1, true, true);
+                    tr.Commit();
+                }
+                // The instances keep their tag texts as those made before instance properties: the handler makes their property models.
+                Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler.EnsureLayoutDocumentFactoryDataModelSchemaIsUpToDate(db);
+                Run(new UpdateAllDisplayInCADCommand(), doc);
+                using (var tr = db.TransactionManager.StartTransaction())
+                    Assert.Equal(new[] { "P-01", "Line 2" }, ((BlockReference)tr.GetObject(tagged, OpenMode.ForRead)).AttributeCollection.Cast<ObjectId>()
+                        .Select(id => ((AttributeReference)tr.GetObject(id, OpenMode.ForRead)).TextString));
+            }));
+        }
+
+        /// <summary>FACT_InstanceSearch shows the palette from the palettes made at the start (PaletteContainer.InitPaletteSets),
+        /// which can't be made here: the resource browser's holds WPF controls. The palette's own search box and list run here.</summary>
+        [Fact]
+        public void TheInstanceSearchListsTheInstancesWhoseNameOrPropertiesHoldTheTextAndSelectsThoseChosen()
+        {
+            InNewDrawing(doc =>
+            {
+                var db = doc.Database;
+                var block = Block(db, "Press", new DBPoint(Point3d.Origin));
+                var press = Asset(db, block, Guid.NewGuid().ToString(), "Press");
+                var lathe = Asset(db, block, Guid.NewGuid().ToString(), "Lathe");
+                Append(db, new BlockReference(Point3d.Origin, block));
+                new AutoCADFactoryDataModelUtility().AddAssetInstanceProperty(lathe, "Custom",
+                    new Property { InvariantName = "Owner", Value = "Line 7", ExpressionResult = "Line 7" });
+
+                var palette = new AssetInstanceSearchPalette();
+                var panel = (System.Windows.Forms.Control)palette.GetType().GetMethod("CreateDefaultPaletteControl", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(palette, null);
+                palette.GetType().GetMethod("OnRefresh", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(palette, new object[] { doc });
+                var search = panel.Controls.OfType<System.Windows.Forms.TextBox>().Single();
+                var found = panel.Controls.OfType<System.Windows.Forms.ListBox>().Single();
+                Assert.Equal(2, found.Items.Count);
+                search.Text = "line 7";
+                Assert.Equal("Lathe [" + lathe.Handle + "]", found.Items.Cast<object>().Single().ToString());
+                search.Text = "PRESS";
+                found.SetSelected(0, true);
+                Assert.Equal(new[] { press }, doc.Editor.SelectImplied().Value.GetObjectIds());
+                search.Text = "Drill";
+                Assert.Empty(found.Items);
             });
         }
 

@@ -10,8 +10,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         /// <summary>Copies objects of this drawing into another: block definitions into its block table (id), or entities
         /// into one of its blocks (id), with the blocks the entities' references place. A block whose name the table has
-        /// maps to the block there, unless Replace is asked: then its entities give way to the copies. The mapping pairs
-        /// each source with its copy; references among the copied objects are turned to the copies.</summary>
+        /// maps to the block there, unless Replace is asked: then its entities and extension records give way to the copies.
+        /// The mapping pairs each source with its copy; references among the copied objects are turned to the copies.</summary>
         public void WblockCloneObjects(ObjectIdCollection identifiers, ObjectId id, IdMapping mapping, DuplicateRecordCloning cloning, bool deferTranslation)
         {
             var copies = new List<DBObject>();
@@ -49,6 +49,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (cloning != DuplicateRecordCloning.Replace || block.IsLayout) return existing;
                 copy = (BlockTableRecord)tr.GetObject(existing, OpenMode.ForWrite);
                 foreach (var entityId in copy.ToList()) tr.GetObject(entityId, OpenMode.ForWrite).Erase();
+                CopyExtensionRecords(source, tr, block, copy);
             }
             else
             {
