@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,6 +15,7 @@ using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
 using Autodesk.Factory.AutoCAD.Core.Solvers;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
+using Autodesk.Factory.Core.Main;
 using Autodesk.Factory.Models;
 using CadHost;
 using Microsoft.Win32;
@@ -132,12 +135,15 @@ namespace Tests.Part001
             return output.ToString();
         }
 
-        /// <summary>The report of every job (an analysis of its own) written as XML; it needs the spreadsheet program installed (the
-        /// user's registry naming it), asks for the file and writes nothing when cancelled.</summary>
+        /// <summary>The report of every job (an analysis of its own) written as XML and as a workbook; it needs the spreadsheet program
+        /// installed (the user's registry naming it), asks for the file and writes nothing when cancelled. The workbook is the template the
+        /// library's build installs (lib/Support/OptimizationReport.xlt) with the report imported through its XML map: the result on the
+        /// first sheet, a row per station on the second, whose rate and energy headers the command gives their units.</summary>
         [Fact]
-        public void AnalyzeReportWritesEveryStationsFlowsDistancesAndUseAsXmlOnlyWithTheSpreadsheetProgramInstalled()
+        public void AnalyzeReportWritesEveryStationsFlowsDistancesAndUseAsXmlAndAsAWorkbookOnlyWithTheSpreadsheetProgramInstalled()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            var book = Path.ChangeExtension(file, ".xlsx");
             const string programKey = @"Software\Factory\Spreadsheet";
             var program = Registry.CurrentUser.OpenSubKey(programKey)?.GetValue("Program");
             var key = Registry.CurrentUser.CreateSubKey(programKey);
@@ -159,11 +165,28 @@ namespace Tests.Part001
                     Assert.Equal(new[] { "A 5 25 20 2", "B 7 33 0 2", "C 2 8 0 1" }, report.Element("Stations").Elements("Station").Select(s =>
                         string.Join(" ", new[] { "Name", "IntensityPartQuantity", "IntensityPartQuantityDistance", "Utilization", "NumberOfJobs" }.Select(column => (string)s.Element(column)))));
                     Assert.Empty(factoryDoc.Database.AnalysisEngine.Jobs);
+
+                    var command = new OptimizationReportCommand();
+                    CommandLine.Enqueue(book);
+                    // It ends by opening the saved workbook through the operating system, which Mono refuses here; the command lets
+                    // that through (its Execute writes it on the command line).
+                    Assert.IsType<Win32Exception>(Record.Exception(() => Run(command, factoryDoc)).InnerException);
+                    var workbook = new Spreadsheet.Application().Workbooks.Open(book);
+                    var result = workbook.Worksheets[1];
+                    Assert.Equal(new object[] { "TravelDistance", 33.0, "m" }, Enumerable.Range(1, 3).Select(column => result.Cells[6, column].Value));
+                    var stations = workbook.Worksheets[2];
+                    var rate = NumberFormatInfo.CurrentInfo.CurrencySymbol + "/hr";
+                    Assert.Equal(new[] { "SetupCostRate(" + rate + ")", "ProcessingCostRate(" + rate + ")", "EnergyConsumptionRate(kW)", "EnergyConsumption(KWH)" },
+                        new[] { 3, 4, 6, 7 }.Select(column => stations.Cells[1, column].Value));
+                    Assert.Equal(new[] { "A 5 25 20 2", "B 7 33 0 2", "C 2 8 0 1" }, Enumerable.Range(2, 3).Select(row =>
+                        string.Join(" ", new[] { 1, 9, 10, 8, 12 }.Select(column => stations.Cells[row, column].Value))));
+                    workbook.Close(false);
                 }
                 finally
                 {
                     if (program == null) Registry.CurrentUser.DeleteSubKeyTree(programKey); else key.SetValue("Program", program);
                     File.Delete(file);
+                    File.Delete(book);
                 }
             });
         }

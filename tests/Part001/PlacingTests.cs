@@ -148,7 +148,7 @@ namespace Tests.Part001
         }
 
         /// <summary>Runs the work with the drawing's data-model handler set as the add-in's start sets it (the one before put back).</summary>
-        static void WithDataModelHandler(Action work)
+        internal static void WithDataModelHandler(Action work)
         {
             var before = Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler;
             Autodesk.Factory.FactoryHost.Host.FactoryDataModelHandler = new AutoCADFactoryDataModelUtility();

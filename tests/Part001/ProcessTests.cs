@@ -270,5 +270,42 @@ namespace Tests.Part001
                 Assert.Equal(new[] { true, false, false }, new[] { "B", "b", "" }.Select(ResourceValidator.HasStation));
             });
         }
+
+        /// <summary>FACT_CREATEPROCESSMODEL writes the active drawing's model, through the data-model handler, as the layout data file it
+        /// starts the process-analysis program (stubs/ProcessAnalysis) with; with no program named it writes nothing.</summary>
+        [Fact]
+        public void CreateProcessModelWritesTheDrawingsModelForTheProgramNamedAndNothingWithoutOne()
+        {
+            var dataFile = Path.Combine(Path.GetTempPath(), "Drawing.LayoutData");
+            var saved = File.Exists(dataFile) ? File.ReadAllBytes(dataFile) : null;
+            try
+            {
+                PlacingTests.WithDataModelHandler(() => InNewDrawing((doc, factoryDoc) =>
+                {
+                    using (var tr = doc.Database.TransactionManager.StartTransaction())
+                    {
+                        var layer = new LayerTableRecord { Name = "Machines" };
+                        ((LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForWrite)).Add(layer);
+                        tr.AddNewlyCreatedDBObject(layer, true);
+                        tr.Commit();
+                    }
+                    File.Delete(dataFile);
+                    ProgramsTests.WithProgram("ProcessAnalysis", null, () => Run(new CreateProcessAnalysisModelCommand(), factoryDoc));
+                    Assert.False(File.Exists(dataFile));
+
+                    ProgramsTests.WithProgram("ProcessAnalysis", ProgramsTests.BesideTests("ProcessAnalysis.exe"), () => Run(new CreateProcessAnalysisModelCommand(), factoryDoc));
+                    using (var reader = new StreamReader(dataFile))
+                        Assert.Contains("Machines", ((Autodesk.Factory.DataManagement.LayoutData)new System.Xml.Serialization.XmlSerializer(typeof(Autodesk.Factory.DataManagement.LayoutData))
+                            .Deserialize(reader)).Model.LayoutDomain.FactoryLayerList.Select(l => l.LayerName));
+                    var analysis = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ProgramsTests.BesideTests("ProcessAnalysis.exe"),
+                        "--model \"" + dataFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+                    Assert.Contains("Machines", analysis.StandardOutput.ReadToEnd());
+                }));
+            }
+            finally
+            {
+                if (saved == null) File.Delete(dataFile); else File.WriteAllBytes(dataFile, saved);
+            }
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace Tests.Part001
         static string Folder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
         /// <summary>Runs the work with the user's registry naming the program (null: none) under Software\Factory\NAME; put back afterwards.</summary>
-        static void WithProgram(string name, string program, Action work)
+        internal static void WithProgram(string name, string program, Action work)
         {
             var key = @"Software\Factory\" + name;
             var before = Registry.CurrentUser.OpenSubKey(key)?.GetValue("Program");
@@ -55,7 +55,7 @@ namespace Tests.Part001
             }
         }
 
-        static string BesideTests(string file) => Path.Combine(Path.GetDirectoryName(new Uri(typeof(ProgramsTests).Assembly.CodeBase).LocalPath), file);
+        internal static string BesideTests(string file) => Path.Combine(Path.GetDirectoryName(new Uri(typeof(ProgramsTests).Assembly.CodeBase).LocalPath), file);
 
         /// <summary>What the drawing's access point transient draws now: (indicator drawn, label drawn).</summary>
         static (bool, bool) AccessPointsDrawn()
