@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
 
 namespace MechanicalDesign
 {
@@ -48,22 +46,7 @@ namespace MechanicalDesign
         {
             if (!File.Exists(modelPath)) throw new FileNotFoundException(null, modelPath);
             var drawingPath = Path.ChangeExtension(Path.GetFullPath(modelPath), ".dwg");
-            using (var database = new Database(true, true))
-            {
-                using (var transaction = database.TransactionManager.StartTransaction())
-                {
-                    var blockTable = (BlockTable)transaction.GetObject(database.BlockTableId, OpenMode.ForWrite);
-                    var block = new BlockTableRecord { Name = Path.GetFileNameWithoutExtension(modelPath) };
-                    blockTable.Add(block);
-                    transaction.AddNewlyCreatedDBObject(block, true);
-                    var modelSpace = (BlockTableRecord)transaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
-                    var reference = new BlockReference(Point3d.Origin, block.ObjectId);
-                    modelSpace.AppendEntity(reference);
-                    transaction.AddNewlyCreatedDBObject(reference, true);
-                    transaction.Commit();
-                }
-                database.SaveAs(drawingPath, DwgVersion.Current);
-            }
+            CadHost.Translator.ToDrawing(modelPath, drawingPath);
             return drawingPath;
         }
 
