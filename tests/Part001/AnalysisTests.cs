@@ -125,16 +125,6 @@ namespace Tests.Part001
             });
         }
 
-        static string Output(Action work)
-        {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { work(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         /// <summary>The report of every job (an analysis of its own) written as XML and as a workbook; it needs the spreadsheet program
         /// installed (the user's registry naming it), asks for the file and writes nothing when cancelled. The workbook is the template the
         /// library's build installs (lib/Support/OptimizationReport.xlt) with the report imported through its XML map: the result on the

@@ -34,16 +34,6 @@ namespace Tests.Part001
             catch (TargetInvocationException e) { throw e.InnerException; }
         }
 
-        static string Output(Action work)
-        {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { work(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         static List<string> Sent()
         {
             var sent = new List<string>();

@@ -32,16 +32,6 @@ namespace Tests.Part001
         static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method,
             BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
 
-        static string Output(Action work)
-        {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { work(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
 
         static void InNewDrawing(Action<FactoryDocument> work)

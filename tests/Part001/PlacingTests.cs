@@ -34,20 +34,6 @@ namespace Tests.Part001
     {
         /// <summary>The command's own OnExecute: a factory command's on the drawing's factory document (its base's, which
         /// hides the optimization indicators, names a WPF window and can't run under Mono).</summary>
-        static void Run(AddinCommand command, object document) =>
-            command.GetType().GetMethod("OnExecute", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { document.GetType() }, null)
-                .Invoke(command, new[] { document });
-
-        static string Output(Action work)
-        {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { work(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         static void InNewDrawing(Action<Document> work)
         {
             var doc = Application.DocumentManager.Add(null);

@@ -31,20 +31,6 @@ namespace Tests.Part001
     /// <summary>Asset chains, stations and the process model (part 001's step 5), begun behind the licence check.</summary>
     public class ProcessTests
     {
-        static void Run(AddinCommand command, FactoryDocument factoryDoc) =>
-            command.GetType().GetMethod("OnExecute", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(FactoryDocument) }, null)
-                .Invoke(command, new object[] { factoryDoc });
-
-        static string Output(Action work)
-        {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { work(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         static void InNewDrawing(Action<Document, FactoryDocument> work)
         {
             var doc = Application.DocumentManager.Add(null);

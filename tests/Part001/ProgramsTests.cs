@@ -22,19 +22,6 @@ namespace Tests.Part001
     /// <summary>Point clouds, the other design programs, help and web pages, tracing (part 001's step 8), begun behind the licence check.</summary>
     public class ProgramsTests
     {
-        static void Run(AddinCommand command, object doc) =>
-            command.GetType().GetMethod("OnExecute", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { doc.GetType() }, null).Invoke(command, new[] { doc });
-
-        static string Output(Action work)
-        {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { work(); }
-            finally { Console.SetOut(before); }
-            return output.ToString();
-        }
-
         static string Folder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
         /// <summary>Runs the work with the user's registry naming the program (null: none) under Software\Factory\NAME; put back afterwards.</summary>
