@@ -19,13 +19,5 @@ namespace Autodesk.Factory.Core.DataModel
         public static EntityHandlerRegistry CurrentHostHandlerRegistry { get; set; }
 
         public void AddHandler(Type entityType, IEntityHandler handler) => m_handlers[entityType] = handler;
-
-        /// <summary>The handler of the type (or of its nearest base type that has one); null when none.</summary>
-        public IEntityHandler GetHandler(Type entityType)
-        {
-            for (var type = entityType; type != null; type = type.BaseType)
-                if (m_handlers.TryGetValue(type, out var handler)) return handler;
-            return null;
-        }
     }
 }
