@@ -257,6 +257,33 @@ namespace Tests.Part001
             });
         }
 
+        /// <summary>FACT_DeleteStation's own steps (its palette is made at the start, which stops under Mono): erasing an unused station's
+        /// base point takes the station out at once (part 002's erase handler), and its parent, still known, then removes nothing more.</summary>
+        [Fact]
+        public void DeletingAnUnusedStationErasesItsBasePointAndItOnceAndKeepsTheOthers()
+        {
+            InNewDrawing((doc, factoryDoc) =>
+            {
+                var container = factoryDoc.ResourceService.FactoryModel.ModelsContainer;
+                var stations = new[] { 0, 3, 6 }.Select(x => Station(factoryDoc, "S" + x, x, 0)).ToList();
+                new OperationInstance(container, "J").CreateRootOperation("JA").PrimaryResourceInstance = stations[0];
+                var deletes = 0;
+                container.ResourceInstanceContainerModified += (s, e) => deletes += e.ChangeCode == ModifyCode.Delete ? 1 : 0;
+                var unused = stations[1];
+                Assert.False(ResourceDeleteCommand.IsResourceReferencedByOperation(unused, container.RootOperationInstances));
+                var basePointId = ResourceService.GetBasePointId(unused.Representation2DData).Value;
+                using (var tr = doc.Database.TransactionManager.StartTransaction())
+                {
+                    ((Autodesk.Factory.AutoCAD.Models.BasePoint)basePointId.GetObject(OpenMode.ForWrite)).Erase();
+                    unused.ParentInstance.RemoveChild(unused);
+                    tr.Commit();
+                }
+                Assert.True(basePointId.IsErased && unused.ObjectId.IsErased);
+                Assert.Equal(new[] { stations[0], stations[2] }, container.RootResourceInstance.ChildInstances);
+                Assert.Equal(1, deletes);
+            });
+        }
+
         /// <summary>FACT_CREATEPROCESSMODEL writes the active drawing's model, through the data-model handler, as the layout data file it
         /// starts the process-analysis program (stubs/ProcessAnalysis) with; with no program named it writes nothing.</summary>
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Models;
 
@@ -14,25 +15,21 @@ namespace Autodesk.Factory.Models
             set { Modify(r => r.IdleCostRate = value); }
         }
 
-        /// <summary>The resource whose child the station is (the drawing's resource root for a station); null for the root.</summary>
+        /// <summary>
+        /// The resource the station was added to (the drawing's resource root); still known once the station is taken out of it,
+        /// and erased with it. Null for the root.
+        /// </summary>
         public ResourceInstance ParentInstance
         {
             get
             {
-                var root = new ModelsContainer(ObjectId.Database).RootResourceInstance;
-                return Equals(root) ? null : FindParent(root);
+                using (var tr = ObjectId.Database.TransactionManager.StartTransaction())
+                {
+                    var parent = ((Resource)tr.GetObject(ObjectId, OpenMode.ForRead, true)).Parent;
+                    tr.Commit();
+                    return parent.IsNull ? null : new ResourceInstance(parent);
+                }
             }
-        }
-
-        ResourceInstance FindParent(ResourceInstance parent)
-        {
-            foreach (var child in parent.ChildInstances)
-            {
-                if (child.Equals(this)) return parent;
-                var found = FindParent(child);
-                if (found != null) return found;
-            }
-            return null;
         }
 
         void Modify(Action<Resource> change)

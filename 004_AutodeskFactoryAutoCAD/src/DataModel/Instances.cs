@@ -95,9 +95,10 @@ namespace Autodesk.Factory.Models
 
         public IEnumerable<ResourceInstance> ChildInstances => ObjectId.Use(r => r.Children).Select(id => new ResourceInstance(id)).ToList();
 
-        /// <summary>Takes a station out of the drawing's stations and erases its resource.</summary>
+        /// <summary>Takes a station out of the drawing's stations and erases its resource; nothing for a station taken out already.</summary>
         public void RemoveChild(ResourceInstance child)
         {
+            if (!ObjectId.Use(r => r.Children).Contains(child.ObjectId)) return;
             ModelsContainer.OnContainerModified(child, ModifyCode.Delete);
             if (!ObjectId.UseForWrite(r => r.RemoveChild(child.ObjectId)) || child.ObjectId.IsErased) return;
             ModelsContainer.OnContainerModified(child, ModifyCode.Deleted);

@@ -31,6 +31,9 @@ namespace Autodesk.Factory.AutoCAD.Models
 
         /// <summary>Drops a child; false when it was not one.</summary>
         public unsafe bool RemoveChild(ObjectId<Resource> child) => Module1.removeResource(GetWriteEnabledImpObj(), child.Id);
+
+        /// <summary>The resource this one was added to; still known once it is taken out again.</summary>
+        public unsafe ObjectId<Resource> Parent => new ObjectId<Resource>(Module1.getParent(GetReadEnabledImpObj()));
     }
 
     public sealed partial class Operation

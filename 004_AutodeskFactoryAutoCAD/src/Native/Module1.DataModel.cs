@@ -14,6 +14,7 @@ internal unsafe partial class Module1
     internal static string getIdentifier(FactResource* p) => R(p).Identifier;
     internal static void setIdentifier(FactResource* p, string value) => R(p).Identifier = value ?? "";
     internal static bool removeResource(FactResource* p, ObjectId child) => R(p).Children.Remove(child);
+    internal static ObjectId getParent(FactResource* p) => R(p).Parent;
 
     internal static ObjectId getPrimaryResource(FactOperation* p) => R(p).PrimaryResource;
     internal static void setPrimaryResource(FactOperation* p, ObjectId value) => R(p).PrimaryResource = value;

@@ -23,7 +23,11 @@ internal unsafe partial class Module1
     internal static double getPercentUptime(FactResource* p) => R(p).PercentUptime;
     internal static void setPercentUptime(FactResource* p, double value) => R(p).PercentUptime = value;
     internal static AcDbObjectIdArray* getChildren(FactResource* p) => Ids(R(p).Children);
-    internal static void addResource(FactResource* p, FactResource* child) => R(p).Children.Add(IdOf(child));
+    internal static void addResource(FactResource* p, FactResource* child)
+    {
+        R(p).Children.Add(IdOf(child));
+        R(child).Parent = IdOf(p);
+    }
     internal static AcDbObjectIdArray* getEntities(FactResource* p) => Ids(R(p).Entities);
     internal static AcDbObjectIdArray* entities(FactResource* p) => Ids(R(p).Entities);
 

@@ -164,6 +164,8 @@ namespace FactoryNative
         public readonly List<ObjectId> Children = new List<ObjectId>(), Entities = new List<ObjectId>();
         /// <summary>The identifier the station is exported under.</summary>
         public string Identifier = "";
+        /// <summary>The resource this one was added to as a child; kept when it is taken out again.</summary>
+        public ObjectId Parent;
     }
 
     internal sealed class ProductRec : Record
