@@ -65,7 +65,7 @@ namespace Tests.Part001
         /// start, which stops under Mono), and its UpdateAnalysis shows the indicators (OptimizationContainer, WPF windows) when the
         /// analysis starts; so the analysis runs here as started already, all jobs taken as when no pick was asked for. Mono refuses
         /// UpdateAnalysis the first time only (it names OptimizationContainer, whose fields are WPF windows), so a refusal is tried again.</summary>
-        static TransportationAnalysis Analyze(BaseAnalyzeCommand command, FactoryDocument factoryDoc)
+        internal static TransportationAnalysis Analyze(BaseAnalyzeCommand command, FactoryDocument factoryDoc)
         {
             factoryDoc.Database.StartOptimization();
             Call(command, typeof(BaseAnalyzeCommand), "AddAllJobs", factoryDoc);

@@ -10,6 +10,7 @@ using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Addin.Properties;
 using Autodesk.Factory.AutoCAD.Core.DwgResources;
+using Autodesk.Factory.AutoCAD.Core.Solvers;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Factory.Core.AssetService.Objects;
 using Autodesk.Factory.Core.Data.FactoryDataModel;
@@ -41,9 +42,15 @@ namespace Tests.Part001
             finally { doc.CloseAndDiscard(); }
         }
 
-        static ResourceInstance Station(FactoryDocument factoryDoc, string name, double x) =>
-            factoryDoc.ResourceService.CreateResourceInstance(new DwgResourceEntityArgs(factoryDoc.NativeDatabase,
-                new[] { Append(factoryDoc.NativeDatabase, new DBPoint(new Point3d(x, 0, 0))) }, new Point3d(x, 0, 0)), name);
+        /// <summary>A station drawn as a rectangle (length x width) around its base point.</summary>
+        static ResourceInstance Station(FactoryDocument factoryDoc, string name, double x, double y = 0, double length = 2, double width = 1)
+        {
+            var outline = new Polyline { Closed = true };
+            foreach (var (dx, dy) in new[] { (-1, -1), (1, -1), (1, 1), (-1, 1) })
+                outline.AddVertexAt(outline.NumberOfVertices, new Point2d(x + dx * length / 2, y + dy * width / 2), 0, 0, 0);
+            return factoryDoc.ResourceService.CreateResourceInstance(new DwgResourceEntityArgs(factoryDoc.NativeDatabase,
+                new[] { Append(factoryDoc.NativeDatabase, outline) }, new Point3d(x, y, 0)), name);
+        }
 
         /// <summary>Runs the work with the spreadsheet program installed (its stand-in) or not, the user's setting put back afterwards.</summary>
         static void WithSpreadsheetProgram(bool installed, Action work)
@@ -62,38 +69,81 @@ namespace Tests.Part001
         static string[] Stations(FactoryDocument factoryDoc) => factoryDoc.ResourceService.FactoryModel.ModelsContainer.RootResourceInstance.ChildInstances
             .Select(s => string.Join(" ", s.Identifier, s.DisplayName, s.SetupCostRate, s.PercentUptime)).ToArray();
 
-        /// <summary>The import's schema is installed in the product's common folder by the build (lib/Support/Factory.xsd).</summary>
-        [Fact]
-        public void ExportDataWritesTheStationsAndJobsThatImportDataBringsIntoAnEmptyDrawing()
+        /// <summary>The drawing's model as FACT_ExportData writes it.</summary>
+        static string Exported(FactoryDocument factoryDoc, string file)
         {
-            var file = TempFile(".xml");
+            CommandLine.Enqueue(file);
+            Call(new ExportDataCommand(), "OnExecute", factoryDoc);
+            return File.ReadAllText(file);
+        }
+
+        /// <summary>Three stations (base points, sizes, rates, uptime), a product with a part, two jobs (parts, quantities, batch sizes,
+        /// processing and setup times) and their links (speed, cost, load and unload times, transportation type, flags), exported and
+        /// imported into an empty drawing: the same model comes back (the import's schema, lib/Support/Factory.xsd, is installed by the
+        /// build), and the transportation analysis comes to the same figures on both drawings.</summary>
+        [Fact]
+        public void ExportDataWritesTheWholeModelThatImportDataBringsBackIntoAnEmptyDrawing()
+        {
+            var (file, again) = (TempFile(".xml"), TempFile(".xml"));
             try
             {
-                string[] stations = null;
+                string exported = null;
+                OptimizationResult before = null;
                 InNewDrawing(factoryDoc =>
                 {
-                    var a = Station(factoryDoc, "Saw", 0);
-                    var b = Station(factoryDoc, "Press", 5);
-                    (a.Identifier, a.SetupCostRate, a.PercentUptime, b.Identifier) = ("S1", 2.5, 50, "S2");
-                    var job = new OperationInstance(factoryDoc.ResourceService.FactoryModel.ModelsContainer, "Job");
-                    var cut = job.CreateRootOperation("Cut");
-                    cut.PrimaryResourceInstance = a;
-                    cut.ConnectTo("Form", false).EndOperationInstance.PrimaryResourceInstance = b;
-                    stations = Stations(factoryDoc);
-                    CommandLine.Enqueue(file);
-                    Call(new ExportDataCommand(), "OnExecute", factoryDoc);
+                    var container = factoryDoc.ResourceService.FactoryModel.ModelsContainer;
+                    var stations = new[] { ("Saw", 0.0, 0.0), ("Press", 10.0, 0.0), ("Lathe", 10.0, 8.0) }.Select((s, i) => Station(factoryDoc, s.Item1, s.Item2, s.Item3, 4 - i, 2)).ToArray();
+                    foreach (var (station, i) in stations.Select((s, i) => (s, i + 1)))
+                        (station.Identifier, station.SetupCostRate, station.ProcessingCostRate, station.IdleCostRate, station.EnergyConsumptionRate, station.PercentUptime) =
+                            ("S" + i, 10 * i, 20 * i, i, 5 * i, 90 - i);
+                    var frame = new ProductInstance(container, "Frame", false, null) { Identifier = "P1" };
+                    var bolt = new ProductInstance(container, "Bolt", false, frame) { Identifier = "P2" };
+                    var (operationType, transportationType) = (factoryDoc.OperationPreferences.CurrentOperation.Name, factoryDoc.OperationPreferences.CurrentTransportation.Name);
+                    foreach (var (name, part, quantity, route) in new[] { ("J1", bolt, 4, new[] { 0, 1, 2 }), ("J2", frame, 3, new[] { 1, 2 }) })
+                    {
+                        var job = new OperationInstance(container, name) { OperationTypeName = operationType };
+                        job.AddInputPart(part, quantity);
+                        job.ObjectId.UseForWrite(op => op.InputProduct.BatchSize = 2);
+                        var op1 = job.CreateRootOperation(name + "A");
+                        foreach (var (station, i) in route.Select((s, i) => (stations[s], i)))
+                        {
+                            if (i > 0)
+                            {
+                                var link = op1.ConnectTo(name + i, false);
+                                link.TransportationTypeName = transportationType;
+                                op1.ObjectId.UseForWrite(op => (op.NextOperation.Speed, op.NextOperation.CostRate, op.NextOperation.LoadTime, op.NextOperation.UnloadTime,
+                                    op.NextOperation.IsContinuous) = (30 + i, 60, 1, 2, true));
+                                op1 = link.EndOperationInstance;
+                            }
+                            op1.PrimaryResourceInstance = station;
+                            op1.AddInputPart(part);
+                            (op1.ProcessingTime, op1.SetupTime, op1.OperationTypeName) = (3 + i, 10, operationType);
+                        }
+                    }
+                    exported = Exported(factoryDoc, file);
+                    before = AnalysisTests.Analyze(new TransportationAnalyzeCommand(), factoryDoc).Analyze();
                 });
                 InNewDrawing(factoryDoc =>
                 {
                     CommandLine.Enqueue(file);
                     Call(new ImportDataCommand(), "OnExecute", factoryDoc);
-                    Assert.Equal(stations, Stations(factoryDoc));
-                    var job = factoryDoc.ResourceService.FactoryModel.ModelsContainer.OperationRoots.Select(id => new OperationInstance(id)).Single();
-                    Assert.Equal(new[] { "Cut S1", "Form S2" }, job.Operations.Select(op => op.DisplayName + " " + op.PrimaryResourceInstance.Identifier));
                     Assert.Equal(new[] { "._zoom", "_e", "._regen" }, Enumerable.Range(0, 3).Select(i => CommandLine.Prompt("")));
+                    Assert.Equal(exported, Exported(factoryDoc, again));
+                    var after = AnalysisTests.Analyze(new TransportationAnalyzeCommand(), factoryDoc).Analyze();
+                    Assert.Equal(new[] { before.TravelDistance, before.PathTime, before.PathCost, before.ProductionCost }, new[] { after.TravelDistance, after.PathTime, after.PathCost, after.ProductionCost });
+                    Assert.True(after.PathCost > 0 && after.ProductionCost > 0);
                 });
+                var model = System.Xml.Linq.XDocument.Parse(exported).Root;
+                string[] Values(string list, params string[] names) => model.Element(list).Elements().Select(element =>
+                    string.Join(" ", names.Select(e => (string)element.Element(e)).Where(v => !string.IsNullOrEmpty(v)))).ToArray();
+                Assert.Equal(new[] { "S1 Saw 0,0,0 4x2x0 10 20 1 5 89", "S2 Press 10,0,0 3x2x0 20 40 2 10 88", "S3 Lathe 10,8,0 2x2x0 30 60 3 15 87" }, Values("Stations",
+                    "Identifier", "Name", "BasePoint", "Size", "SetupCostRate", "ProcessingCostRate", "IdleCostRate", "EnergyConsumptionRate", "PercentUptime"));
+                Assert.Equal(new[] { "Frame P1", "Bolt P2 Frame" }, Values("Products", "Name", "Identifier", "Parent"));
+                Assert.Equal(new[] { "J1 true Frame/Bolt 4 0", "J1A false Frame/Bolt 0 S1 3 31 60 true", "J11 false Frame/Bolt 0 S2 4 32 60 true",
+                    "J12 false Frame/Bolt 0 S3 5", "J2 true Frame 3 0", "J2A false Frame 0 S2 3 31 60 true", "J21 false Frame 0 S3 4" },
+                    Values("Jobs", "Name", "IsRoot", "Part", "Quantity", "Station", "ProcessingTime", "Speed", "CostRate", "IsContinuous"));
             }
-            finally { File.Delete(file); }
+            finally { File.Delete(file); File.Delete(again); }
         }
 
         [Fact]
@@ -121,9 +171,11 @@ namespace Tests.Part001
                     Assert.Equal(3, ids.Distinct().Count());
                     Assert.Equal(new[] { "S", "Lathe" }, ids.Skip(1));
                     Assert.Equal(ids, System.Xml.Linq.XDocument.Load(dump).Descendants("Station").Select(s => (string)s.Element("Identifier")));
+                    Assert.Equal(File.ReadAllText(dump), Exported(factoryDoc, file));
                 }
                 finally
                 {
+                    File.Delete(file);
                     if (userDump == null) File.Delete(dump); else File.WriteAllBytes(dump, userDump);
                 }
             });

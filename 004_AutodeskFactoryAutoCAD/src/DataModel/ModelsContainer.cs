@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.DatabaseServices;
 using Autodesk.Factory.AutoCAD.Models;
@@ -38,7 +40,11 @@ namespace Autodesk.Factory.Models
 
         public ObjectId<Container> ContainerId => ModelsContainer.ObjectId;
 
-        /// <summary>Writes the stations (with their identifiers and rates) and the jobs with their operations to an XML file.</summary>
+        /// <summary>
+        /// Writes the model as FACT_ImportData reads it (Factory.xsd): the stations with their identifiers, rates, base points and
+        /// sizes; the products, each after its parent; the jobs, each followed by its operations, each operation with the values
+        /// of the link that leaves it.
+        /// </summary>
         public void SaveModel(string fileName)
         {
             var container = ModelsContainer;
@@ -47,14 +53,49 @@ namespace Autodesk.Factory.Models
                 var stations = container.RootResourceInstance.ChildInstances.Select(s => new XElement("Station",
                     new XElement("Identifier", s.Identifier), new XElement("Name", s.DisplayName),
                     new XElement("SetupCostRate", s.SetupCostRate), new XElement("ProcessingCostRate", s.ProcessingCostRate),
-                    new XElement("EnergyConsumptionRate", s.EnergyConsumptionRate), new XElement("PercentUptime", s.PercentUptime)));
-                // A job is its root operation (IsRoot by default), followed by its operations, each linked from the one before.
-                var jobs = container.OperationRoots.SelectMany(job => new[] { new XElement("Operation", new XElement("Name", job['r'].DisplayName)) }.Concat(
-                    new OperationInstance(job).Operations.Select(op => new XElement("Operation", new XElement("Name", op.DisplayName),
-                        new XElement("IsRoot", false), new XElement("Station", op.PrimaryResourceInstance?.Identifier ?? "")))));
-                new XDocument(new XElement("FactoryModel", new XElement("Stations", stations), new XElement("Jobs", jobs))).Save(fileName);
+                    new XElement("IdleCostRate", s.IdleCostRate), new XElement("EnergyConsumptionRate", s.EnergyConsumptionRate),
+                    new XElement("PercentUptime", s.PercentUptime),
+                    s.BasePoint is Point3d p ? new XElement("BasePoint", Join(",", p.X, p.Y, p.Z)) : null, Size(s)));
+                var products = container.ProductRoots.SelectMany(id => WithParts(new ProductInstance(container, id))).Select(p => new XElement("Product",
+                    new XElement("Name", p.DisplayName), new XElement("Identifier", p.Identifier),
+                    p.ParentInstance is ProductInstance parent ? new XElement("Parent", parent.DisplayName) : null));
+                var jobs = container.OperationRoots.Select(id => new OperationInstance(id))
+                    .SelectMany(job => new[] { Element(job, true) }.Concat(job.Operations.Select(op => Element(op, false))));
+                new XDocument(new XElement("FactoryModel", new XElement("Stations", stations), new XElement("Products", products),
+                    new XElement("Jobs", jobs))).Save(fileName);
                 tr.Commit();
             }
+        }
+
+        static string Join(string separator, params double[] values) => string.Join(separator, values.Select(XmlConvert.ToString));
+
+        static IEnumerable<ProductInstance> WithParts(ProductInstance product) => new[] { product }.Concat(product.ChildInstances.SelectMany(WithParts));
+
+        /// <summary>The station's size, length x width x height of the box around its entities other than its base point; null without them.</summary>
+        static XElement Size(ResourceInstance station)
+        {
+            var corners = station.Representation2DData.ObjectIds.Where(id => id != station.BasePointId.Id)
+                .Select(id => ((Entity)id.GetObject(OpenMode.ForRead)).Bounds).Where(b => b.HasValue).SelectMany(b => new[] { b.Value.MinPoint, b.Value.MaxPoint }).ToList();
+            if (corners.Count == 0) return null;
+            return new XElement("Size", Join("x", corners.Max(c => c.X) - corners.Min(c => c.X), corners.Max(c => c.Y) - corners.Min(c => c.Y),
+                corners.Max(c => c.Z) - corners.Min(c => c.Z)));
+        }
+
+        /// <summary>A job or operation: its part, times, rates, type and station, and the link to the next operation when it has one.</summary>
+        static XElement Element(OperationInstance op, bool isJob)
+        {
+            var input = op.InputPart;
+            var link = op.NextOperation;
+            return new XElement("Operation", new XElement("Name", op.DisplayName), new XElement("IsRoot", isJob),
+                input.Part is ProductInstance part ? new XElement("Part", part.PathName) : null,
+                new XElement("Quantity", (int)input.Quantity), new XElement("BatchSize", input.BatchSize),
+                op.DesiredProductionRateUnitPerMin is double perMinute ? new XElement("DesiredProductionRateUnitPerMin", perMinute) : null,
+                op.DesiredProductionRateUnitPerDay is double perDay ? new XElement("DesiredProductionRateUnitPerDay", perDay) : null,
+                new XElement("Station", op.PrimaryResourceInstance?.Identifier ?? ""), new XElement("OperationType", op.OperationTypeName),
+                new XElement("ProcessingTime", op.ProcessingTime), new XElement("SetupTime", op.SetupTime),
+                link == null ? null : new[] { new XElement("TransportationType", link.TransportationTypeName), new XElement("Speed", link.Speed),
+                    new XElement("CostRate", link.CostRate), new XElement("LoadTime", link.LoadTime), new XElement("UnloadTime", link.UnloadTime),
+                    new XElement("IsBidirectional", link.IsBidirectional), new XElement("IsContinuous", link.IsContinuous) });
         }
     }
 
