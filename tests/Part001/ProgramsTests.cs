@@ -11,6 +11,7 @@ using Autodesk.Factory.AutoCAD.Addin.Commands;
 using Autodesk.Factory.AutoCAD.Addin.Objects;
 using Autodesk.Factory.AutoCAD.Core.Utilities;
 using Autodesk.Factory.AutoCAD.Runtime.Objects;
+using Autodesk.Factory.Interop.Installation;
 using CadHost;
 using Microsoft.Win32;
 using Xunit;
@@ -113,6 +114,35 @@ namespace Tests.Part001
                 });
             }
             finally { doc.CloseAndDiscard(); }
+        }
+
+        /// <summary>FACT_OpenInInventor and FACT_OpenInNavisworks can run (in model space of a new drawing, as the add-in's document
+        /// manager marks it) where the user's registry names their programs, as the hand-over finds them; a named program that isn't
+        /// there, or none, counts as missing for the commands and for FACT_OpenInInventor's install check in its OnExecute.</summary>
+        [Fact]
+        public void OpenInInventorAndOpenInNavisworksCanRunOnlyWhereTheUsersRegistryNamesAProgramThatIsThere()
+        {
+            var doc = Application.DocumentManager.Add(null);
+            var outsideEdit = FactoryAddin.RibbonViewModel.NotInPlaceEditBlockOrXRef;
+            FactoryAddin.RibbonViewModel.NotInPlaceEditBlockOrXRef = true;
+            try
+            {
+                foreach (var (command, name, program) in new (AddinCommand, string, string)[] {
+                    (new SendToInventorCommand(), "MechanicalDesign", typeof(MechanicalDesign.Application).Assembly.Location),
+                    (new SendToNavisworksCommand(), "DesignReview", BesideTests("DesignReview.exe")) })
+                {
+                    Func<bool> canExecute = () => (bool)command.GetType().GetMethod("OnCanExecute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, null);
+                    Func<bool> installed = () => new ProductInstallation(command is SendToInventorCommand ? "Inventor" : "Navisworks").IsInstalled;
+                    WithProgram(name, null, () => Assert.Equal((false, false), (canExecute(), installed())));
+                    WithProgram(name, Path.Combine(Folder(), Path.GetFileName(program)), () => Assert.Equal((false, false), (canExecute(), installed())));
+                    WithProgram(name, program, () => Assert.Equal((true, true), (canExecute(), installed())));
+                }
+            }
+            finally
+            {
+                FactoryAddin.RibbonViewModel.NotInPlaceEditBlockOrXRef = outsideEdit;
+                doc.CloseAndDiscard();
+            }
         }
 
         /// <summary>FACT_OpenInInventor's OnExecute names message boxes (WPF) and its layout's data file is written only for a managed

@@ -44,7 +44,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             {
                 // Both arguments are null, so the application starts without a project or file to
                 // open.
-                ReCapAutomation.loadRealView(null, null, null);
+                ReCapAutomation.LanunchReCapApplication(null, null);
             }
         }
         #endregion

@@ -21,7 +21,7 @@ namespace Autodesk.Factory.Interop
 
         object m_application;
 
-        static string ProgramPath => Registry.CurrentUser.OpenSubKey(@"Software\Factory\MechanicalDesign")?.GetValue("Program") as string;
+        internal static string ProgramPath => Registry.CurrentUser.OpenSubKey(@"Software\Factory\MechanicalDesign")?.GetValue("Program") as string;
 
         /// <summary>The handle of the program's main window; zero until the program has been reached.</summary>
         public IntPtr MainWindowHWND { get; private set; }

@@ -16,7 +16,7 @@ namespace Autodesk.Factory.Interop.ApplicationRemoting
         /// <summary>How long the program is given to open a file.</summary>
         const int OpenTimeoutMilliseconds = 120000;
 
-        static string ProgramPath => Registry.CurrentUser.OpenSubKey(@"Software\Factory\DesignReview")?.GetValue("Program") as string;
+        internal static string ProgramPath => Registry.CurrentUser.OpenSubKey(@"Software\Factory\DesignReview")?.GetValue("Program") as string;
 
         public bool IsInstalled => File.Exists(ProgramPath);
 

@@ -1,8 +1,12 @@
-using Microsoft.Win32;
+using System.IO;
+using Autodesk.Factory.Interop.ApplicationRemoting;
 
 namespace Autodesk.Factory.Interop.Installation
 {
-    /// <summary>Whether another program of the maker is installed here: its key under HKEY_LOCAL_MACHINE\SOFTWARE\Autodesk is there.</summary>
+    /// <summary>
+    /// Whether another design program is installed here: where its automation finds it, the user's registry names its program
+    /// file and that file exists (Inventor: the mechanical design program, Navisworks: the design review program).
+    /// </summary>
     public class ProductInstallation
     {
         readonly string m_productName;
@@ -12,14 +16,8 @@ namespace Autodesk.Factory.Interop.Installation
             m_productName = productName;
         }
 
-        public bool IsInstalled
-        {
-            get
-            {
-                using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Autodesk\" + m_productName))
-                    return key != null;
-            }
-        }
+        public bool IsInstalled =>
+            File.Exists(m_productName == "Inventor" ? InventorAutomation.ProgramPath : m_productName == "Navisworks" ? NavisworksAutomation.ProgramPath : null);
 
         public static bool IsInventorInstalled() => new ProductInstallation("Inventor").IsInstalled;
 

@@ -24,5 +24,8 @@ namespace Autodesk.Factory.Interop.ReCapAutomation
             if (!string.IsNullOrEmpty(viewId)) arguments += string.Format(" --view \"{0}\"", viewId);
             Process.Start(new ProcessStartInfo(ProgramPath, arguments) { UseShellExecute = false });
         }
+
+        /// <summary>Starts the program with a project and a scan of it to open; with no project, the program just starts.</summary>
+        public static void LanunchReCapApplication(string projectFilePath, string scanId) => loadRealView(null, projectFilePath, scanId);
     }
 }

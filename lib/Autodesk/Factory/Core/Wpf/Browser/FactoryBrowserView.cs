@@ -9,9 +9,9 @@ using Autodesk.Factory.Core.Main;
 namespace Autodesk.Factory.Core.Wpf.Browser
 {
     /// <summary>
-    /// A resource browser palette tab: the tree of the browser view model it is given, for the tab its id names. Selecting
-    /// a node selects it (alone) in the view model; selections, keys and drags go to the resource browser's events
-    /// (FactoryCore.ResourceBrowserEvents).
+    /// A resource browser palette tab: the tree of the browser view model it is given, for the tab its id names. Selections,
+    /// keys and drags go to the resource browser's events (FactoryCore.ResourceBrowserEvents); the palette's handler of a
+    /// selection has the node select itself in the view model.
     /// </summary>
     public class FactoryBrowserView : UserControl
     {
@@ -59,8 +59,6 @@ namespace Autodesk.Factory.Core.Wpf.Browser
         void OnSelectedItemChanged(BrowserNodeViewModel node)
         {
             if (node == null || ViewModel == null) return;
-            ViewModel.AddSelectedNode(node, true);
-            node.NodeSelected();
             FactoryCore.ResourceBrowserEvents.RaiseNodeSelected(this, new BrowserEventArgs(node, node.DataObject));
         }
     }
