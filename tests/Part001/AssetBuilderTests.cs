@@ -145,16 +145,54 @@ namespace Tests.Part001
             });
         }
 
+        /// <summary>Typed in the asset builder (the host keeps CommandEntryPoints' FACT_Move3D and FACT_Rotate3D, and refuses the ribbon
+        /// commands' later definitions), the gizmos select the imported model and send the host's move and rotate; the ribbon's gizmo
+        /// buttons are available while the builder holds that model.</summary>
         [Fact]
-        public void TheGizmosSelectTheImportedModelAndSendTheHostsMoveAndRotate()
+        public void TypedGizmosSelectTheImportedModelAndSendTheHostsMoveAndRotateWhileTheBuilderHoldsTheModel()
+        {
+            Assert.Contains("; error: command FACT_ROTATE3D is defined already", StartTests.Loaded.Value);
+            InTheBuilder((factoryDoc, context) =>
+            {
+                Host.Run("FACT_Move3D");
+                Assert.Equal(new[] { context.Import3DModelID }, factoryDoc.NativeDocument.Editor.SelectImplied().Value.GetObjectIds());
+                Assert.Contains("_3dmove", Sent());
+                Host.Run("FACT_Rotate3D");
+                Assert.Contains("_3drotate", Sent());
+                Assert.True(Autodesk.Factory.AutoCAD.Addin.Ribbon.SendStringToExecuteCommandHandler.IsValidating3dModel);
+                context.Import3DModelID = ObjectId.Null;
+                Assert.False(Autodesk.Factory.AutoCAD.Addin.Ribbon.SendStringToExecuteCommandHandler.IsValidating3dModel);
+            });
+        }
+
+        /// <summary>FACT_Associate3D's dialog is WPF: its view model, built as the command builds it (from the block's record once the
+        /// command's transaction has ended), shows the block's values, and the choices the command saves from it are shown next time.</summary>
+        [Fact]
+        public void TheAssociate3dViewModelShowsTheBlocksValuesAndTheChoicesSavedFromIt()
         {
             InTheBuilder((factoryDoc, context) =>
             {
-                CommandEntryPoints.FactMove3D();
-                Assert.Equal(new[] { context.Import3DModelID }, factoryDoc.NativeDocument.Editor.SelectImplied().Value.GetObjectIds());
-                Assert.Contains("_3dmove", Sent());
-                CommandEntryPoints.FactRotate3D();
-                Assert.Contains("_3drotate", Sent());
+                Func<Autodesk.Factory.AutoCAD.Addin.ViewModels.Associate3dViewModel> viewModel = () =>
+                {
+                    BlockTableRecord record;
+                    using (var tr = factoryDoc.NativeDatabase.TransactionManager.StartOpenCloseTransaction())
+                    {
+                        record = (BlockTableRecord)tr.GetObject(context.SelectedBlockID, OpenMode.ForRead);
+                        tr.Commit();
+                    }
+                    return new Autodesk.Factory.AutoCAD.Addin.ViewModels.Associate3dViewModel(record, true);
+                };
+                ACADAssetPublishUtils.SetAssetDataToBlock(context.SelectedBlockID, new Autodesk.Factory.Core.AssetPublish.Objects.ACADAssetData
+                    { Associate3DPath = "press.stp", EnableExtrusion = true, ExtrusionHeight = 12.5, KeepOriginal3D = true, Unit = Autodesk.Factory.Core.Utilities.LengthUnit.Millimeter });
+                var shown = viewModel();
+                Assert.Equal(("press.stp", true, 12.5.ToString(), "mm", true), (shown.Associated3dPath, shown.IsExtrude3d, shown.ExtrusionHeight, shown.Unit, shown.IsKeepOriginal3D));
+
+                (shown.IsExtrude3d, shown.ExtrusionHeight, shown.Unit, shown.IsKeepOriginal3D) = (false, "3", "cm", false);
+                (context.EnableExtrusion, context.Extrude3DHeight, context.Extrude3DUnit, context.KeepOriginal3D) =
+                    (shown.IsExtrude3d, Convert.ToDouble(shown.ExtrusionHeight), shown.Unit, shown.IsKeepOriginal3D);
+                AssetBuilderUtil.SaveExtrude3DHeightInformation(factoryDoc);
+                var again = viewModel();
+                Assert.Equal((false, "3", "cm", false), (again.IsExtrude3d, again.ExtrusionHeight, again.Unit, again.IsKeepOriginal3D));
             });
         }
 

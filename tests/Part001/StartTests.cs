@@ -48,16 +48,16 @@ namespace Tests.Part001
             }
         }
 
+        /// <summary>What the host wrote when it loaded the add-in: once, for the tests that type its commands.</summary>
+        internal static readonly Lazy<string> Loaded = new Lazy<string>(() => Output(() => Host.Load(typeof(ExtensionApplication).Assembly.Location)));
+
         [Fact]
         public void TheHostLoadsTheAddinWithItsCommandsAndALicensedCommandStopsAtTheRefusedLicence()
         {
-            var output = new StringWriter();
-            var before = Console.Out;
-            Console.SetOut(output);
-            try { Host.Load(typeof(ExtensionApplication).Assembly.Location); }
-            finally { Console.SetOut(before); }
-            // Under Mono the start stops at the palette theme's brushes: reported, the commands stay registered.
-            Assert.Contains("; error: ", output.ToString());
+            // Under Mono the start stops at the palette theme's brushes: reported, the commands stay registered. The ribbon's
+            // gizmo commands define FACT_Move3D and FACT_Rotate3D a second time: refused, and reported.
+            Assert.Contains("; error: Could not load type", Loaded.Value);
+            Assert.Contains("; error: command FACT_MOVE3D is defined already; Autodesk.Factory.AutoCAD.Addin.Commands.Gizmo_MoveCommand", Loaded.Value);
 
             Assert.Equal(Resources.CommandNotImplemented, Typed("FACT_NotImplemented"));
             KeepingUserPreferences(() =>

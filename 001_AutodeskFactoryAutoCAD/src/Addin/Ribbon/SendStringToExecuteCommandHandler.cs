@@ -1,5 +1,7 @@
 using System;
 using System.Windows.Input;
+using Autodesk.Factory.AutoCAD.Addin.Utilities;
+using Autodesk.Factory.AutoCAD.Runtime.Objects;
 using Autodesk.Windows;
 
 namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
@@ -10,8 +12,18 @@ namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
     /// </summary>
     internal sealed class SendStringToExecuteCommandHandler : ICommand
     {
-        /// <summary>Whether the asset builder's 3D model is being validated now.</summary>
-        public static bool IsValidating3dModel { get; set; }
+        /// <summary>
+        /// Whether the asset builder's 3D model is being validated now: the active drawing's asset builder holds the 3D model
+        /// that FACT_Validate3D imported.
+        /// </summary>
+        public static bool IsValidating3dModel
+        {
+            get
+            {
+                var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+                return doc != null && AssetBuilderUtil.IsImport3DModelValid(FactoryDocument.Find(doc));
+            }
+        }
 
         public event EventHandler CanExecuteChanged
         {

@@ -11,8 +11,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
 {
     /// <summary>
     /// The associate 3D dialog's choices for the asset block being built: the 3D model file linked to it, and whether
-    /// (and how high, in which unit) its 3D is extruded from its 2D instead. The extrusion settings start as the block's
-    /// asset data keeps them; keeping the original 3D is offered only while an existing asset is edited.
+    /// (and how high, in which unit) its 3D is extruded from its 2D instead. They start as the block's asset data keeps them
+    /// (read through the block's id, in a transaction of its own, as the record the command hands over is closed); keeping
+    /// the original 3D is offered only while an existing asset is edited.
     /// </summary>
     internal class Associate3dViewModel : ObservableObject
     {
@@ -23,9 +24,10 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
             ShowKeepOriginal3D = inEditMode;
             ExtrusionHeight = 0d.ToString(CultureInfo.CurrentCulture);
 
-            var assetData = ACADAssetPublishUtils.GetAssetDataFromBlock(blockTableRecord, true);
+            var assetData = ACADAssetPublishUtils.GetAssetDataFromBlockId(blockTableRecord.ObjectId, true);
             if (assetData != null)
             {
+                Associated3dPath = assetData.Associate3DPath;
                 IsExtrude3d = assetData.EnableExtrusion;
                 ExtrusionHeight = assetData.ExtrusionHeight.ToString(CultureInfo.CurrentCulture);
                 Unit = assetData.Unit.ToDisplayStringInShort();
