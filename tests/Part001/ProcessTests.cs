@@ -272,6 +272,7 @@ namespace Tests.Part001
                 var unused = stations[1];
                 Assert.False(ResourceDeleteCommand.IsResourceReferencedByOperation(unused, container.RootOperationInstances));
                 var basePointId = ResourceService.GetBasePointId(unused.Representation2DData).Value;
+                var geometry = unused.Representation2DData.ObjectIds.Single(id => id != basePointId.Id);
                 using (var tr = doc.Database.TransactionManager.StartTransaction())
                 {
                     ((Autodesk.Factory.AutoCAD.Models.BasePoint)basePointId.GetObject(OpenMode.ForWrite)).Erase();
@@ -279,6 +280,7 @@ namespace Tests.Part001
                     tr.Commit();
                 }
                 Assert.True(basePointId.IsErased && unused.ObjectId.IsErased);
+                Assert.Null(DwgResourceUtilities.GetResourceInstanceFromGeometryId(container, geometry));
                 Assert.Equal(new[] { stations[0], stations[2] }, container.RootResourceInstance.ChildInstances);
                 Assert.Equal(1, deletes);
             });
