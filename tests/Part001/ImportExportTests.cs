@@ -266,16 +266,15 @@ namespace Tests.Part001
 
         static string Placed(Family family) => $"1 {family.Id} Machines 1,2,0 True Width=1 Custom.Colour=Red; 2 {family.Id} Machines 5,0,0 False Width=2 Custom.Colour=Red";
 
-        /// <summary>FACT_ImportFactoryData's steps after its file prompt, which reads a typed name only as a keyword (the host's
-        /// command line answers a file prompt as the other commands read it).</summary>
-        static void ImportFactoryData(FactoryDocument factoryDoc, string file)
+        /// <summary>FACT_ImportFactoryData as typed: its command-line file prompt (FILEDIA 0) answered with the names in turn.</summary>
+        static void ImportFactoryData(FactoryDocument factoryDoc, params string[] files)
         {
-            var import = new ImportFactoryDataCommand();
-            typeof(ImportFactoryDataCommand).GetField("ACADDocument", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(import, factoryDoc.NativeDocument);
-            Call(import, file.EndsWith(".xml") ? "LoadModelFromXML" : "LoadModelFromXls", file);
+            CommandLine.Enqueue(files);
+            Call(new ImportFactoryDataCommand(), "OnExecute", factoryDoc.NativeDocument);
         }
 
-        /// <summary>The workbook is made from the shipped template; the layout goes through the layout API both ways.</summary>
+        /// <summary>The workbook is made from the shipped template; the layout goes through the layout API both ways. The import's
+        /// prompt is first given a name that is no file.</summary>
         [Fact]
         public void ALayoutExportedToAWorkbookOrAnXmlFileIsImportedIntoANewDrawingWithTheSameAssetsAtTheSamePlaces()
         {
@@ -293,7 +292,8 @@ namespace Tests.Part001
                         });
                         InNewDrawing(factoryDoc =>
                         {
-                            ImportFactoryData(factoryDoc, file);
+                            Assert.Contains(Resources.Import_FileNameInvalid, Output(() => ImportFactoryData(factoryDoc, TempFile(".xml"), file)));
+                            Assert.False(CommandLine.HasQueued);
                             Assert.Equal(Placed(family), Layout(factoryDoc.NativeDatabase));
                         });
                     }

@@ -182,8 +182,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             {
                 // Set up default options at top right corner of command prompt
                 PromptOpenFileOptions promptOpenFileOptions = new PromptOpenFileOptions("\n" + Resources.Import_FileName_Prompt);
-                // PreferCommandLine makes the prompt accept typed text. Typed input comes back as
-                // a Keyword status rather than OK, which is why the loop below tests for Keyword.
+                // PreferCommandLine makes the prompt accept typed text. A typed name comes back
+                // with an OK status, which is what the loop below tests for.
                 promptOpenFileOptions.PreferCommandLine = true;
                 promptOpenFileOptions.DialogCaption = Resources.Import_FileDialog_Caption;
                 promptOpenFileOptions.Filter = Resources.Import_FileFilter;
@@ -191,9 +191,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 Editor ed = ACADDocument.Editor;
                 PromptFileNameResult fileNameResult = ed.GetFileNameForOpen(promptOpenFileOptions);
 
-                // Start loop to validate input. Check the result of the promt. If it is a keyword, 
-                // i.e. request for a dialog box, use the dialog box.
-                while (fileNameResult.Status == PromptStatus.Keyword)
+                // Start loop to validate input. Check the result of the promt: while a file name
+                // is given, take it if the file exists, else warn and ask again.
+                while (fileNameResult.Status == PromptStatus.OK)
                 {
                     // Surrounding whitespace is trimmed so that a path typed with stray spaces
                     // still passes File.Exists.
