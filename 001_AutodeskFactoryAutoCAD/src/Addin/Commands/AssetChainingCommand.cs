@@ -168,13 +168,17 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 return false;
             }
             var context = value as AssetVariantContext;
-            // A context whose family is not an asset chain falls through to the cast below, which
-            // throws because the value is not a Family.
+            // A context whose family is not an asset chain is rejected without reaching the cast
+            // below.
             if (context != null && context.Family.IsAssetChain)
             {
                 assetChainFamily = context.Family;
                 variantName = context.ActiveVariantName;
                 return true;
+            }
+            if (context != null)
+            {
+                return false;
             }
             // Any value that is neither an AssetVariantContext nor a Family makes this cast throw
             // InvalidCastException.
