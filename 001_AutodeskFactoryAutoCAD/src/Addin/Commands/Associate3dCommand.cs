@@ -42,20 +42,20 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 return;
 
             BlockTableRecord blockTableRecord = null;
+            Associate3dViewModel associateViewModel = null;
             Database database = doc.Database.NativeDatabase;
             ObjectId blockTableRecordId = doc.AssetBuilderContext.SelectedBlockID;
             using (Transaction transaction = database.TransactionManager.StartOpenCloseTransaction())
             {
                 blockTableRecord = transaction.GetObject(blockTableRecordId, OpenMode.ForRead) as BlockTableRecord;
-                // The record is still used after the transaction closes, but only for reads when
-                // the view model is built.
+                // The view model is built from the record while the transaction is still open.
+                if (blockTableRecord != null)
+                    associateViewModel = new Associate3dViewModel(blockTableRecord, doc.AssetBuilderContext.InEditMode);
                 transaction.Commit();
             }
 
             if (blockTableRecord == null)
                 return;
-
-            Associate3dViewModel associateViewModel = new Associate3dViewModel(blockTableRecord, doc.AssetBuilderContext.InEditMode);
 
 
             // In edit mode the DWF path comes from the asset data service record for the asset
