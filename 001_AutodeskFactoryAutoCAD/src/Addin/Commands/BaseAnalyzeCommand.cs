@@ -76,6 +76,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             // into pick mode; later runs include all jobs again.
             var restoreStatusBarContext = nativeDoc.GetValue<bool>("FACT_Analyze_Context");
             nativeDoc.ClearValue("FACT_Analyze_Context");
+            m_selectedJobs.Clear();
 
             // Only add all jobs if there is no additional flag set for existing initialized context (using current job context to establish current state).
             if (!restoreStatusBarContext)
