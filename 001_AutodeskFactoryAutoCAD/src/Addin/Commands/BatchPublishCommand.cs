@@ -319,20 +319,25 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             }
             catch (InvalidOperationException)
             {
+                m_progressDialog = null;
+                m_dialogReadyEvent.Set();
             }
         }
 
         private void CloseProgressDialog()
         {
+            if (m_dialogReadyEvent != null)
+            {
+                m_dialogReadyEvent.Wait();
+            }
+
             if (m_progressDialog != null)
             {
-                // The Closing handler cancels every close, so it is detached first or Close would
-                // do nothing.
-                m_progressDialog.Closing -= ProgressDialog_Closing;
-
-                // Waits for the ready event, so this blocks if the dialog was never activated.
+                // The Closing handler cancels every close, so it is detached first (on the dialog's
+                // thread) or Close would do nothing.
                 InvokeToProgressDialog((() =>
                 {
+                    m_progressDialog.Closing -= ProgressDialog_Closing;
                     m_progressDialog.Close();
                 }));
 
@@ -369,7 +374,11 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             // Calls arriving before the window is up wait here instead of touching a null or
             // unloaded dialog.
             m_dialogReadyEvent.Wait();
-            m_progressDialog.Dispatcher.Invoke(func);
+            Window dialog = m_progressDialog;
+            if (dialog != null)
+            {
+                dialog.Dispatcher.Invoke(func);
+            }
         }
 
         private void UpdateProgressDialogStepLabel(string label)
