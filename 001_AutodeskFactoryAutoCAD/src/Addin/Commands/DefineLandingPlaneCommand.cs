@@ -160,9 +160,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 				if (id.ObjectClass == blockReferenceRXClass)
 				{
 					//Explode nested block references.
-					var br = (BlockReference)trans.GetObject(id, OpenMode.ForWrite);
+					var br = (BlockReference)trans.GetObject(id, OpenMode.ForRead);
 					br.Explode(entitySet);
-					// The object was opened for write, so this call is a no-op here but keeps the
+					// The object was opened for read, so this call upgrades it to make the
 					// erase valid.
 					br.UpgradeOpen();
 					br.Erase();
@@ -170,7 +170,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 				else if (id.ObjectClass == solid3DReferenceRXClass)
 				{
 					//Explode nested solid references.
-					var s = (Solid3d)trans.GetObject(id, OpenMode.ForWrite);
+					var s = (Solid3d)trans.GetObject(id, OpenMode.ForRead);
 					s.Explode(entitySet);
 					s.UpgradeOpen();
 					s.Erase();
@@ -294,7 +294,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 			else
 			{
 				x = Vector3d.YAxis.CrossProduct(z);
-				y = x.CrossProduct(z);
+				y = z.CrossProduct(x);
 			}
 
 			var bottomCenter = AssetBuilderUtil.GetExtentsBottomCenter(FactDocument.AssetBuilderContext.SelectedBlockExtents);
