@@ -116,8 +116,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         }
 
         /// <summary>
-        /// Checks only the direct parent, not further ancestors. Every selected node is cast to
-        /// OperationInstance, so a selected node holding any other data object throws here.
+        /// Checks only the direct parent, not further ancestors. Selected nodes that do not hold
+        /// an OperationInstance are skipped.
         /// </summary>
         public static bool IsParentInDeletionSet(dso.OperationInstance operationToCheck, ICollection<BrowserNodeViewModel> selectedNodes)
         {
@@ -129,7 +129,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
             foreach (var node in selectedNodes)
             {
-                if (((dso.OperationInstance)node.DataObject).Equals(parent))
+                var nodeOperation = node.DataObject as dso.OperationInstance;
+                if (nodeOperation != null && nodeOperation.Equals(parent))
                 {
                     return true;
                 }
