@@ -81,8 +81,13 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 			if (btr != null)
 			{
 				id = btr.Id;
-				sBlockName = btr.Name;
-				dictId = btr.ExtensionDictionary;
+				using (Transaction trans = doc.NativeDatabase.TransactionManager.StartTransaction())
+				{
+					var openBtr = (BlockTableRecord)trans.GetObject(id, OpenMode.ForRead);
+					sBlockName = openBtr.Name;
+					dictId = openBtr.ExtensionDictionary;
+					trans.Commit();
+				}
 				blockBrowser.SetSelectedBlock(id);
 			}
 			else
