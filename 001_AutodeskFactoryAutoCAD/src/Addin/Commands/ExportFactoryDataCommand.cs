@@ -195,6 +195,10 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         /// </summary>
         private void ConvertInterfaceModelToExcelModel(IFDSLayout fdsLayout)
         {
+            m_LayoutWithAssetInstances.AssetInstanceList.Clear();
+            m_keyparameters.KeyParameterList.Clear();
+            m_instanceProperties.InstancePropertyList.Clear();
+
             foreach (IFDSAssetInstance fdsAssetInst in fdsLayout.AssetInstanceList)
             {
                 RecipeDefinition recipe = new RecipeDefinition();
@@ -214,8 +218,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                     Position = fdsAssetInst.Position
                 };
                 // Only an empty string is replaced here; a null InstanceID is kept as it is. The
-                // key parameter and property rows below take their InstanceID from fdsAssetInst,
-                // not from assetInstance.
+                // key parameter and property rows below take their InstanceID from assetInstance.
                 if (assetInstance.InstanceID == "")
                 {
                     assetInstance.InstanceID = Guid.NewGuid().ToString();
@@ -227,7 +230,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 {
                     ExcelAssetKeyParameter keyParm = new ExcelAssetKeyParameter()
                     {
-                        InstanceID = fdsAssetInst.InstanceID,
+                        InstanceID = assetInstance.InstanceID,
                         Name = assetParm.Name,
                         Value = assetParm.Value
                     };
@@ -238,7 +241,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 {
                     ExcelProperty prop = new ExcelProperty()
                     {
-                        InstanceID = fdsAssetInst.InstanceID,
+                        InstanceID = assetInstance.InstanceID,
                         Name = instanceProp.Name,
                         DataType = instanceProp.DataType,
                         Value = instanceProp.Value,
