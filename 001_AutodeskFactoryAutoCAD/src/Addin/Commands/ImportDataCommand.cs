@@ -78,6 +78,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         protected override void OnExecute(FactoryDocument factoryDoc)
         {
             FactoryDocument = factoryDoc;
+            Stations.Clear();
+            Products.Clear();
             // Import only goes into a drawing with no resources, products or operations, so
             // identifiers and product paths cannot clash with existing ones.
             if (!IsCurrentDocumentEmpty())
@@ -227,7 +229,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
         /// <summary>
         /// Lookup tables filled while reading, used when resolving the Station and Part of each
-        /// operation. They live on the command instance and are never cleared between runs.
+        /// operation. They live on the command instance and are cleared at the start of each run.
         /// </summary>
         private readonly IDictionary<string, ResourceInstance> Stations = new Dictionary<string, ResourceInstance>();
         private readonly IDictionary<string, ProductInstance> Products = new Dictionary<string, ProductInstance>();
@@ -305,9 +307,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                 }
                 catch (Exception ex)
                 {
-                    // Schema and XML errors stop reading and are reported. Anything created before
+                    // Schema, XML and bad value errors stop reading and are reported. Anything created before
                     // the error is kept, because the outer transaction is committed anyway.
-                    if (ex is XmlSchemaValidationException || ex is XmlException)
+                    if (ex is XmlSchemaValidationException || ex is XmlException || ex is FormatException || ex is OverflowException)
                     {
                         ErrorReporter.ReportError(
                             Resources.Import_Error_Caption,
@@ -595,14 +597,20 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                                 }
 
                                 // Sibling names must be unique under one parent. Top-level
-                                // products (no Parent) are not checked here, but Products.Add
-                                // below throws on a duplicate PathName.
+                                // products (no Parent) are checked the same way below.
                                 if (parentInstance.ChildInstances.FirstOrDefault(child => child.DisplayName == strName) != null)
                                 {
                                     var errorMessage = string.Format(CultureInfo.CurrentCulture, Resources.Import_ProductInvalidName_Error, strName);
                                     ErrorReporter.ReportError(Resources.Import_Error_Caption, errorMessage);
                                     return;
                                 }
+                            }
+
+                            if (parentInstance == null && Products.Values.FirstOrDefault(p => p.ParentInstance == null && p.DisplayName == strName) != null)
+                            {
+                                var errorMessage = string.Format(CultureInfo.CurrentCulture, Resources.Import_ProductInvalidName_Error, strName);
+                                ErrorReporter.ReportError(Resources.Import_Error_Caption, errorMessage);
+                                return;
                             }
 
                             var productInstance = new ProductInstance(
@@ -781,10 +789,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                             }
                             else
                             {
-                                // A non-root operation before any root leaves operation null, so
-                                // the station, part and property assignments below would
-                                // dereference null. Input must start each chain with an IsRoot
-                                // operation.
+                                // A non-root operation before any root leaves operation null; it
+                                // is reported and skipped below. Input must start each chain with
+                                // an IsRoot operation.
                                 if (rootOperation != null)
                                 {
                                     if (prevOperation == null)
@@ -829,6 +836,12 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                                     bPrevContinuous = bContinuous;
                                     prevOperation = operation;
                                 }
+                            }
+
+                            if (operation == null)
+                            {
+                                ErrorReporter.ReportError(Resources.Import_Error_Caption, Resources.Import_OperationInvalidData_Error, strName);
+                                return;
                             }
 
                             if (strStation.Length != 0)
