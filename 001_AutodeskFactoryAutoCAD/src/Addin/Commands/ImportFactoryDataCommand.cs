@@ -146,9 +146,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
                     // reach this switch.
                     default: break; // Not possible since we have encountered an unknown file type earlier. Added for completeness. OK to put a break here
                 }
-                // The commit is reached even after UpdateLayout has failed, because that failure
-                // is caught and reported inside the load methods. Whatever was written before the
-                // failure is kept.
+                // A failure in UpdateLayout is reported inside the load methods and then rethrown,
+                // so the commit is not reached and nothing written before the failure is kept.
                 trans.Commit();
             }
         }
@@ -308,13 +307,14 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             {
                 try
                 {
-                    // Errors from the update are shown to the user and not rethrown. As a result,
-                    // the caller commits any partial changes.
+                    // Errors from the update are shown to the user and then rethrown, so the
+                    // caller does not commit any partial changes.
                     factoryApi.UpdateLayout(layout, ACADDocument);
                 }
                 catch (Exception e)
                 {
                     ErrorReporter.ReportError("Import Layout command", e.Message);
+                    throw;
                 }
             }
         }
@@ -339,13 +339,14 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             {
                 try
                 {
-                    // Same handling as the XML path: a failure is reported, and the partial result
-                    // is still committed by the caller.
+                    // Same handling as the XML path: a failure is reported and rethrown, so the
+                    // partial result is not committed by the caller.
                     factoryApi.UpdateLayout(layout, ACADDocument);
                 }
                 catch (Exception e)
                 {
                     ErrorReporter.ReportError("Import Layout command", e.Message);
+                    throw;
                 }
             }
         }
