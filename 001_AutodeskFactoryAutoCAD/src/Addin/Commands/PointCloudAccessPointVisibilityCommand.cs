@@ -113,7 +113,11 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             var options = AcadPromptUtil.CreatePromptOptions<PromptKeywordOptions>(Resources.PointCloudSVIndicator, new[] { Key_On, Key_Off }, new[] { Resources.PointCloudSVIndicator_On, Resources.PointCloudSVIndicator_Off }, new char[] { 'N', 'F' });
 
             // The prompt defaults to the current setting, so pressing Enter keeps it unchanged.
-            // PointCloudPreferences is not null-checked here, unlike in the helper.
+            // Like the helper, the command does nothing without point-cloud preferences.
+            if (factoryDoc.PointCloudPreferences == null)
+            {
+                return;
+            }
             options.Keywords.Default = factoryDoc.PointCloudPreferences.ShowRealViewAccessPointIndicator ? Key_On : Key_Off;
             options.AllowNone = false;
 
@@ -158,6 +162,10 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             // message is different.
             var options = AcadPromptUtil.CreatePromptOptions<PromptKeywordOptions>(Resources.PointCloudSVLabel, new[] { Key_On, Key_Off }, new[] { Resources.PointCloudSVIndicator_On, Resources.PointCloudSVIndicator_Off }, new char[] { 'N', 'F' });
 
+            if (factoryDoc.PointCloudPreferences == null)
+            {
+                return;
+            }
             options.Keywords.Default = factoryDoc.PointCloudPreferences.ShowRealViewLabel ? Key_On : Key_Off;
             options.AllowNone = false;
 
@@ -200,6 +208,10 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         /// </summary>
         protected override void OnExecute(FactoryDocument factoryDoc)
         {
+            if (factoryDoc.PointCloudPreferences == null)
+            {
+                return;
+            }
             PointCloudAccessPointVisibilityHelper.UpdateIndicatorOption(factoryDoc, !factoryDoc.PointCloudPreferences.ShowRealViewAccessPointIndicator);
         }
         #endregion
@@ -235,6 +247,10 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         /// </summary>
         protected override void OnExecute(FactoryDocument factoryDoc)
         {
+            if (factoryDoc.PointCloudPreferences == null)
+            {
+                return;
+            }
             PointCloudAccessPointVisibilityHelper.UpdateLabelOption(factoryDoc, !factoryDoc.PointCloudPreferences.ShowRealViewLabel);
         }
         #endregion
