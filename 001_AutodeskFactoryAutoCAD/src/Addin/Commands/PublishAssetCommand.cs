@@ -384,19 +384,30 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
                 Application.ShowModalWindow(m_progressDialog);
             }
-            catch (InvalidOperationException) { }// 'progressDialog' has not been closed
+            catch (InvalidOperationException)// 'progressDialog' has not been closed
+            {
+                m_progressDialog = null;
+                m_dialogReadyEvent.Set();
+            }
 
         }
 
         private void CloseProgressDialog()
         {
+            if (m_dialogReadyEvent != null)
+            {
+                m_dialogReadyEvent.Wait();
+            }
+
             if (m_progressDialog != null)
             {
                 // Detach the veto first; otherwise the Close call below would be cancelled by
                 // ProgressDialog_Closing and the progress thread would keep its modal window open.
-                m_progressDialog.Closing -= ProgressDialog_Closing;
-
-                InvokeToProgressDialog(() => m_progressDialog.Close());
+                InvokeToProgressDialog(() =>
+                {
+                    m_progressDialog.Closing -= ProgressDialog_Closing;
+                    m_progressDialog.Close();
+                });
                 m_progressDialog = null;
             }
         }
@@ -436,10 +447,14 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
         private void InvokeToProgressDialog(Action func)
         {
             // Blocks until the progress window has first activated, so m_progressDialog and its
-            // dispatcher exist before anything is marshalled to it. If the dialog thread never
-            // reaches Activated, callers wait here indefinitely.
+            // dispatcher exist before anything is marshalled to it. A dialog that failed to show is
+            // null here, and nothing is marshalled.
             m_dialogReadyEvent.Wait();
-            m_progressDialog.Dispatcher.Invoke(func);
+            Window dialog = m_progressDialog;
+            if (dialog != null)
+            {
+                dialog.Dispatcher.Invoke(func);
+            }
         }
 
         private void UpdateProgressDialogStepLabel(string label)
