@@ -251,7 +251,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
             finally
             {
                 // Errors here are swallowed so cleanup never hides the outcome;
-                // CloseProgressDialog may run twice on error paths, and the second call can throw
+                // CloseProgressDialog may run twice on error paths, and the second call returns
                 // on the nulled dialog.
                 try
                 {
@@ -307,15 +307,24 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
                 m_progressDialog.ShowDialogWithinMainWindow();
             }
-            catch (System.InvalidOperationException) { }
+            catch (System.InvalidOperationException)
+            {
+                m_progressDialog = null;
+                m_dialogReadyEvent.Set();
+            }
         }
 
         private void CloseProgressDialog()
         {
+            if (m_dialogReadyEvent == null)
+                return;
+            m_dialogReadyEvent.Wait();
+            if (m_progressDialog == null)
+                return;
             // Unhooks the handler that vetoes closing first, otherwise Close would be cancelled.
-            m_progressDialog.Closing -= ProgressDialog_Closing;
             InvokeToProgressDialog(() =>
             {
+                m_progressDialog.Closing -= ProgressDialog_Closing;
                 m_progressDialog.Close();
             });
 
@@ -324,9 +333,13 @@ namespace Autodesk.Factory.AutoCAD.Addin.Commands
 
         private void InvokeToProgressDialog(Action func)
         {
-            // Blocks until the dialog is shown; if it never activates this waits forever.
+            // Blocks until the dialog is shown or has failed to show; a failed one is null here.
             m_dialogReadyEvent.Wait();
-            m_progressDialog.Dispatcher.Invoke(func);
+            Window dialog = m_progressDialog;
+            if (dialog != null)
+            {
+                dialog.Dispatcher.Invoke(func);
+            }
         }
 
         private void ProgressDialog_Loaded(object sender, EventArgs e)
