@@ -617,6 +617,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
             // every connected block moved here would be recorded as a user change and then moved
             // again.
             m_IsModifiedViaCode = true;
+            try
+            {
             List<BlockReference> handledBlocks = new List<BlockReference>();
             // The handled list starts with the blocks the user moved, so those blocks never
             // receive the offset a second time.
@@ -635,7 +637,11 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                     }
                 });
             }
-            m_IsModifiedViaCode = false;
+            }
+            finally
+            {
+                m_IsModifiedViaCode = false;
+            }
         }
         /// <summary>
         /// Used to move the assets when connected one is changed
