@@ -84,12 +84,12 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
             Show(doc);
             if (null != previewControl)
             {
-                // The cast gives null when DataObject is not a Family, and the next line then
-                // reads DwfFilePath from it.
+                // The cast gives null when DataObject is not a Family, and that case returns
+                // like a missing drawing file.
                 Family objFamily = e.DataObject as Family;
                 // A missing drawing file leaves the earlier preview and properties as they were,
                 // and returns before the browser StateChanged hook below is attached.
-                if (!File.Exists(objFamily.DwfFilePath))
+                if (null == objFamily || !File.Exists(objFamily.DwfFilePath))
                     return;
                 previewControl.DwfFilePath = objFamily.DwfFilePath;
                 assetPreviewViewModel.UpdateProperties(objFamily);
