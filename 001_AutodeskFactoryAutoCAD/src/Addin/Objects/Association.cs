@@ -105,6 +105,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                         // Create the dependency body.
                         var depBody = new ResourceAssocDependencyBody();
                         var depBodyObjId = currentDwg.AddDBObject(depBody);
+                        trans.AddNewlyCreatedDBObject(depBody, true);
 
                         // Create the action.
                         var action = new AssocAction();
