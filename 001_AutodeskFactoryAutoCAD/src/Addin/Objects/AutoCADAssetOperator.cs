@@ -63,6 +63,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
 
                 p.Start();
                 p.BeginErrorReadLine();
+                p.BeginOutputReadLine();
                 p.WaitForExit();
 
                 exitCode = p.ExitCode;
@@ -184,13 +185,14 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                 // Only the first output line is used; a line starting with "Null" means no
                 // connector class.
                 string processOutput = p.StandardOutput.ReadLine();
-                if (!processOutput.StartsWith("Null"))
+                if (processOutput != null && !processOutput.StartsWith("Null"))
                 {
                     connectorClass = processOutput;
                 }
 
-                // Waiting after reading avoids a deadlock from the child blocking on a full stdout
-                // pipe.
+                // The rest of the output is read before waiting, so the child cannot block on a
+                // full stdout pipe.
+                p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
                 _ = p.ExitCode;
             }
