@@ -281,9 +281,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                 subSubMenu.Click += (send, ev) =>
                 {
                     var context = Application.DocumentManager.MdiActiveDocument.GetValue<AssetVariantsReplacementContext>(UserDataKey);
-                    // No active variant was matched while building the menu: the currently
-                    // selected block name stands in as the variant being replaced.
-                    if (context == null)
+                    // No active variant was matched for this asset while building the menu: the
+                    // currently selected block name stands in as the variant being replaced.
+                    if (context == null || !id.Equals(context.OriginalAssetId))
                     {
                         string blockReferenceName = GetSelectBlockReferenceName(activeDoc);
                         context = new AssetVariantsReplacementContext
