@@ -263,8 +263,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Show(doc);
                 FactoryDocument fDoc = FactoryDocument.Find(doc);
-                // Find's result is used without a null check.
-                fDoc.Activate();
+                // Find returns null for a document with no factory document.
+                if (fDoc != null)
+                    fDoc.Activate();
             }
             else if (!PaletteSet.Visible & forceShow)
             {
