@@ -4,7 +4,7 @@ using System.Windows.Data;
 namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
 {
     /// <summary>
-    /// Combines several enable flags into one; every value must be a bool or the cast throws.
+    /// Combines several enable flags into one; a value that is not a bool counts as disabled.
     /// </summary>
     public class EnabledConverter : IMultiValueConverter
     {
@@ -16,7 +16,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Ribbon
 
             foreach(var v in values)
             {
-                if (!((bool)v))
+                if (!(v is bool) || !((bool)v))
                     return false;
             }
             return true;
