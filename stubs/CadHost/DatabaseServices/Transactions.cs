@@ -66,6 +66,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
 
+        /// <summary>The stand-in locks no objects on locked layers against opening, so forceOpenOnLockedLayer changes nothing.</summary>
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => GetObject(id, mode, openErased);
+
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
             var obj = id.Database?.Find(id) ?? throw new Exception(id.IsNull ? ErrorStatus.NullObjectId : ErrorStatus.WasErased);

@@ -595,15 +595,14 @@ namespace Autodesk.Factory.AutoCAD.Addin.Utilities
                         btr = (BlockTableRecord)trx.GetObject(bt[BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                         foreach (ObjectId id in btr)
                         {
-                            Entity ent = (Entity)trx.GetObject(id, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
+                            Entity ent = (Entity)trx.GetObject(id, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite, false, true);
                             if (ent == null) { continue; }
                             if (ent.IsErased) { continue; }
-                            // Entities on hidden or locked layers are left in model space, not
-                            // erased.
+                            // Entities on erased layers are left in model space, not erased.
                             if (ent.LayerId.IsValid)
                             {
                                 LayerTableRecord layerTableRecord = (LayerTableRecord)trx.GetObject(ent.LayerId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
-                                if (layerTableRecord.IsHidden || layerTableRecord.IsLocked || layerTableRecord.IsErased)
+                                if (layerTableRecord.IsErased)
                                 {
                                     continue;
                                 }
