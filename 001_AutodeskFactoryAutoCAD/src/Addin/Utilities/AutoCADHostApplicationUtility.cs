@@ -78,7 +78,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Utilities
                 for (int i = 0; i < graph.NumNodes; i++)
                 {
                     Database xrefDatabase = graph.GetXrefNode(i).Database;
-                    if (string.Compare(xrefDatabase.Filename, filePath, StringComparison.InvariantCultureIgnoreCase) == 0)
+                    if (xrefDatabase != null && string.Compare(xrefDatabase.Filename, filePath, StringComparison.InvariantCultureIgnoreCase) == 0)
                         return xrefDatabase;
                 }
             }
@@ -371,8 +371,8 @@ namespace Autodesk.Factory.AutoCAD.Addin.Utilities
                 {
                     if (hasTemplate)
                     {
-                        // The template is opened with no sharing while it is being read.
-                        db.ReadDwgFile(templateFilePath, FileOpenMode.OpenForReadAndWriteNoShare, true, null);
+                        // The template is opened for reading only, shared with other sessions.
+                        db.ReadDwgFile(templateFilePath, FileOpenMode.OpenForReadAndAllShare, true, null);
                     }
 
                     // create models container
@@ -442,7 +442,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Utilities
                 BlockReference brSubLayout = tr.GetObject(subLayoutId, OpenMode.ForRead) as BlockReference;
                 // The path is the file name of the xref database that backs the reference's block
                 // definition.
-                sublayoutLocalFilePath = (tr.GetObject(brSubLayout.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord).GetXrefDatabase(false).Filename;
+                sublayoutLocalFilePath = (tr.GetObject(brSubLayout.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord).GetXrefDatabase(false)?.Filename ?? string.Empty;
                 tr.Commit();
             }
 
