@@ -89,12 +89,12 @@ namespace Autodesk.Factory.AutoCAD.Addin.Utilities
                 } // Document is not new, then it may be opened from Factory or the current drawing, just save it. 
                 else if (document.HasDatabaseChanges())
                 {
-                    ((AcadDocument)Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.GetAcadDocument()).Save();
+                    ((AcadDocument)document.GetAcadDocument()).Save();
                 }
             }
             else if (!File.Exists(FactoryFileManagementSystem.GetDataFilePath(document.Name)))
             {
-                ((AcadDocument)Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.GetAcadDocument()).Save();
+                ((AcadDocument)document.GetAcadDocument()).Save();
             }
 
             // Also reached when nothing needed saving and the data file already exists beside the
