@@ -108,9 +108,9 @@ namespace Autodesk.Factory.AutoCAD.Addin.ViewModels
                 using (tr)
                 {
                     BlockTableRecord btr =
-                        tr.GetObject(BlockDefId, OpenMode.ForRead)
+                        tr.GetObject(BlockDefId, OpenMode.ForRead, true)
                         as BlockTableRecord;
-                    if (btr != null)
+                    if (btr != null && !btr.IsErased)
                     {
                         m_thumbnail = CMLContentSearchPreviews.GetBlockTRThumbnail(btr);
                     }
