@@ -1345,6 +1345,12 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
                         }
                         else
                         {
+                            if (cpropertyData.DataValueIndex < 0 || cpropertyData.DataValueIndex > 1)
+                            {
+                                // varies selected skip it
+                                return;
+                            }
+
                             // Index 0 is bidirectional or continuous in both choice lists, so
                             // index 0 maps to true.
                             SetOperationConnectionProperty(propertyData.DisplayName, 
