@@ -213,9 +213,9 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
                 RecordChangeForUndo(e.ChangeCode);
                 if (e.ChangeCode == ModifyCode.Repositioned)
                 {
-                    // Here the previous operation is read from the connection's end, and the node
-                    // is inserted at the previous node's own index, unlike in ProcessReposition.
-                    var previousOp = e.ObjectModified.PreviousOperation.EndOperationInstance;
+                    // Here the previous operation is read from the connection's start, and the node
+                    // is inserted just after the previous node, as in ProcessReposition.
+                    var previousOp = e.ObjectModified.PreviousOperation?.StartOperationInstance;
                     var prevNode = pNode.Children.FirstOrDefault(o => o.DataObject.Equals(previousOp)) as OperationNodeViewModel;
                     var thisNode = pNode.Children.FirstOrDefault(o => o.DataObject.Equals(e.ObjectModified)) as OperationNodeViewModel;
                     pNode.Children.Remove(thisNode);
@@ -227,7 +227,7 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
                     else
                     {
                         var previousIndex = pNode.Children.IndexOf(prevNode);
-                        pNode.Children.Insert(previousIndex, thisNode);
+                        pNode.Children.Insert(previousIndex + 1, thisNode);
                     }
                     return;
                 }
