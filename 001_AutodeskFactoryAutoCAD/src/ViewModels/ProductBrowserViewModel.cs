@@ -125,13 +125,17 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
                             if (vm0 != null) 
                                 break;
                         }
-                        // This assumes some root contains the parent node; if none does, vm0 is
-                        // null and this line throws.
-                        nodeVM = GetNodeByTag(vm0.Children, e.ObjectModified) as ProductNodeViewModel;
+                        // If no root contains the parent node, there is nothing in the tree to
+                        // remove.
+                        if (vm0 != null)
+                            nodeVM = GetNodeByTag(vm0.Children, e.ObjectModified) as ProductNodeViewModel;
                         // Deselected before removal so the tree's selection no longer points at a
                         // detached node.
-                        nodeVM.IsSelected = false;
-                        vm0.RemoveChild(nodeVM);
+                        if (nodeVM != null)
+                        {
+                            nodeVM.IsSelected = false;
+                            vm0.RemoveChild(nodeVM);
+                        }
                     }
 
                     // Unhooking lets the removed node stop receiving model events.
