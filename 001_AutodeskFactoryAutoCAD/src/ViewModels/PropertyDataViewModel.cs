@@ -217,11 +217,11 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
         private void ModelsContainer_FactoryObjectRenamed(object sender, ObjectModifiedEventArgs<FactoryObject> e)
         {
             FactoryObject renamedObject = e.ObjectModified;
-            if (renamedObject == null)
+            if (renamedObject == null || !FactoryObjects.Contains(renamedObject))
                 return;
 
-            // The shown name follows whichever object fired the event, even when the selection
-            // holds several objects with different names.
+            // The shown name follows whichever selected object fired the event, even when the
+            // selection holds several objects with different names.
             ObjectName = renamedObject.DisplayName;
             OnFactoryObjectRenamed(e);
         }
@@ -413,13 +413,13 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
                             // When the objects disagree, both the shown and the internal value
                             // become the Varies text, so no number is converted. When every
                             // object's rate is null, desiredProductionRate stays null and the
-                            // .Value reads below throw.
+                            // empty value is kept further down.
                             if (DesiredProductionRateVaries(out desiredProductionRate))
                             {
                                 foundProperty.InternalDataValue = Resources.Resource_Property_Varies;
                                 newDataValue = Resources.Resource_Property_Varies;
                             }
-                            else
+                            else if (desiredProductionRate.HasValue)
                             {
                                 // Leaving per-day, the stored per-day rate becomes the internal
                                 // value and is converted to the new unit using hoursPerDay,
@@ -450,14 +450,18 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
             }
 
             // Reached for every other property, and for a production rate switch that involves no
-            // per-day unit. A Varies value stays Varies, because there is no single number to
-            // convert.
+            // per-day unit. A Varies value stays Varies, and an empty one stays empty, because
+            // there is no single number to convert.
             if(String.IsNullOrEmpty(newDataValue))
             {
                 if (foundProperty.DataValue == Resources.Resource_Property_Varies)
                 {
                     newDataValue = Resources.Resource_Property_Varies;
                 } 
+                else if (String.IsNullOrEmpty(foundProperty.InternalDataValue))
+                {
+                    newDataValue = string.Empty;
+                }
                 else
                 {
                     // Converts from the internal unit of the old display unit, not from the
