@@ -157,6 +157,10 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
          foreach (BrowserNodeViewModel browserNode in FactoryDocumentBrowserViewModel.SelectedNodes)
          {
             var node = browserNode as ResourceNodeViewModel;
+            if (node == null)
+            {
+               continue;
+            }
             // One selected station that an operation references, or that has an entity on a locked
             // layer, blocks the delete for all of them.
             if (ResourceDeleteCommand.IsResourceReferencedByOperation(
