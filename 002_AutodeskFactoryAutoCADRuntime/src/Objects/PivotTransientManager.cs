@@ -29,6 +29,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
         {
             //基类的清除处理
             base.ClearTransients();
+            pivotDictionary.Clear();
 
             //获取当前显示的最前文档对象
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.CurrentDocument.ViewChanged -= Document_ViewChanged;
