@@ -243,6 +243,8 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
                 {
                     // The tooltip flag is reset before the lookup, so a failed lookup never leaves
                     // the previous resource's tooltip showing.
+                    RemoveHighlight();
+                    m_currentHighlightResource = null;
                     m_toolTipShow = false;
                     ResourceInstance resInstance;
                     List<ObjectId> filteredEntities;
@@ -255,9 +257,8 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Objects
                         {
                             // Entities already on the rollover path are skipped because the editor
                             // highlights them itself. Ids are added to m_lastHighlightedEntities
-                            // so the next RemoveHighlight can undo them. Nothing here removes the
-                            // older highlight first; that happens only on a path change in
-                            // BottomUp mode or through an empty path.
+                            // so the next RemoveHighlight can undo them. The older highlight is
+                            // removed before the lookup above.
                             if (!id.IsErased && !id.IsEffectivelyErased && !m_rolloverPathObjIds.Contains(id))
                             {
                                 var entity = (Entity)trans.GetObject(id, OpenMode.ForRead);
