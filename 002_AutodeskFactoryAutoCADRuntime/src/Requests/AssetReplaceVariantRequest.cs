@@ -153,8 +153,8 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Requests
         /// <summary>
         /// Replaces the text after the last underscore in the block name with the new variant's id,
         /// e.g. "Press_12" with id 30 becomes "Press_30". With no underscore the whole name is that
-        /// last part and is replaced entirely. Replace acts on every occurrence of that text in the
-        /// name, not only the suffix. Returns empty when the family has no variant with the new
+        /// last part and is replaced entirely. Only the suffix is replaced; earlier text in the
+        /// name is kept as is. Returns empty when the family has no variant with the new
         /// name.
         /// </summary>
         private string GetSpecifiedBlockName(string oldName)
@@ -171,7 +171,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Requests
             int lastIndex = oldName.LastIndexOf("_", StringComparison.Ordinal);
             string lastStr = oldName.Substring(lastIndex + 1);
             string newStr = newVariant.ID.ToString();
-            return oldName.Replace(lastStr, newStr);
+            return oldName.Substring(0, lastIndex + 1) + newStr;
         }
 
         private void GetAssetTagText(Transaction transaction, BlockReference reference, out string assetTagText, out string assetTagExtText)
