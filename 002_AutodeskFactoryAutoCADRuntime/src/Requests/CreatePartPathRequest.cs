@@ -188,7 +188,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Requests
                     // The preset station is used only once, since it is nulled at the end of each
                     // pass that adds an operation.
                     resource = Args.Station;
-                    if (resource == null)
+                    if (resource == null || lastOperation == null)
                     {
                         break;
                     }
