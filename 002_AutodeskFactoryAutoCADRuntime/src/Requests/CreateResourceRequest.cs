@@ -280,16 +280,15 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Requests
                     return PromptStatus.None;
                 }
 
-                // The default point is already in world coordinates, yet it still passes through
-                // Ucs2Wcs below with the picked point; under a non-world UCS that moves it.
+                // The default point is already in world coordinates, so it is used as it is.
                 pt = CalculateDefaultConnectionPoint(selectEntityIds);
             }
             else
             {
-                pt = ppr.Value;
+                // GetPoint returns UCS coordinates; the resource stores world coordinates.
+                pt = editor.Ucs2Wcs(ppr.Value);
             }
-            // GetPoint returns UCS coordinates; the resource stores world coordinates.
-            point3d = editor.Ucs2Wcs(pt);
+            point3d = pt;
             return ppr.Status;
         }
 
