@@ -52,6 +52,10 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
     {
      return false;
     }
+    else if (selectPointResult.Status != PromptStatus.OK)
+    {
+     return false;
+    }
     else
     {    
      pt = selectPointResult.Value;
@@ -143,7 +147,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
   /// <param name="ICmdCallback">callbacks to report back per interface spec</param>
   public static void PropertyMeasureDistance(ICommandCallbacks ICmdCallback)
   {
-   // Starts at zero, so an exception before a result reports "0" rather than the invalid result.
+   // Starts at zero; an InvalidOperationException before a result reports the invalid result.
    double distance = 0.0;
    try
    {
@@ -155,6 +159,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
    catch (InvalidOperationException opex)
    {
     // Ignore InvalidOperationException like this i.e. Cannot create new command when command in progess.
+    distance = INVALID_MEASURE_RESULT;
    }
    finally
    {
