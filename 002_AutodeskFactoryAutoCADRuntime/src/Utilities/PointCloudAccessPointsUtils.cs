@@ -175,7 +175,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
           {
               list.Add(item);   
           }
-          else
+          else if (!bVisibleOnly)
           {
               list.Add(item);
           }        
