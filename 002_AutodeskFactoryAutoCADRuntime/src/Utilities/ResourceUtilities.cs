@@ -255,12 +255,12 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
             {
                 case UnitType.USCS:
                     String widthUnitText = LengthUnit.Feet.ToDisplayStringInShort();
-                    var widthInCADUnit = PropertyUnitConverter.Convert(widthInFeet, LengthUnit.Inches, LengthUnit.Feet);
+                    var widthInCADUnit = PropertyUnitConverter.Convert(widthInFeet, LengthUnit.Feet, LengthUnit.Feet);
                     sb.AppendLine(GetPropertyXMLItemText(Properties.Resources.AssetChainingWidth, widthInCADUnit, widthUnitText));
                     break;
                 case UnitType.SI:
                     String widthCMUnitText = LengthUnit.Centimeters.ToDisplayStringInShort();
-                    var widthCMInCADUnit = PropertyUnitConverter.Convert(widthInFeet, LengthUnit.Inches, LengthUnit.Centimeters);
+                    var widthCMInCADUnit = PropertyUnitConverter.Convert(widthInFeet, LengthUnit.Feet, LengthUnit.Centimeters);
                     sb.AppendLine(GetPropertyXMLItemText(Properties.Resources.AssetChainingWidth, widthCMInCADUnit, widthCMUnitText));
                     break;
             }
