@@ -147,11 +147,15 @@ namespace Autodesk.Factory.AutoCAD.ViewModels
             List<OperationInstance> opInstances = new List<OperationInstance>();
             List<ResourceInstance> resourceInstances = new List<ResourceInstance>();
             
-            // The cast assumes every selected node is an OperationNodeViewModel; any other node
-            // type would throw a NullReferenceException here.
+            // Selected nodes that are not operation nodes are skipped.
             foreach (BrowserNodeViewModel node in FactoryDocumentBrowserViewModel.SelectedNodes)
             {
-                var opInstance = (node as OperationNodeViewModel).OperationInstance;
+                var opNode = node as OperationNodeViewModel;
+                if (opNode == null)
+                {
+                    continue;
+                }
+                var opInstance = opNode.OperationInstance;
 
                 if (opInstance.RootOperationInstance != null)
                 {
