@@ -208,6 +208,35 @@ namespace Tests.Part001
             finally { foreach (var file in files) File.Delete(file); }
         }
 
+        /// <summary>One command imports into a new drawing each time, the station of the run before no longer known to it; an operation
+        /// value that is no number, an operation before any job and a second top-level product of the same name are reported, and the
+        /// station read before them is kept.</summary>
+        [Fact]
+        public void ImportDataRunsAgainOnANewDrawingAndReportsABadOperationValueAnOperationWithoutAJobAndARepeatedTopLevelProduct()
+        {
+            var file = TempFile(".xml");
+            var import = new ImportDataCommand();
+            try
+            {
+                foreach (var (data, error) in new[] {
+                    ("<Jobs><Operation><Name>J1</Name><ProcessingTime>slow</ProcessingTime></Operation></Jobs>", Resources.Import_InvalidXml_Error),
+                    ("<Jobs><Operation><Name>J1A</Name><IsRoot>false</IsRoot></Operation></Jobs>", Resources.Import_OperationInvalidData_Error),
+                    ("<Products><Product><Name>Frame</Name></Product><Product><Name>Frame</Name></Product></Products>",
+                        string.Format(Resources.Import_ProductInvalidName_Error, "Frame")) })
+                {
+                    File.WriteAllText(file, "<FactoryModel><Stations><Station><Name>Saw</Name><Identifier>S1</Identifier></Station></Stations>" + data + "</FactoryModel>");
+                    InNewDrawing(factoryDoc =>
+                    {
+                        CommandLine.Enqueue(file);
+                        Assert.Contains(error, Output(() => Call(import, "OnExecute", factoryDoc)));
+                        Assert.Equal(new[] { "S1 Saw 0 0" }, Stations(factoryDoc));
+                        while (CommandLine.HasQueued) CommandLine.Prompt("");
+                    });
+                }
+            }
+            finally { File.Delete(file); }
+        }
+
         /// <summary>Runs the work as the add-in's start leaves it (its data-model handler), with the switch on and a family "Press" in
         /// an asset library of its own; the handler, the switch and the user's library folder put back afterwards.</summary>
         static void WithAddinAndFamily(string switchVariable, Action<Family> work)
@@ -273,8 +302,8 @@ namespace Tests.Part001
             Call(new ImportFactoryDataCommand(), "OnExecute", factoryDoc.NativeDocument);
         }
 
-        /// <summary>The workbook is made from the shipped template; the layout goes through the layout API both ways. The import's
-        /// prompt is first given a name that is no file.</summary>
+        /// <summary>The workbook is made from the shipped template; the layout goes through the layout API both ways. The export runs
+        /// twice on one command (as the host keeps it for the drawing); the import's prompt is first given a name that is no file.</summary>
         [Fact]
         public void ALayoutExportedToAWorkbookOrAnXmlFileIsImportedIntoANewDrawingWithTheSameAssetsAtTheSamePlaces()
         {
@@ -287,8 +316,10 @@ namespace Tests.Part001
                         InNewDrawing(factoryDoc =>
                         {
                             PlaceAssets(factoryDoc.NativeDatabase, family);
-                            CommandLine.Enqueue(file);
-                            Call(new ExportFactoryDataCommand(), "OnExecute", factoryDoc);
+                            var export = new ExportFactoryDataCommand();
+                            CommandLine.Enqueue(file, file);
+                            Call(export, "OnExecute", factoryDoc);
+                            Call(export, "OnExecute", factoryDoc);
                         });
                         InNewDrawing(factoryDoc =>
                         {
@@ -302,6 +333,8 @@ namespace Tests.Part001
             }));
         }
 
+        /// <summary>The layout's first asset is one the library has; the failure at the second rolls it back too (the error goes on to
+        /// the command's own handler).</summary>
         [Fact]
         public void ImportFactoryDataReportsAnAssetTheLibraryDoesNotHaveAndPlacesNothing()
         {
@@ -318,7 +351,12 @@ namespace Tests.Part001
                 }));
                 WithAddinAndFamily("FactoryEnableImportExportLayout", family => InNewDrawing(factoryDoc =>
                 {
-                    Assert.Contains(asset, Output(() => ImportFactoryData(factoryDoc, file)));
+                    var layout = File.ReadAllText(file);
+                    var at = layout.IndexOf(asset);
+                    File.WriteAllText(file, layout.Substring(0, at) + family.Id + layout.Substring(at + asset.Length));
+                    Exception failure = null;
+                    Assert.Contains(asset, Output(() => failure = Record.Exception(() => ImportFactoryData(factoryDoc, file))));
+                    Assert.IsType<InvalidOperationException>(failure?.InnerException);
                     Assert.Equal("", Layout(factoryDoc.NativeDatabase));
                 }));
             }

@@ -99,6 +99,10 @@ namespace Tests.Part001
                     var route = AutoCADAssetChainUtils.GetRouteIntelligence(chain);
                     Assert.Equal((100.0, "Conveyor", family.Id), (chain.ConstantWidth, route.Name, route.AssetChainFamilyId));
                     Assert.Equal(family.AssetChainStraightSegmentFamily.GetVariantWithName("Wide").ID, route.AssetVariants.Single().VariantId);
+                    // The route's tooltip gives the 100 inch width in feet or centimetres.
+                    var tooltip = (string)typeof(Autodesk.Factory.AutoCAD.Runtime.Utilities.ResourceUtilities).GetMethod("GetTooltipStringForRoute",
+                        BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { line });
+                    Assert.Contains("[" + (AssetConfiguration.UnitType == UnitType.SI ? 254 : Math.Round(100.0 / 12, 5)), tooltip);
                 }
                 Assert.False(stub.HasRouteIntelligence());
                 Assert.Equal("True", HasAssetChain(db));
@@ -121,6 +125,8 @@ namespace Tests.Part001
                 var command = new AssetChainingCommand();
                 Assert.Contains(Resources.AssetChainingErrorInvokingFromAssetBrowser, Output(() => Run(command, factoryDoc)));
                 doc.SetValue<object>("FACT_AssetContext", new Family { DisplayName = "Press" });
+                Assert.Contains(Resources.AssetChainingErrorInvokingFromAssetBrowser, Output(() => Run(command, factoryDoc)));
+                doc.SetValue<object>("FACT_AssetContext", new AssetVariantContext(new Family { DisplayName = "Press" }, null));
                 Assert.Contains(Resources.AssetChainingErrorInvokingFromAssetBrowser, Output(() => Run(command, factoryDoc)));
 
                 doc.SetValue<object>("FACT_AssetContext", family);

@@ -39,6 +39,8 @@ namespace Tests.Part002
                 var index = factoryDoc.StationIndex;
                 var station = request.CreateResourceInstance(ids, ref index);
                 request.ProcessSelection(request.SelectedEntities, ids, station, request.HasStations);
+                // The centre taken on Enter is a world point already: a user coordinate system leaves it where it is.
+                doc.Editor.CurrentUserCoordinateSystem = Matrix3d.Displacement(new Vector3d(10, 0, 0));
                 CommandLine.Enqueue("");
                 request.SetConnectionPoint(station, ids, request.HasStations, index, () => added++);
                 Assert.Equal("Station 1", station.DisplayName);
@@ -88,16 +90,22 @@ namespace Tests.Part002
                 var container = service.FactoryModel.ModelsContainer;
                 var part = new ProductInstance(container, container.ProductRoots[0]);
                 var args = new CreatePartPathRequestArgs { CreatePartPath_Job = Texts.CreatePartPath_Job, DefaultOperationName = Texts.DefaultOperationName };
-                for (int run = 0; run < 2; run++)
-                {
-                    CommandLine.Enqueue(stations.Select(st => st.Representation2DData.ObjectIds.First(id => id != st.BasePointId.Id).Handle.Value.ToString("X")).ToArray());
+                void Request() =>
                     new CreatePartPathRequest(args, part, op => "Station", (Autodesk.AutoCAD.EditorInput.Editor ed, string prompt, bool keys, bool reuse, out Autodesk.AutoCAD.EditorInput.PromptEntityResult result) =>
                         {
                             result = ed.GetEntity(prompt);
                             return Autodesk.Factory.AutoCAD.Core.DwgResources.DwgResourceUtilities.GetResourceInstanceFromGeometryId(container, result.ObjectId);
                         }, (d, path) => null, (Autodesk.AutoCAD.EditorInput.Editor ed, IList<Autodesk.Factory.AutoCAD.DatabaseServices.ObjectId<Autodesk.Factory.AutoCAD.Models.Operation>> from, out Autodesk.AutoCAD.EditorInput.PromptEntityResult result) => { result = null; return default; })
                         .Execute(factoryDoc);
+                for (int run = 0; run < 2; run++)
+                {
+                    CommandLine.Enqueue(stations.Select(st => st.Representation2DData.ObjectIds.First(id => id != st.BasePointId.Id).Handle.Value.ToString("X")).ToArray());
+                    Request();
                 }
+                // A preset station with the first prompt cancelled makes no job.
+                args.Station = stations[0];
+                CommandLine.Enqueue(new string[] { null });
+                Request();
                 var jobs = container.OperationRoots.Select(id => new OperationInstance(id)).ToList();
                 Assert.Equal(new[] { "Job 1", "Job 2" }, jobs.Select(job => job.DisplayName));
                 Assert.Equal(new[] { "Operation 1", "Operation 2", "Operation 3", "Operation 4" }, jobs.SelectMany(job => job.Operations).Select(op => op.DisplayName));
