@@ -1,4 +1,4 @@
-// Stand-in for the host's geometry and polylines (part 001's step-5 needs): a point from its coordinates, a polyline's
+// Stand-in for the host's geometry and polylines (part 001's asset chains): a point from its coordinates, a polyline's
 // constant width.
 using System.Linq;
 
