@@ -24,7 +24,7 @@ using static Drawing;
 
 namespace Tests.Part001
 {
-    /// <summary>Material-flow and utilisation analysis (part 001's step 6), begun behind the licence check, on two jobs: J1 (2 parts)
+    /// <summary>Material-flow and utilisation analysis, begun behind the licence check, on two jobs: J1 (2 parts)
     /// from A (0,0) to B (3,4) to C (3,0), J2 (3 parts) from A to B; its 3 parts take 16 minutes each at A, up 50% of the day.</summary>
     public class AnalysisTests
     {

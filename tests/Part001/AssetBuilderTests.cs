@@ -19,7 +19,7 @@ using static Drawing;
 
 namespace Tests.Part001
 {
-    /// <summary>The asset builder and connectors (part 001's step 3), begun behind the licence check. Entering and finishing
+    /// <summary>The asset builder and connectors, begun behind the licence check. Entering and finishing
     /// the builder show the block browser (BlockBrowserControl) and a message box, associating and validating the 3D model
     /// their dialogs, and a connector carries a WPF colour: those run as far as their own steps do here.</summary>
     public class AssetBuilderTests

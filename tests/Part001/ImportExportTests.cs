@@ -26,7 +26,7 @@ using Host = Autodesk.Factory.FactoryHost.Host;
 
 namespace Tests.Part001
 {
-    /// <summary>Data import and export (part 001's step 7), begun behind the licence check. The layout, model and property-report
+    /// <summary>Data import and export, begun behind the licence check. The layout, model and property-report
     /// commands reach the drawing through the data-model handler (Host.FactoryDataModelHandler), set here as the add-in's start sets it.</summary>
     public class ImportExportTests
     {

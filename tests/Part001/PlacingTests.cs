@@ -29,7 +29,7 @@ using static Drawing;
 
 namespace Tests.Part001
 {
-    /// <summary>Placing assets and the commands on placed ones (part 001's step 2), begun behind the licence check.</summary>
+    /// <summary>Placing assets and the commands on placed ones, begun behind the licence check.</summary>
     public class PlacingTests
     {
         /// <summary>The command's own OnExecute: a factory command's on the drawing's factory document (its base's, which

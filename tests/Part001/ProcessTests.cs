@@ -28,7 +28,7 @@ using static Drawing;
 
 namespace Tests.Part001
 {
-    /// <summary>Asset chains, stations and the process model (part 001's step 5), begun behind the licence check.</summary>
+    /// <summary>Asset chains, stations and the process model, begun behind the licence check.</summary>
     public class ProcessTests
     {
         static void InNewDrawing(Action<Document, FactoryDocument> work)

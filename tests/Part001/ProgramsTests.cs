@@ -20,7 +20,7 @@ using AA = Autodesk.Factory.AutoCAD.Addin.Properties.Resources;
 
 namespace Tests.Part001
 {
-    /// <summary>Point clouds, the other design programs, help and web pages, tracing (part 001's step 8), begun behind the licence check.</summary>
+    /// <summary>Point clouds, the other design programs, help and web pages, tracing, begun behind the licence check.</summary>
     public class ProgramsTests
     {
         static string Folder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;

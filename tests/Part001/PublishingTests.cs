@@ -21,7 +21,7 @@ using static Drawing;
 
 namespace Tests.Part001
 {
-    /// <summary>Publishing assets (part 001's step 4), begun behind the licence check. FACT_PublishAsset's and FACT_BatchPublish's
+    /// <summary>Publishing assets, begun behind the licence check. FACT_PublishAsset's and FACT_BatchPublish's
     /// commands hold their progress window (a WPF Window field) and can't load here, nor can the batch dialog's view model (an
     /// ImageSource field); FACT_BatchExplode's OnExecute names WPF's MessageBoxButton. Their steps up to the publisher and the
     /// explode run here. The host's console is looked for beside Mono, so the publisher publishes without the 3D view.</summary>
