@@ -152,7 +152,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
    try
    {
     distance = GetMeasureDistance();
-    // Because bug 143116 said when user move cursor outof drawing area while measuring, dead-loop occurs.
+    // When the user moves the cursor out of the drawing area while measuring, a dead loop occurs.
     // It is difficult to solve the problem from Autocad engine, so we have to workaround it.
 
    }
