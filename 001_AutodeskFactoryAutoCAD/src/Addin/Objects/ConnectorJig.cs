@@ -128,6 +128,10 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
             Utilities.SnapOverruleUtils.ToggleSnapOverruling(true);
             PromptPointResult pointOneResult = prompts.AcquirePoint(optionsOne);
             Utilities.SnapOverruleUtils.ToggleSnapOverruling(false);
+            if (pointOneResult.Status == PromptStatus.Cancel)
+            {
+                return SamplerStatus.Cancel;
+            }
             Point3d pos = pointOneResult.Value;
 
             // Compare it to the previous point
@@ -172,13 +176,6 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
             else
             {
                return SamplerStatus.NoChange;
-            }
-
-            // Cancel is only checked after the comparison above, so a cancel at an unchanged point
-            // returns NoChange instead of Cancel.
-            if (pointOneResult.Status == PromptStatus.Cancel)
-            {
-                return SamplerStatus.Cancel;
             }
 
             return SamplerStatus.OK;
