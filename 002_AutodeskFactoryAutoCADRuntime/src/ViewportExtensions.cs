@@ -27,7 +27,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime
 
             var length = 0.0;
             var numPixelsPerUnitSquare = vd.Viewport.GetNumPixelsInUnitSquare(position);
-            var lengthPerPixel = numPixelsPerUnitSquare.GetDistanceTo(Point2d.Origin);
+            var lengthPerPixel = numPixelsPerUnitSquare.GetDistanceTo(Point2d.Origin) / Math.Sqrt(2);
             if (!lengthPerPixel.EqualsWithTolerance(0.0))
             {
                 length = pixelLength / lengthPerPixel;

@@ -1,6 +1,8 @@
+using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
+using Autodesk.Factory.AutoCAD.Runtime;
 using Autodesk.Factory.AutoCAD.Runtime.Utilities;
 using CadHost;
 using Xunit;
@@ -45,6 +47,18 @@ namespace Tests.Part002
             Assert.Equal(10 * scale, (double)drawn[2].Args[1], 9);
             Assert.Equal(LineWeight.LineWeight200, drawn[2].Weight);
             Assert.Equal(FillType.FillNever, vd.SubEntityTraits.FillType);
+            // The block's own geometry is drawn too, and a length in pixels is measured along one axis, not the diagonal.
+            var wd = new RecordingWorldDraw();
+            Assert.False(overrule.WorldDraw(new DrawnBlock(), wd));
+            Assert.Equal("Circle", wd.Geometry.Drawn.Single().Primitive);
+            Assert.Equal(0.2, vd.GetWcsLength(Point3d.Origin, 20), 9);
+        }
+
+        /// <summary>A block whose own world draw draws a circle.</summary>
+        sealed class DrawnBlock : BlockReference
+        {
+            public DrawnBlock() : base(Point3d.Origin, ObjectId.Null) { }
+            protected override bool SubWorldDraw(WorldDraw wd) => wd.Geometry.Circle(Point3d.Origin, 1, Vector3d.ZAxis);
         }
     }
 }

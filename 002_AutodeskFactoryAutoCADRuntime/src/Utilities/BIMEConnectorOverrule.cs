@@ -78,7 +78,7 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
                 vd.SubEntityTraits.FillType = ft;
             }
 
-            // Runs for every drawable, so the block's own graphics still draw beneath the marker.
+            // Runs for every drawable, so the block's own view-dependent graphics still draw.
             base.ViewportDraw(drawable, vd);
         }
 
@@ -105,11 +105,12 @@ namespace Autodesk.Factory.AutoCAD.Runtime.Utilities
         }
 
         /// <summary>
-        /// Returning false makes AutoCAD call ViewportDraw, where the view-dependent marker is
-        /// drawn.
+        /// The block draws its own geometry; returning false then makes AutoCAD call ViewportDraw,
+        /// where the view-dependent marker is drawn.
         /// </summary>
         public override bool WorldDraw(Drawable drawable, WorldDraw wd)
         {
+            base.WorldDraw(drawable, wd);
             return false;
         }
     }
