@@ -29,8 +29,8 @@ namespace Autodesk.Factory.AutoCAD.Models
       get
       {
         ObjectId<ProcessProductRef>[] value = null;
-        // The transaction exists only to open the object. It is committed before the native list
-        // is read, so the ids are read after it has ended.
+        // The transaction exists only to open the object. It is committed once the native list
+        // has been read.
         using (Transaction t = m_processProduct.Id.Database.TransactionManager.StartTransaction())
         {
           // Wake up object.
@@ -42,8 +42,8 @@ namespace Autodesk.Factory.AutoCAD.Models
           unsafe
           {
             FactProcessProduct* pImpObj = m_processProduct.GetReadEnabledImpObj();
-            t.Commit();
             value = ObjectIdCollection.AsArray<ProcessProductRef>(NativeMethods.GetProductRefs(pImpObj), (AcDbObject*)pImpObj);
+            t.Commit();
           }
         }
         return value;
