@@ -37,7 +37,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
 
         public AssetBlockViewModel AssetBlockVM { get; set; }
 
-        // For publish to Gallery Item or Favorite. NULL if target is Normal Library.
+        // Set for every target; its properties are read only to publish to Gallery Item or Favorite.
         public Autodesk.Factory.Core.AssetPublish.Objects.Acad3dAssetPublishInformation PublishInfo { get; set; }
         public string PublishInfoPath { get; set; }
 
@@ -166,8 +166,7 @@ namespace Autodesk.Factory.AutoCAD.Addin.Objects
             }
 
             PublishOptions publishOptions = null;
-            // Options are built only for Gallery and Favorites, where PublishInfo is set. For a
-            // Library they stay null.
+            // Options are built only for Gallery and Favorites. For a Library they stay null.
             if (PublishTargetType == Autodesk.Factory.Core.AssetPublish.Objects.PublishTargetType.Gallery || PublishTargetType == Autodesk.Factory.Core.AssetPublish.Objects.PublishTargetType.Favorites)
             {
                 IList<Property> propertyList = new List<Property>();
